@@ -1,0 +1,79 @@
+using UnityEngine;
+using System.Collections.Generic;
+using AidTools.MiniJSON;
+
+namespace AidTools
+{
+    /// <summary>
+    /// Native code reaches OnResult through the GameObject named "AidTool", so that name must not
+    /// change.
+    /// </summary>
+    public class AidCallBack : MonoBehaviour
+    {
+        private CallBackHandler callbackHandlers;
+
+        private AidCallBack()
+        {
+        }
+
+        private static AidCallBack _instance = null;
+        public static AidCallBack Instance {
+            get {
+                if (_instance == null) {
+                    GameObject go=new GameObject ("AidTool");
+                    // Survives scene loads so replies arriving during a transition are still
+                    // delivered.
+                    DontDestroyOnLoad (go);
+                    _instance = go.AddComponent<AidCallBack> ();
+                }
+
+                return _instance;
+            }
+        }
+
+        public void SetCallbackHandler (CallBackHandler callback)
+        {
+            callbackHandlers = callback;
+        }
+
+        public void OnResult(string jsonData)
+        {
+            Debug.Log ("OnResult:" + jsonData);
+            ResultData resultdata=parseResult(jsonData);
+ 
+            if(resultdata==null)
+            {
+                Debug.LogError("The data parse error." + jsonData);
+                return;
+            }
+
+            // There is only one handler, set by AidTool.Instance. Results are dropped until it
+            // exists.
+            if (callbackHandlers != null) {
+
+                callbackHandlers.OnResult(resultdata.resultCode,resultdata.expansion);
+            }
+        }
+
+        private ResultData parseResult(string str)
+        {
+            var obj1 = Json.Deserialize (str);
+            if (obj1 != null) {
+                var resultItem = obj1 as Dictionary<string, object>;
+                ResultData resultdata=new ResultData ();
+                if(resultItem.ContainsKey("resultCode"))
+                {
+                    // A resultCode that is not an integer throws FormatException.
+                    resultdata.resultCode=int.Parse(resultItem["resultCode"].ToString());
+                }
+
+                if(resultItem.ContainsKey("expansion"))
+                {
+                    resultdata.expansion= resultItem["expansion"].ToString();
+                }
+                return resultdata;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using Common;
+using Common.Net.Simple;
+using Game;
+
+namespace Game
+{
+}

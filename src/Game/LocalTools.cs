@@ -1,0 +1,30 @@
+using UnityEngine;
+
+namespace Game
+{
+    public class LocalTools
+    {
+        /// <summary>
+        /// Keeps spawns at least one 256-unit cell away from every map edge. Result is in map
+        /// units.
+        /// </summary>
+        public static Vector3 GetRandPos(GameMapConfig mapConf)
+        {
+            return new Vector3(Random.Range(-mapConf.Width / 2 + 256, mapConf.Width / 2 - 256),
+                Random.Range(-mapConf.Height / 2 + 256, mapConf.Height / 2 - 256));
+        }
+
+        public static Vector3 GetRandDir()
+        {
+            return new Vector3(Random.Range(-1.0f, 1.0f), Random.Range(-1.0f, 1.0f)).normalized;
+        }
+
+        /// <summary>
+        /// Node spacing equals the level radius, converted to world units.
+        /// </summary>
+        public static float GetRadisDis(LevelConfig lvConf)
+        {
+            return lvConf.Radius * 1f * 0.01f;
+        }
+    }
+}
