@@ -5,12 +5,9 @@ using Common.Net.Simple;
 using UnityEngine;
 using Common.Utils;
 using Game;
-using Common.Net.Connecting;
 using cn.sharesdk.unity3d;
-using LitJson;
 using Common.Audio;
 using System;
-using Cnav;
 using Common.OSS;
 using Logger = Common.Log.Logger;
 
@@ -259,7 +256,7 @@ public class App : MonoBehaviour {
     }
 
     private void Init() {
-        if (ExportSetting.Location == ExportSetting.ELocation.AppStore) {
+        if (ExportSetting.Location == LocationEnum.China) {
             _language = SystemLanguage.Chinese;
         } else {
             _language = LanguageHelper.GetSystemLanguage();

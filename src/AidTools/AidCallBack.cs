@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AidTools.MiniJSON;
+using Common.MiniJSON;
 
 namespace AidTools
 {

@@ -28,7 +28,7 @@ namespace AidTools
             data.Add("resultCode", resultCode);
             data.Add("expansion", expansion);
 
-            return MiniJSON.Json.Serialize(data);
+            return Common.MiniJSON.Json.Serialize(data);
         }
     }
     /// <summary>
@@ -152,7 +152,7 @@ namespace AidTools
         /// </summary>
         private ResultData parseResult(string str)
         {
-            object obj = MiniJSON.Json.Deserialize(str);
+            object obj = Common.MiniJSON.Json.Deserialize(str);
             if (obj != null)
             {
                 Dictionary<string, object> dic = obj as Dictionary<string, object>;
@@ -160,9 +160,8 @@ namespace AidTools
                 ResultData data = new ResultData();
                 if (dic.ContainsKey("resultCode"))
                 {
-                    // MiniJSON gives numbers as long or double, so the value goes through its
-                    // string form; a number outside the int range makes int.Parse throw
-                    // OverflowException.
+                    // The value goes through its string form, so any number type works; a number
+                    // outside the int range makes int.Parse throw OverflowException.
                     data.resultCode = int.Parse(dic["resultCode"].ToString());
                 }
                 if (dic.ContainsKey("expansion"))

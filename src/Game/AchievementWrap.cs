@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Common;
 using Common.Net.Simple;
@@ -40,4 +41,39 @@ namespace Game
 
     }
 
+
+    /// <summary>
+    /// One achievement or daily task of the player, as AchievementInfo reads it. The wire layout
+    /// is not known from the client, so it is fixed here as five Int32 in this order: AchId,
+    /// AchType, AchScore, AchState (1 finished, 2 claimed, else in progress), TaskType (0
+    /// achievement, else daily).
+    /// </summary>
+    public class AchievementWrap : IWrapper
+    {
+        public Int32               AchId;
+        public Int32               AchType;
+        public Int32               AchScore;
+        public Int32               AchState;
+        public Int32               TaskType;
+
+        #region 序列化和反序列化
+        public void Decode(Packet pck)
+        {
+            AchId                = pck.GetInt();
+            AchType              = pck.GetInt();
+            AchScore             = pck.GetInt();
+            AchState             = pck.GetInt();
+            TaskType             = pck.GetInt();
+        }
+
+        public void Encode(Packet pck)
+        {
+            pck.PutInt(AchId);
+            pck.PutInt(AchType);
+            pck.PutInt(AchScore);
+            pck.PutInt(AchState);
+            pck.PutInt(TaskType);
+        }
+        #endregion
+    };
 }

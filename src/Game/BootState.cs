@@ -1,13 +1,9 @@
 using Common.Res;
 using Common.Net;
 using Common.Log;
-using Game.Scene;
 using UnityEngine;
 using Common;
-using Protocol;
 using Common.OSS;
-using Common.Effect;
-using CreateUtil;
 
 namespace Game
 {

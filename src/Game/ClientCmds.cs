@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 
 using Common;
-using Common.Timer;
-using Common.Scene;
 using Common.Net.Simple;
 using Common.Res;
-using C.Snake;
 using ZXing.QrCode;
 using UnityEngine;
 using Common.Log;
@@ -72,7 +69,7 @@ namespace Game
             // data and stays in the game: the head sprite load and the switch to the hall are
             // skipped.
             if (App.State.Current == EState.GAME
-                && App.Game.MapConf.GameType==(int)EGameType.CRAZY)
+                && App.Game.MapConf.GameType==(int)GameMode.CRAZY)
             {
                 return;
             }
@@ -698,7 +695,7 @@ namespace Game
         }
         public void MatchGroupKillList(Command cmd, GroupKillWrap wrap)
         {
-            if (App.Game.MapConf.GameType == (int)EGameType.MATCH && App.Game.MapConf.SubType == (int)EMatchSubType.KILL)
+            if (App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.KILL)
             {
                 int kill1 = 0;
                 int kill2 = 0;
@@ -721,7 +718,7 @@ namespace Game
                 ui.UpdateRivalBoard(kill1, kill2);
 
             }
-            else if (App.Game.MapConf.GameType == (int)EGameType.MATCH && App.Game.MapConf.SubType == (int)EMatchSubType.GROUP_KILL)
+            else if (App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.GROUP_KILL)
             {
                 List<GroupInfo> list = new List<GroupInfo>();
                 // Kill and Death are read at the same index as GroupID, so all three arrays must
@@ -953,7 +950,7 @@ namespace Game
             {
                 if (result.AchievementState == AchievementStatuEnum.GOTTEN)
                 {
-                    if (result.TaskType == TaskType.ACHIEVEMENT)
+                    if (result.TaskType == AchievementTaskTypeEnum.ACHIEVEMENT)
                     {
                         ui.GetAchievementSuccess(result.AchievementId);
                     }
@@ -964,7 +961,7 @@ namespace Game
                 }
                 else
                 {
-                    if (result.TaskType == TaskType.ACHIEVEMENT)
+                    if (result.TaskType == AchievementTaskTypeEnum.ACHIEVEMENT)
                     {
                         ui.UpdateAchievement();
                     }

@@ -6,12 +6,9 @@ using UnityEngine;
 using Common;
 using Common.Log;
 using Common.Res;
-using Common.UI;
 using Common.MiniJSON;
-using Common.MsgPack;
 using Common.Utils;
 using Game.UI;
-using Net.Data;
 
 namespace Game
 {

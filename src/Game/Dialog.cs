@@ -69,7 +69,7 @@ namespace Game
         /// The text and handlers are applied only after the open tween finishes, so the box appears
         /// empty while it scales in. With deActiveOnOK false the caller must hide it.
         /// </summary>
-        public void ShowOK(string desc, Action onOK, bool deActiveOnOK = true)
+        public void ShowOK(string desc, Action onOK = null, bool deActiveOnOK = true)
         {
 
             gameObject.SetActive(true);
@@ -103,7 +103,7 @@ namespace Game
         /// <summary>
         /// No always closes the dialog; Yes closes it only when deActiveOnYes is true.
         /// </summary>
-        public void ShowYesNo(string desc, Action onYes, Action onNo, bool deActiveOnYes = true)
+        public void ShowYesNo(string desc, Action onYes, Action onNo = null, bool deActiveOnYes = true)
         {
 
             gameObject.SetActive(true);

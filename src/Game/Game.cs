@@ -21,7 +21,7 @@ namespace Game
     /// <summary>
     /// Static helpers for sharing, image building, time text and tweens.
     /// </summary>
-    class GameTools
+    static class GameTools
     {
         /// <summary>
         /// Linear scan. arr must not be null, and an empty array returns false.
@@ -86,7 +86,7 @@ namespace Game
         /// otherwise it shrinks from full size to zero. A null or destroyed go still gets
         /// onCompleted, so the caller's follow-up always runs.
         /// </summary>
-        public static void TweenScale(GameObject go, bool toOne, Action<GameObject> onCompleted, bool resetOnStart = false) {
+        public static void TweenScale(this GameObject go, bool toOne = true, Action<GameObject> onCompleted = null, bool resetOnStart = false) {
             if (!go) {
                 if (onCompleted != null) {
                     onCompleted.Invoke(go);
@@ -199,7 +199,7 @@ namespace Game
         /// Any platform not listed, including QZone and WeChatMoments, returns null, so callers
         /// must handle null.
         /// </summary>
-        public static string GetPid (cn.sharesdk.unity3d.PlatformType type) {
+        public static string GetPid (this cn.sharesdk.unity3d.PlatformType type) {
             switch(type) {
                 // from facebook
                 // 弹出的分享列表没有FB...
@@ -229,7 +229,7 @@ namespace Game
         /// <param name="originalTexture"></param>
         /// <param name="scaleFactor"></param>
         /// <returns></returns>
-        public static Texture2D ScaleTextureBilinear(Texture2D originalTexture, float scaleFactor, bool destroyOrg = true) {
+        public static Texture2D ScaleTextureBilinear(this Texture2D originalTexture, float scaleFactor, bool destroyOrg = true) {
             // Size is rounded up: a 100x60 texture at 0.33 becomes 33x20. GetPixel needs a
             // readable source texture.
             Texture2D newTexture = new Texture2D(Mathf.CeilToInt(originalTexture.width * scaleFactor), Mathf.CeilToInt(originalTexture.height * scaleFactor), TextureFormat.RGBA32, false);

@@ -1,10 +1,6 @@
 using System;
 using Common.Res;
-using Protocol;
 using UnityEngine;
-using Game.Scene;
-using Game.Stree;
-using Common.Effect;
 using cn.sharesdk.unity3d;
 using Common.Log;
 
@@ -75,7 +71,7 @@ namespace Game
 
 			// Match games schedule a silent retry in Update; every other game stops and waits for
 			// the player to confirm.
-			if(App.State.Current==EState.GAME && App.Game.MapConf.GameType==GameTypeEnum.MATCH){
+			if(App.State.Current==EState.GAME && App.Game.MapConf.GameType==(int)GameMode.PVP){
 				//观战断线重连
 				_lastReconnectTime=Time.realtimeSinceStartup;
 			}else{

@@ -1,10 +1,8 @@
 using System;
 using Common.Res;
 using Common.Net;
-using Game.Scene;
 using UnityEngine;
 using Common;
-using Protocol;
 using Common.OSS;
 using Common.Log;
 

@@ -496,7 +496,7 @@ namespace Game
         /// gameTypeDic is used only when the game type is new. Otherwise an existing id is
         /// overwritten and a new one is added.
         /// </summary>
-        public void AddTakeInstrument(int id, int gameType, int count)
+        public void AddTakeInstrument(int id, int gameType, int count = 0)
         {
             Dictionary<int, int> gameTypeDic = new Dictionary<int, int>();
             gameTypeDic.Add(id, count);

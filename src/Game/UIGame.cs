@@ -1,12 +1,9 @@
 using UnityEngine;
 using Common.Res;
-using Config;
 using System.Collections.Generic;
 using System;
-using UnityEngine.SceneManagement;
 using Common.Utils;
 using UnityEngine.UI;
-using Common.ResEvent;
 using Common.Audio;
 using UnityEngine.EventSystems;
 

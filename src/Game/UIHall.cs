@@ -142,7 +142,7 @@ namespace Game
             _textQQ = _btnQQ.gameObject.GetComponent<Text>();
             _textQQ.text = ClientTextConfig.Dic[141].Value;
 		    // The group row shows only in Local builds whose ParternerID is not "999".
-		    _btnQQ.transform.parent.gameObject.SetActive(ExportSetting.Location == LocationType.Local && ExportSetting.ParternerID != "999");
+		    _btnQQ.transform.parent.gameObject.SetActive(ExportSetting.Location == LocationEnum.China && ExportSetting.ParternerID != "999");
 		    _btnQQ.onClick.AddListener(() =>
 		    {
                 // The result callback is set before the copy starts, so the success or failure tip
@@ -176,7 +176,7 @@ namespace Game
 			_inputName.onValueChange.AddListener((text) =>
 			{
 			    var result = text;
-			    if (ExportSetting.Location == LocationType.Local)
+			    if (ExportSetting.Location == LocationEnum.China)
 			    {
                     Common.ShieldWords.FilterWords(text, out result);
                 }

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Protocol;
 using Common.Res;
 using cn.sharesdk.unity3d;
-using com.game.util;
-using com.tencent.open;
 namespace Game
 {
     /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 using Common.Res;
-using snake.gcmd;
 
 namespace Game
 {

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Common.Res;
 using Common;
-using DG.Tweening;
 using System;
 
 namespace Game{

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Common.Res;
 
 using System.Linq;
-using Common.Chat;
 using System;
 using cn.sharesdk.unity3d;
 using UnityEngine;

@@ -3,18 +3,7 @@ namespace Game
     using UnityEngine;
     using UnityEngine.UI;
     using System.Collections.Generic;
-    using DranoZa.Base;
-    using DranoZa.Common;
-    using DranoZa.Huawei;
-    using DranoZa.LeYo;
-    using DranoZa.M4399;
-    using DranoZa.Meizu;
-    using DranoZa.OppoSDK;
-    using DranoZa.QiHu360;
     using DranoZa.Quick;
-    using DranoZa.Vivo;
-    using DranoZa.UC;
-    using DranoZa.Xiaomi;
     using Common.OSS;
     using Common.Utils;
     using Common.Res;
@@ -728,7 +717,7 @@ namespace Game
                 string replaceStr = string.Empty;
                 // The shield-word filter runs only for the China location; elsewhere the name is
                 // sent unchecked.
-                if (ExportSetting.Location == SDKLocation.China)
+                if (ExportSetting.Location == LocationEnum.China)
                 {
                     if (ShieldWords.FilterWords(_inputChangeName.text, out replaceStr))
                     {

@@ -23,7 +23,7 @@ namespace Game
             // The Android id is fixed, and the iOS id depends on export location. Handlers are
             // registered here, so this must run before ShowAds; a second call registers them
             // twice.
-            Vungle.init(androidID, ExportSetting.Location == Location.Foreign ? iosID : iosIDCN, string.Empty);
+            Vungle.init(androidID, ExportSetting.Location == LocationEnum.OverSea ? iosID : iosIDCN, string.Empty);
 
             Vungle.onAdFinishedEvent += (AdFinishedEventArgs a) =>
             {

@@ -87,7 +87,7 @@ namespace Common.Audio
             }
         }
 
-        public void PlaySe(String audioName, String bundleName)
+        public void PlaySe(String audioName, String bundleName = "audio/normal.bundle")
         {
             if (string.IsNullOrEmpty(audioName)) return;
 

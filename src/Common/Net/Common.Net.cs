@@ -7,6 +7,8 @@ namespace Common.Net
     /// </summary>
     public enum ESocketState
     {
+        // A connect is in flight, from Connect until it succeeds or fails.
+        Preparing,
         Connecting,
         Reconnecting,
         Connected,

@@ -50,6 +50,36 @@ namespace DranoZa.Quick
             AndroidCaller.SDKCall("pay", PLATFORM, data.ToJsonStr());
         }
 
+        public override bool Share(ShareData shareData)
+        {
+            return AndroidCaller.SDKCall<bool>("share", PLATFORM, shareData.ToJsonStr());
+        }
+
+        public override bool ShowAccountCenter()
+        {
+            return AndroidCaller.SDKCall<bool>("showAccountCenter", PLATFORM);
+        }
+
+        public override bool IsSupportExit()
+        {
+            return AndroidCaller.SDKCall<bool>("isSupportExit", PLATFORM);
+        }
+
+        public override bool IsSupportAccountCenter()
+        {
+            return AndroidCaller.SDKCall<bool>("isSupportAccountCenter", PLATFORM);
+        }
+
+        public override bool IsSupportShare()
+        {
+            return AndroidCaller.SDKCall<bool>("isSupportShare", PLATFORM);
+        }
+
+        public override void SwitchAccount()
+        {
+            AndroidCaller.SDKCall("switchAccount", PLATFORM);
+        }
+
 		/// <summary>
 		/// Returns 0 when the native call throws, because SDKCall&lt;T&gt; falls back to
 		/// default(int).

@@ -4,7 +4,6 @@ using UnityEngine;
 using Common.Net.Simple;
 using Game.UI;
 using Common.OSS;
-using BadNameFilter;
 
 namespace Game.UI {
 }
