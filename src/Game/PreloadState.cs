@@ -60,6 +60,7 @@ namespace Game
 					string bundlePath=ResPath.GetResUrl ("sprites/ui/share.bundle");
 
           App.Instance.GameTip.Init();
+					_isLoadingBundles=false;
 					ResLoader.LoadRes<Sprite> ("ShareBG", bundlePath, (UnityEngine.Sprite sp)=> {
 						
 						if (sp)  {
@@ -82,7 +83,6 @@ namespace Game
 								});
 							}
 							_isLoadingShareIcons = true;
-							_isLoadingBundles=false;
 						});
 					});
 				}

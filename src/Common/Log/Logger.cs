@@ -25,24 +25,24 @@ namespace Common.Log
         }
 
         /// <summary>
-        /// formats goes through String.Format, so literal braces must be doubled or the call throws
-        /// FormatException.
+        /// With objs, formats goes through String.Format, so literal braces must be doubled; without,
+        /// it is logged as it is (raw JSON or user text may be passed alone).
         /// </summary>
         public static void Log(string formats, params object[] objs)
         {
-            string msg = String.Format(HEAD_LOG + formats, objs);
+            string msg = HEAD_LOG + (objs.Length == 0 ? formats : String.Format(formats, objs));
             DoLog(msg);
         }
 
         public static void Warn(string formats, params object[] objs)
         {
-            string msg = String.Format(HEAD_WARNING + formats, objs);
+            string msg = HEAD_WARNING + (objs.Length == 0 ? formats : String.Format(formats, objs));
             DoWarn(msg);
         }
 
         public static void Error(string formats, params object[] objs)
         {
-            string msg = String.Format(HEAD_ERROR + formats, objs);
+            string msg = HEAD_ERROR + (objs.Length == 0 ? formats : String.Format(formats, objs));
             DoError(msg);
         }
 

@@ -22,19 +22,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
-
-        public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => gameObject.SendMessage(methodName, value, options);
+        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>(false);
 
         internal override void DestroyNow() => PlayerLoop.DestroyComponent(this);
-
-        internal override Object CloneAsset() => throw new InvalidOperationException();
     }
 
     public class Behaviour : Component
@@ -97,12 +88,8 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
 
-    /// <summary>Every operation here completes at once.</summary>
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-        public float progress => 1f;
-    }
+    /// <summary>Every operation here completes at once; yielding one waits a frame.</summary>
+    public class AsyncOperation : YieldInstruction { }
 }
 
 namespace UnityEngine.StandIn
@@ -110,41 +97,26 @@ namespace UnityEngine.StandIn
     /// <summary>Finds message methods (any access, declared anywhere up the class chain) and calls them.</summary>
     internal static class Messages
     {
-        static readonly Dictionary<(Type, string, int), MethodInfo> s_cache = new Dictionary<(Type, string, int), MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> s_cache = new Dictionary<(Type, string), MethodInfo>();
 
-        /// <summary>The most derived method of that name taking the given number of parameters, or null.</summary>
-        public static MethodInfo Find(Type type, string name, int paramCount)
+        /// <summary>The most derived parameterless method of that name, or null; cached per type.</summary>
+        static MethodInfo Find(Type type, string name)
         {
-            var key = (type, name, paramCount);
-            if (s_cache.TryGetValue(key, out var found)) return found;
+            if (s_cache.TryGetValue((type, name), out var found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
-                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name && m.GetParameters().Length == paramCount && !m.ContainsGenericParameters) { found = m; break; }
-            s_cache[key] = found;
-            return found;
+                found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            return s_cache[(type, name)] = found;
         }
 
-        /// <summary>For SendMessage: a one-parameter method the value fits, else a parameterless one.</summary>
-        public static MethodInfo FindForValue(Type type, string name, object value)
+        /// <summary>Calls the parameterless method if the behaviour has one; an exception is logged and goes no further, as in Unity.</summary>
+        public static bool Send(MonoBehaviour mb, string name)
         {
-            var one = Find(type, name, 1);
-            if (one != null && (value == null ? !one.GetParameters()[0].ParameterType.IsValueType : one.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
-                return one;
-            return Find(type, name, 0);
-        }
-
-        public static void Send(MonoBehaviour mb, string name)
-        {
-            var m = Find(mb.GetType(), name, 0);
-            if (m != null) Invoke(mb, m, null);
-        }
-
-        /// <summary>Calls the method; an exception is logged and goes no further, as in Unity.</summary>
-        public static void Invoke(object target, MethodInfo m, object[] args)
-        {
-            try { m.Invoke(target, args); }
+            var m = Find(mb.GetType(), name);
+            if (m == null) return false;
+            try { m.Invoke(mb, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (Exception e) { Debug.LogException(e); }
+            return true;
         }
     }
 }

@@ -3,7 +3,6 @@
 // UI objects without knowing which are UI.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -55,7 +54,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
+                if (GetComponent(req.Type) == null) AddComponent(req.Type);
             var c = AddComponentRaw(type);
             if (c is MonoBehaviour mb && !IsAsset && !Building) PlayerLoop.BehaviourAdded(mb);
             return c;
@@ -85,15 +84,11 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => Collect<T>(true, true).ToArray();
 
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-
-        public T GetComponentInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>()
         {
-            var all = Collect<T>(includeInactive, false);
+            var all = Collect<T>(false, false);
             return all.Count > 0 ? all[0] : default;
         }
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Collect<T>(includeInactive, false).ToArray();
 
@@ -112,29 +107,16 @@ namespace UnityEngine
             return found;
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-
-        /// <summary>Calls the named method (any access) on every MonoBehaviour of this object.</summary>
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        /// <summary>Calls the named parameterless method (any access) on every MonoBehaviour of this active object.</summary>
+        public void SendMessage(string methodName)
         {
             if (!activeInHierarchy) return;
             bool received = false;
-            foreach (var mb in Components.ToArray())
-            {
-                if (!(mb is MonoBehaviour) || !mb) continue;
-                MethodInfo m = Messages.FindForValue(mb.GetType(), methodName, value);
-                if (m == null) continue;
-                received = true;
-                Messages.Invoke(mb, m, m.GetParameters().Length == 0 ? null : new[] { value });
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver on '" + name + "'");
+            foreach (var c in Components.ToArray())
+                if (c is MonoBehaviour mb && mb) received |= Messages.Send(mb, methodName);
+            if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver on '" + name + "'");
         }
 
         internal override void DestroyNow() => PlayerLoop.DestroyGameObject(this);
-
-        internal override Object CloneAsset() => throw new InvalidOperationException();
     }
 }

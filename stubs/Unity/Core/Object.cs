@@ -55,7 +55,7 @@ namespace UnityEngine
         /// <summary>Destroys at once; overridden by GameObject and Component to run OnDestroy and unhook.</summary>
         internal virtual void DestroyNow() => IsDestroyed = true;
 
-        /// <summary>A copy for assets that are not GameObjects or Components (sprites, textures, settings).</summary>
+        /// <summary>A copy of an object that is no GameObject or Component (a sprite, texture, settings).</summary>
         internal virtual Object CloneAsset()
         {
             var copy = (Object)MemberwiseClone();
@@ -92,10 +92,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
+        internal readonly Type Type;
 
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent) { Type = requiredComponent; }
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

@@ -87,6 +87,8 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => _children[index];
 
+        internal Transform[] Children() => _children.ToArray();
+
         public void SetAsLastSibling()
         {
             if (_parent == null) return;

@@ -1,6 +1,8 @@
-// Stand-in for Unity's UnityEngine.WWW and WWWForm: file:// urls are read from disk at once,
-// http(s):// urls go through one shared HttpClient in the background (GET, or a url-encoded POST
-// of the form's fields) so a frame never waits; a coroutine that yields the WWW resumes when done.
+// Stand-in for Unity's UnityEngine.WWW and WWWForm: file:// urls are read from disk, http(s):// urls
+// go through one shared HttpClient in the background (GET, or a url-encoded POST of the form's
+// fields) so a frame never waits. As in Unity, a load is never done in the frame that started it:
+// isDone turns true in a later frame (a file on the next one), and a coroutine that yields the WWW
+// resumes then.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +19,7 @@ namespace UnityEngine
         static readonly HttpClient s_http = new HttpClient(new HttpClientHandler { UseProxy = false });
 
         readonly CancellationTokenSource _cancel = new CancellationTokenSource();
+        readonly int _startFrame = Time.frameCount;
         volatile bool _done;
         byte[] _bytes;
         string _error;
@@ -35,11 +38,11 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public bool isDone => _done;
-        public float progress => _done ? 1f : 0f;
+        public bool isDone => _done && Time.frameCount != _startFrame;
+        public float progress => isDone ? 1f : 0f;
         /// <summary>Null on success; otherwise what went wrong (a missing file, a failed request, a non-2xx status).</summary>
-        public string error => _done ? _error : null;
-        public byte[] bytes => _done && _bytes != null ? _bytes : Array.Empty<byte>();
+        public string error => isDone ? _error : null;
+        public byte[] bytes => isDone && _bytes != null ? _bytes : Array.Empty<byte>();
 
         public string text
         {
@@ -56,7 +59,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!_done || _error != null) return null;
+                if (!isDone || _error != null) return null;
                 if (!_bundleRead)
                 {
                     _bundleRead = true;

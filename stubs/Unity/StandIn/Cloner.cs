@@ -1,8 +1,10 @@
 // Stand-in for Unity's Object.Instantiate: copies a GameObject tree with all its components.
-// Fields are copied as Unity serializes them: public or [SerializeField], not [NonSerialized],
-// readonly, delegates or UnityEvents (the copy keeps the fresh ones its constructor made, so runtime
-// listeners are not copied). Arrays and Lists are copied afresh. A reference to an object or
-// component inside the copied tree is re-pointed into the copy; references outside stay.
+// Fields are copied as Unity serializes them: public or [SerializeField], not [NonSerialized] or
+// readonly, of a type Unity can serialize (values, strings, engine objects, [Serializable] classes,
+// arrays and Lists of them); so delegates, dictionaries and UnityEvents are not copied and the copy
+// keeps the fresh ones its constructor made (runtime listeners are not copied). Arrays and Lists are
+// copied afresh. A reference to an object or component inside the copied tree is re-pointed into
+// the copy; references outside stay.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -79,10 +81,19 @@ namespace UnityEngine.StandIn
             var list = new List<FieldInfo>();
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly
-                        && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !typeof(UnityEventBase).IsAssignableFrom(f.FieldType))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+                        && !f.IsInitOnly && Serializable(f.FieldType))
                         list.Add(f);
             return s_fields[type] = list.ToArray();
+        }
+
+        /// <summary>Values, strings, engine objects, [Serializable] classes, and arrays or Lists of these; not delegates or UnityEvents.</summary>
+        static bool Serializable(Type t)
+        {
+            if (t.IsArray) return Serializable(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+            if (typeof(Delegate).IsAssignableFrom(t) || typeof(UnityEventBase).IsAssignableFrom(t)) return false;
+            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericType);
         }
 
         static object CopyValue(object value, Dictionary<Object, Object> map)

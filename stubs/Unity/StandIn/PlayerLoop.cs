@@ -158,11 +158,8 @@ namespace UnityEngine.StandIn
                     if (nowActive) Wake(mb);
                     else Sleep(mb);
                 }
-            for (int i = 0; i < go.transform.childCount; i++)
-            {
-                var child = go.transform.GetChild(i).gameObject;
-                if (child.activeSelf) HierarchyActiveChanged(child, nowActive);
-            }
+            foreach (var child in go.transform.Children())
+                if (child.gameObject.activeSelf) HierarchyActiveChanged(child.gameObject, nowActive);
         }
 
         internal static void EnabledChanged(MonoBehaviour mb)
@@ -200,7 +197,7 @@ namespace UnityEngine.StandIn
         static void DestroyTree(GameObject go)
         {
             if (go.IsDestroyed) return;
-            for (int i = go.transform.childCount - 1; i >= 0; i--) DestroyTree(go.transform.GetChild(i).gameObject);
+            foreach (var child in go.transform.Children()) DestroyTree(child.gameObject);
             foreach (var c in go.Components.ToArray())
             {
                 if (c is MonoBehaviour mb && mb.Awoken && !mb.IsDestroyed && !go.IsAsset)

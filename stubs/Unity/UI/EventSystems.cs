@@ -31,5 +31,3 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 }
-
-namespace UnityEngine.SceneManagement { }

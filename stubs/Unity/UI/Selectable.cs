@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.UI controls: they keep their state and raise their events when
 // it changes (Toggle.isOn, InputField.text, Dropdown.value, ScrollRect position) or when the host
 // acts on them (Button.onClick through UICommands.Click).
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -60,6 +61,7 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
+        [Serializable]
         public class OptionData
         {
             public OptionData() { }
