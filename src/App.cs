@@ -282,17 +282,11 @@ public class App : MonoBehaviour {
         Dialog.Init();
         ErrorTip.Init();
 
-        // Settings must load first, since the volumes below depend on MusicClosed.
+        // Settings must load first, since the volumes below depend on them.
         PlayerSetting.LoadSetting();
 
-        // Music and sound effects are switched together, always at 0 or 1.
-        if (PlayerSetting.MusicClosed) {
-            Audio.SetBgmVolume(0);
-            Audio.SetSeVolume(0);
-        } else {
-            Audio.SetBgmVolume(1);
-            Audio.SetSeVolume(1);
-        }
+        Audio.SetBgmVolume(PlayerSetting.MusicClosed ? 0 : 1);
+        Audio.SetSeVolume(PlayerSetting.SoundClosed ? 0 : 1);
         OssMgr.Instance.Init("OSS_PASS_KEY_PLACEHOLDER", PlatformID, 10);
         LoginMgr.Instance.Init("LOGIN_PASS_KEY_PLACEHOLDER");
 

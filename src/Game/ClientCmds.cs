@@ -193,10 +193,10 @@ namespace Game
             UISocial uiSocial = (UISocial)App.UI.GetUI("Social");
             if (uiSocial.IsActived)
             {
-                // Asks the server for the current page of the open social list again, 5 entries
+                // Asks the server for the current page of the open social list again, 6 entries
                 // per page, instead of editing the list on the client.
                 App.RPC.Send(11118,
-                             new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 5 });
+                             new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 6 });
             }
 
             UIInfo uiInfo = (UIInfo)App.UI.GetUI("Info");
@@ -249,7 +249,7 @@ namespace Game
             {
 
                 App.RPC.Send(11118,
-                           new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 5 });
+                           new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 6 });
             }
 
             UIInfo uiInfo = (UIInfo)App.UI.GetUI("Info");
@@ -269,7 +269,7 @@ namespace Game
             {
 
                 App.RPC.Send(11118,
-                           new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 5 });
+                           new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 6 });
             }
 
             UIInfo uiInfo = (UIInfo)App.UI.GetUI("Info");
