@@ -385,9 +385,8 @@ namespace Game
                 // The index matches PlayerSetting.AccountInfos because RefreshAccount builds the
                 // options from that list in the same order.
                 var acc = PlayerSetting.AccountInfos[idx];
-                // Picking an account with the current PID does nothing. Otherwise the client
-                // reconnects, but only if a last server is known and not under maintenance.
-                if (acc.PID == App.Game.AccountInfo.PID) return;
+                // Picking the current account does nothing. Otherwise the client reconnects, but
+                // only if a last server is known and not under maintenance.
                 if (acc != PlayerSetting.LastAccountInfo)
                 {
                     var si = PlayerSetting.LastServerInfo;

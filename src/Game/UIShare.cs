@@ -225,8 +225,8 @@ namespace Game
             _wordContent.text = ClientTextConfig.Dic[204].Value.Replace("\\n", "\n");
             _receiveCount.text = string.Format(ClientTextConfig.Dic[206].Value, GlobalConfig.Dic[100].Value);
             _wordContent2.text = ClientTextConfig.Dic[201].Value.Replace("\\n", "\n");
-            _notReCount.text = "x" + App.Game.Player.TotalShareReward;
-            _reCount.text = "x" + App.Game.Player.ValidShareReward;
+            _notReCount.text = "x" + App.Game.Player.ValidShareReward;
+            _reCount.text = "x" + App.Game.Player.TotalShareReward;
             _shareQrCode.sprite = PlayerSetting.LastAccountInfo.SqrCode;
 
             _sharePage.gameObject.SetActive(_share.isOn);
