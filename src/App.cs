@@ -228,10 +228,6 @@ public class App : MonoBehaviour {
     }
 
     void Update() {
-        if (ErrorTip) {
-            ErrorTip.Update();
-        }
-
         _stateMgr.Update();
         _ui.Update();
         _audioMgr.Update();

@@ -1,4 +1,5 @@
-// Stand-in for Unity's Object.Instantiate: copies a GameObject tree with all its components.
+// Stand-in for Unity's Object.Instantiate: copies a GameObject tree with all its components; the
+// copy's root is named as Unity names it, "Name(Clone)".
 // Fields are copied as Unity serializes them: public or [SerializeField], not [NonSerialized] or
 // readonly, of a type Unity can serialize (values, strings, engine objects, [Serializable] classes,
 // arrays and Lists of them); so delegates, dictionaries and UnityEvents are not copied and the copy
@@ -49,7 +50,7 @@ namespace UnityEngine.StandIn
 
         static GameObject CopyTree(GameObject from, Transform parent, Dictionary<Object, Object> map, List<GameObject> copies)
         {
-            var go = new GameObject(from.name) { Building = true, layer = from.layer };
+            var go = new GameObject(parent == null ? from.name + "(Clone)" : from.name) { Building = true, layer = from.layer };
             go.SetActiveRaw(from.activeSelf);
             go.transform.SetParentRaw(parent);
             go.transform.CopyLocal(from.transform);
