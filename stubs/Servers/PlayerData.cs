@@ -95,6 +95,7 @@ namespace Servers
             DailyOnlineTime = 0;
             DailyWatchAdCnt1 = 0;
             DailyWatchAdCnt2 = 0;
+            Achievements.RemoveAll(a => a.TaskType != 0);
         }
 
         /// <summary>Seconds of the session under way.</summary>

@@ -24,7 +24,8 @@ namespace UnityEngine.StandIn
         internal static void Reset() => s_pointers.Clear();
 
         /// <summary>
-        /// One line per object active under root: its path, then its text ("..."), [button],
+        /// One line per object active under root: its path (name#k for the k-th active child of
+        /// a name), then its text ("..."), [button],
         /// [toggle on|off], [input "..."] and [dropdown N "caption": "a" | "b"]; disabled controls say so.
         /// </summary>
         public static string Show(Transform root)
@@ -33,11 +34,14 @@ namespace UnityEngine.StandIn
             var sb = new StringBuilder();
             void Walk(Transform t, string path)
             {
+                var seen = new Dictionary<string, int>();
                 for (int i = 0; i < t.childCount; i++)
                 {
                     var child = t.GetChild(i);
                     if (!child.gameObject.activeSelf) continue;
-                    string p = path.Length == 0 ? child.name : path + "/" + child.name;
+                    int k = seen[child.name] = seen.GetValueOrDefault(child.name) + 1;
+                    string name = k > 1 ? child.name + "#" + k : child.name;
+                    string p = path.Length == 0 ? name : path + "/" + name;
                     sb.Append(p).Append(Describe(child.gameObject)).Append('\n');
                     Walk(child, p);
                 }
@@ -129,11 +133,35 @@ namespace UnityEngine.StandIn
                 if (!(h is Behaviour b) || b.enabled) call(h, data);
         }
 
+        /// <summary>
+        /// Transform.Find, except that a name picks the first active child of that name (as show
+        /// lists them) and name#k the k-th: the rows cloned from one template share its name.
+        /// </summary>
+        static Transform Find(Transform t, string path)
+        {
+            foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int hash = part.LastIndexOf('#'), k = 1;
+                string name = hash > 0 && int.TryParse(part.Substring(hash + 1), out k) ? part.Substring(0, hash) : part;
+                Transform next = null, first = null;
+                for (int i = 0; i < t.childCount && next == null; i++)
+                {
+                    var c = t.GetChild(i);
+                    if (c.name != name) continue;
+                    first ??= c;
+                    if (c.gameObject.activeSelf && --k == 0) next = c;
+                }
+                t = next ?? (part == name ? first : null);
+                if (t == null) return null;
+            }
+            return t;
+        }
+
         /// <summary>Finds the object, checks it can be acted on, runs the action; an exception becomes an error line (and is logged).</summary>
         static string Act<T>(Transform root, string path, Action<T> action) where T : class
         {
             if (root == null) return "error: no UI root";
-            var t = root.Find(path ?? "");
+            var t = Find(root, path ?? "");
             if (t == null || string.IsNullOrEmpty(path)) return "error: no object " + path + " under " + root.name;
             if (!t.gameObject.activeInHierarchy) return "error: " + path + " is not active";
             T target = typeof(T) == typeof(GameObject) ? t.gameObject as T : t.GetComponent<T>();

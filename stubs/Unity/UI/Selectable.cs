@@ -23,18 +23,31 @@ namespace UnityEngine.UI
         [SerializeField] bool _isOn;
 
         public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
+        [field: SerializeField] public ToggleGroup group { get; set; }
 
-        /// <summary>Setting a new value raises onValueChanged.</summary>
+        /// <summary>
+        /// Setting a new value raises onValueChanged. In a group, turning one on first turns the
+        /// others off, and the one that is on can't be turned off unless the group allows it.
+        /// </summary>
         public bool isOn
         {
             get => _isOn;
             set
             {
-                if (_isOn == value) return;
+                if (_isOn == value || !value && group != null && !group.allowSwitchOff) return;
                 _isOn = value;
+                if (value && group != null)
+                    foreach (var t in group.GetComponentsInChildren<Toggle>(true))
+                        if (t != this && t.group == group && t._isOn) { t._isOn = false; t.onValueChanged.Invoke(false); }
                 onValueChanged.Invoke(value);
             }
         }
+    }
+
+    /// <summary>The toggles under this object whose group it is: at most one of them is on.</summary>
+    public class ToggleGroup : UIBehaviour
+    {
+        [field: SerializeField] public bool allowSwitchOff { get; set; }
     }
 
     public class InputField : Selectable
