@@ -492,16 +492,15 @@ namespace Game
                 {
                     long time = App.Game.Player.BuyedSkins[skin.Id];
 
-                    // A bought skin with ValidTime 0 or less is permanent. Otherwise ValidTime is
-                    // in hours, compared with seconds since the purchase timestamp: ValidTime 24
-                    // keeps it owned for 86400 s.
+                    // A bought skin with ValidTime 0 or less is permanent. Otherwise it is owned
+                    // until the server's expiry stamp.
                     valid = skin.ValidTime <= 0;
 
                     if (!valid)
                     {
                         var nowTime = Common.Utils.TimeUtil.GetTimestamp(System.DateTime.Now);
 
-                        if (nowTime - time < (skin.ValidTime*3600))
+                        if (nowTime < time)
                         {
                             valid = true;
                         }

@@ -386,9 +386,6 @@ namespace Game
             AppendReportTrans(ReportEnum.TOTAL_AWARDS, ClientTextConfig.Dic[67].Value, false);
             AppendReportTrans(ReportEnum.TOTAL_ITEMS, ClientTextConfig.Dic[68].Value);
 
-            // The share button is shown only on the local player's own report, and not when the
-            // partner ID is "999".
-            _btnReportShare.gameObject.SetActive(_player.UID == App.Game.Player.UID && ExportSetting.ParternerID != "999");	//影印版屏蔽战报
             _btnReportShare.onClick.AddListener(delegate()
             {
                 Sprite sp = PlayerSetting.LastAccountInfo.SqrCode;
@@ -410,7 +407,10 @@ namespace Game
             });
             _btnReportIcon.onClick.AddListener(delegate()
             {
-                App.UI.Active("ChooseIcon");
+                if (App.Game.Player.UID == _player.UID)
+                {
+                    App.UI.Active("ChooseIcon");
+                }
             });
         }
 
@@ -444,6 +444,9 @@ namespace Game
             _textReportNickName.text = _player.NickName;
             _gradeReport.RefreshGrade(_player.Grade, _player.TotalScore);
             _textReportFans.text = _player.FansCount.ToString();
+            // The share button is shown only on the local player's own report, and not when the
+            // partner ID is "999".
+            _btnReportShare.gameObject.SetActive(_player.UID == App.Game.Player.UID && ExportSetting.ParternerID != "999");	//影印版屏蔽战报
 
             _transReports[(int)ReportEnum.ONLINE].FindChild("Value").GetComponent<Text>().text = GameTools.GetShortTimeStr(_player.OnlineTime);
             _transReports[(int)ReportEnum.TOTAL_SCORE].FindChild("Value").GetComponent<Text>().text = _player.TotalScore.ToString();

@@ -135,10 +135,8 @@ namespace Game
                 else if (data.Buyed)
                 {
                     long curStamp = TimeUtil.GetTimestamp(DateTime.Now);
-                    // Remaining seconds = hours * 3600 minus time since purchase; ValidTime 24
-                    // bought 3600 s ago leaves 82800 s, shown as 23 hours. The value can go
-                    // negative once expired.
-                    long invtervalSec = conf.ValidTime * 3600 - (curStamp - data.BuyedTime);
+                    // BuyedTime holds the server's expiry stamp: the seconds left until it.
+                    long invtervalSec = data.BuyedTime - curStamp;
                     tempRef.TimeTxt.text = string.Format(ClientTextConfig.Dic[211].Value, GetHourTime(invtervalSec));
                 }
                 else
@@ -383,7 +381,7 @@ namespace Game
         private void ResetData()
         {
             // Only visible skins are listed. A skin counts as owned when it is free (Price 0 or
-            // less), or bought and either permanent or still inside its ValidTime hours.
+            // less), or bought and either permanent or not yet past its expiry stamp.
             _dataList.Clear();
 
             for (int i = 0; i < SkinConfig.Arr.Count; ++i)
@@ -405,7 +403,7 @@ namespace Game
                     if (!isBuyed)
                     {
                         long curStamp = TimeUtil.GetTimestamp(DateTime.Now);
-                        if (curStamp - skin.BuyedTime < conf.ValidTime * 3600)
+                        if (curStamp < skin.BuyedTime)
                         {
                             isBuyed = true;
                         }
