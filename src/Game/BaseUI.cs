@@ -73,6 +73,10 @@ namespace Game
 
         private void OnObjLoaded (GameObject obj)
         {
+            // A second Load started while the first was in flight (MoneyBar opens with many
+            // screens) must not make a second instance.
+            if (_obj)
+                return;
             _obj = GameObject.Instantiate(obj) as GameObject;
             _obj.name = _name;
             _obj.transform.SetParent(App.Instance.UIRoot.transform);
