@@ -37,7 +37,7 @@ namespace UnityEngine.UI
                 if (_isOn == value || !value && group != null && !group.allowSwitchOff) return;
                 _isOn = value;
                 if (value && group != null)
-                    foreach (var t in group.GetComponentsInChildren<Toggle>(true))
+                    foreach (var t in group.gameObject.GetComponentsInChildren<Toggle>(true))
                         if (t != this && t.group == group && t._isOn) { t._isOn = false; t.onValueChanged.Invoke(false); }
                 onValueChanged.Invoke(value);
             }
