@@ -179,9 +179,8 @@ namespace Game
             _voiceClosed = PlayerPrefs.GetInt("VOICE_CLOSED") == 0 ? false : true;
             #endregion
             #region 账号服务器设置
-            // The list is cleared but _lastAccountInfo is not, so a second call keeps whatever was
-            // last set before.
             _accountInfos.Clear();
+            _lastAccountInfo = null;
             string s = PlayerPrefs.GetString("ACCOUNT_UIDS");
             if (!string.IsNullOrEmpty(s))
             {
