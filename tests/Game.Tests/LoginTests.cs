@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using System.Linq;
 using cn.sharesdk.unity3d;
 using Game;
 using Servers;
