@@ -24,9 +24,9 @@ namespace UnityEngine.StandIn
         internal static void Reset() => s_pointers.Clear();
 
         /// <summary>
-        /// One line per object active under root: its path (name#k for the k-th active child of
-        /// a name), then its text ("..."), [button],
-        /// [toggle on|off], [input "..."] and [dropdown N "caption": "a" | "b"]; disabled controls say so.
+        /// One line per object active under root: its path (name#k for the k-th active child of a
+        /// name), then its text ("..."), [button], [toggle on|off], [input "..."] and
+        /// [dropdown N "caption": "a" | "b"]; disabled controls say so.
         /// </summary>
         public static string Show(Transform root)
         {
