@@ -15,7 +15,7 @@ namespace Servers
         public const int ERR_NO_SKIN = 107;
 
         /// <summary>A free skin, or a bought one that is permanent or not yet expired.</summary>
-        public static bool OwnsSkin(PlayerData p, SkinConfig conf)
+        private static bool OwnsSkin(PlayerData p, SkinConfig conf)
         {
             long expire;
             return conf.Price <= 0 || (p.Skins.TryGetValue(conf.Id, out expire) && (expire == 0 || expire > State.Now));
