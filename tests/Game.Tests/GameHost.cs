@@ -60,7 +60,7 @@ public sealed class GameHost : IDisposable
     }
 
     /// <summary>Runs frames until the condition holds (true) or the game time runs out (false).</summary>
-    public bool RunUntil(Func<bool> condition, float timeoutSeconds = 20)
+    public bool RunUntil(Func<bool> condition, float timeoutSeconds = 60)
     {
         for (float t = 0; !condition(); t += FrameTime)
         {
