@@ -100,22 +100,6 @@ namespace Servers
             }
         }
 
-        /// <summary>
-        /// Adds score; the grade rises past each GradeConfig threshold (Scores) reached. Tells the
-        /// player (UPDATE_DATA Score, and Grade when it rose, which brings up the level-up popup).
-        /// </summary>
-        public void AddScore(PlayerData p, long n)
-        {
-            int grade = p.Grade;
-            p.TotalScore += n;
-            while (GradeConfig.Dic.ContainsKey(p.Grade + 1) && GradeConfig.Dic.ContainsKey(p.Grade) && p.TotalScore >= GradeConfig.Dic[p.Grade].Scores)
-                p.Grade++;
-            PlayerDataWrap w = Data("Score", p.TotalScore);
-            if (p.Grade != grade)
-                w = new PlayerDataWrap { DataKey = new[] { "Score", "Grade" }, DataValue = new[] { p.TotalScore, p.Grade } };
-            Push(p, ClientCmdsCodes.UPDATE_DATA, w);
-        }
-
         private static PlayerDataWrap Data(string key, long value)
         {
             return new PlayerDataWrap { DataKey = new[] { key }, DataValue = new[] { value } };

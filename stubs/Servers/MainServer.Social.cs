@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the main server's social opcodes (reference/protocol.md 4):
-// relations, lists, search, shake, radar, constellation and profiles.
+// relations, lists, search, shake, radar and constellation.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,6 @@ namespace Servers
     {
         // PLAYER_ERROR codes (ErrorConfig): done and, one above, failed for each action of 11117.
         private static readonly int[] RelateCodes = { 0, 201, 207, 203, 209, 205 };
-        public const int NO_PLAYER = 115;
 
         /// <summary>
         /// 11117: i32 action (1 follow, 2 unfollow, 3 block, 4 unblock, 5 like, once a day), str
@@ -90,19 +89,6 @@ namespace Servers
             SendSimple(c, ClientCmdsCodes.SHOW_SIMPLE_INFO, t);
         }
 
-        /// <summary>11120: str uid → SHOW_DETAIL_INFO with the player's record, or PLAYER_ERROR 115.</summary>
-        [Op(11120)]
-        private void DetailInfo(Conn c, Msg m)
-        {
-            PlayerData t = State.FindPlayer(m.Str());
-            if (c.Player == null)
-                return;
-            if (t == null)
-                c.Send(ClientCmdsCodes.PLAYER_ERROR, NO_PLAYER);
-            else
-                c.Send(ClientCmdsCodes.SHOW_DETAIL_INFO, t.ToWrap(State, c.Player));
-        }
-
         /// <summary>11121 shake and 11122 radar: another player, not blocked, by chance.</summary>
         [Op(11121)]
         private void Shake(Conn c, Msg m) { SendSimple(c, ClientCmdsCodes.SHOW_SHAKE_INFO, Someone(c.Player)); }
@@ -133,7 +119,7 @@ namespace Servers
             if (c.Player == null)
                 return;
             if (t == null)
-                c.Send(ClientCmdsCodes.PLAYER_ERROR, NO_PLAYER);
+                c.Send(ClientCmdsCodes.PLAYER_ERROR, ERR_NO_PLAYER);
             else
                 c.Send(op, Simple(t, c.Player, 0));
         }

@@ -15,6 +15,10 @@ public class SocialShareSetUpTests
 
     static string Text(GameHost g, string path) => g.Find(path).GetComponent<Text>().text;
 
+    /// <summary>What show prints after the path, or null when it is not shown (rows of one template: name#k).</summary>
+    static string Shown(GameHost g, string path) =>
+        g.Show().Split('\n').FirstOrDefault(l => l == path || l.StartsWith(path + " "))?.Substring(path.Length).Trim();
+
     static string Tip(GameHost g)
     {
         var tips = g.Find("ErrorTip").transform;
@@ -113,7 +117,7 @@ public class SocialShareSetUpTests
         Until(g, () => Active(g, "SocialSearch/UserFound") && Text(g, "SocialSearch/UserFound/UName") == "#100002");
         Assert.Equal("Level:2", Text(g, "SocialSearch/UserFound/Grade"));
         g.Do("type SocialSearch/Search nobody");
-        Until(g, () => Tip(g) == ErrorConfig.Dic[MainServer.NO_PLAYER].Value);
+        Until(g, () => Tip(g) == ErrorConfig.Dic[MainServer.ERR_NO_PLAYER].Value);
 
         g.Do("click SocialSearch/BtnShake");
         Until(g, () => Active(g, "SocialShake"));
@@ -127,11 +131,11 @@ public class SocialShareSetUpTests
         g.Do("click SocialRadar/BtnClose");
 
         g.Do("click SocialSearch/BtnConstellation");
-        Until(g, () => Active(g, "SocialConstellation/List/Temp(Clone)"));
-        Assert.Equal("#100003", Text(g, "SocialConstellation/List/Temp(Clone)/Name"));
-        Assert.Equal("Leo", Text(g, "SocialConstellation/List/Temp(Clone)/Constellation"));
-        Assert.Equal(1, g.Find("SocialConstellation/List").GetComponentsInChildren<Button>(false).Count(b => b.name == "Temp(Clone)"));
-        g.Do("click SocialConstellation/List/Temp(Clone)");
+        const string Row = "SocialConstellation/List/Temp";
+        Until(g, () => Shown(g, Row + "/Name") == "\"#100003\"");
+        Assert.Equal("\"Leo\"", Shown(g, Row + "/Constellation"));
+        Assert.Null(Shown(g, Row + "#2"));
+        g.Do("click " + Row);
         Until(g, () => Active(g, "SimpleInfo") && Text(g, "SimpleInfo/Name") == "#100003");
     }
 
