@@ -99,6 +99,39 @@ public class SocialShareSetUpTests
     }
 
     [Fact]
+    public void FollowUnfollowLikeBlockAndUnblockFromTheProfileChangeItAndTheLists()
+    {
+        using var g = Guest((s, me) => { me.Grade = 3; me.Follows["100001"] = 1; });
+        g.Do("click Hall/SetLayout/Social");
+        Until(g, () => Rows(g).SequenceEqual(new[] { "#100001" }));
+        g.Do("click Social/Elems/Elem0");
+        const string Home = "Info/Home/";
+        Until(g, () => Active(g, "Info") && Text(g, Home + "UName") == "#100001");
+        Assert.Equal(ClientTextConfig.Dic[162].Value, Text(g, Home + "BtnGroup/BtnFollow/Text"));
+        Assert.Equal("1", Text(g, Home + "SocialGroup/Fans/Count"));
+
+        g.Do($"click {Home}BtnGroup/BtnLike");
+        Until(g, () => Text(g, Home + "SocialGroup/Praise/Count") == "1");
+        g.Do($"click {Home}BtnGroup/BtnLike");
+        Until(g, () => Tip(g) == ErrorConfig.Dic[206].Value);
+        Assert.Equal("1", Text(g, Home + "SocialGroup/Praise/Count"));
+        Assert.Equal(1, Locked(g, s => s.FindPlayer("100001").LikeCount));
+
+        g.Do($"click {Home}BtnGroup/BtnFollow");
+        Until(g, () => Text(g, Home + "BtnGroup/BtnFollow/Text") == ClientTextConfig.Dic[161].Value && Rows(g).Length == 0);
+        Assert.Equal("0", Text(g, Home + "SocialGroup/Fans/Count"));
+        Assert.Equal("0", Text(g, "Social/SocialNum/Attantion/Count"));
+
+        g.Do($"click {Home}BtnGroup/BtnBlack");
+        Until(g, () => Text(g, Home + "BtnGroup/BtnBlack/Text") == ClientTextConfig.Dic[164].Value);
+        g.Do("toggle Social/SocialNum/Black");
+        Until(g, () => Rows(g).SequenceEqual(new[] { "#100001" }));
+        g.Do($"click {Home}BtnGroup/BtnBlack");
+        Until(g, () => Text(g, Home + "BtnGroup/BtnBlack/Text") == ClientTextConfig.Dic[163].Value && Rows(g).Length == 0);
+        Assert.Empty(Me(g).Blacks);
+    }
+
+    [Fact]
     public void SearchByIdAndNameShakeRadarAndConstellationFindPlayers()
     {
         using var g = Guest((s, me) => { me.Grade = 3; me.Constellation = 5; });
@@ -137,6 +170,8 @@ public class SocialShareSetUpTests
         Assert.Null(Shown(g, Row + "#2"));
         g.Do("click " + Row);
         Until(g, () => Active(g, "SimpleInfo") && Text(g, "SimpleInfo/Name") == "#100003");
+        g.Do("click SimpleInfo/BtnDetail");
+        Until(g, () => Active(g, "Info") && Text(g, "Info/Home/UName") == "#100003");
     }
 
     [Fact]
@@ -232,6 +267,12 @@ public class SocialShareSetUpTests
         Assert.Equal((short)5, Me(g).Constellation);
         Assert.Equal((short)2, Me(g).Gender);
         Assert.False(g.Find("SetUp/Account/Info/Gender/Other").GetComponent<Toggle>().isOn);
+
+        g.Do("click SetUp/Account/Icon");
+        Until(g, () => Active(g, "ChooseIcon/ScrollView"));
+        g.Do("click ChooseIcon/ScrollView/Viewport/Content/GameIcons/Icon3");
+        Until(g, () => App.Game.Player.IconID == CreatePlayerConfig.Arr[0].RandIconIDs[3]);
+        Assert.Equal(App.Game.Player.IconID, Me(g).IconId);
     }
 
     [Fact]
