@@ -110,7 +110,7 @@ namespace Servers
 
         private PlayerData Someone(PlayerData p)
         {
-            List<PlayerData> all = State.Players.Values.Where(o => o != p && p != null && !p.Blacks.ContainsKey(o.Uid)).ToList();
+            List<PlayerData> all = State.Players.Values.Where(o => p != null && o != p && !p.Blacks.ContainsKey(o.Uid)).ToList();
             return all.Count == 0 ? null : all[State.Rng.Next(all.Count)];
         }
 
