@@ -50,7 +50,7 @@ namespace Servers
         /// <summary>
         /// 11118: i32 type (1 follows, 2 fans, 3 rivals, 4 blocked), i16 sort (0 online, 1 grade,
         /// 2 fans, 3 newest first), i32 page (from 1), i32 page size → SHOW_SOCIALS(i16 type, i32
-        /// page, i32 total, the page's players).
+        /// page (0 when there is none), i32 total, the page's players).
         /// </summary>
         [Op(11118)]
         private void Relations(Conn c, Msg m)
@@ -74,7 +74,7 @@ namespace Servers
             Func<PlayerData, long> key = o => sort == 0 ? (o.IsOnline ? 1 : 0) : sort == 1 ? o.Grade : sort == 2 ? State.FansOf(o.Uid) : since[o.Uid];
             List<PlayerData> all = since.Keys.Select(State.FindPlayer).Where(o => o != null)
                 .OrderByDescending(key).ThenByDescending(o => since[o.Uid]).ToList();
-            page = Math.Max(1, Math.Min(page, (all.Count + size - 1) / size));
+            page = Math.Min(Math.Max(1, page), (all.Count + size - 1) / size);
             SimplePlayerWrap[] list = all.Skip((page - 1) * size).Take(size).Select(o => Simple(o, p, since[o.Uid])).ToArray();
             c.Send(ClientCmdsCodes.SHOW_SOCIALS, (short)type, page, all.Count, new SimplePlayerListWrap { List = list });
         }

@@ -121,6 +121,7 @@ public class SocialShareSetUpTests
         Until(g, () => Text(g, Home + "BtnGroup/BtnFollow/Text") == ClientTextConfig.Dic[161].Value && Rows(g).Length == 0);
         Assert.Equal("0", Text(g, Home + "SocialGroup/Fans/Count"));
         Assert.Equal("0", Text(g, "Social/SocialNum/Attantion/Count"));
+        Assert.Equal("0/0", Text(g, "Social/Page"));
 
         g.Do($"click {Home}BtnGroup/BtnBlack");
         Until(g, () => Text(g, Home + "BtnGroup/BtnBlack/Text") == ClientTextConfig.Dic[164].Value);
