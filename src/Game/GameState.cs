@@ -69,12 +69,12 @@ namespace Game
 			App.RPC.Disconnect();
 			App.GameRPC.Disconnect ();
 
-			// Match games schedule a silent retry in Update; every other game stops and waits for
-			// the player to confirm.
+			// Match games schedule a silent retry in Update; the offline game plays on, and every
+			// other game stops and waits for the player to confirm.
 			if(App.State.Current==EState.GAME && App.Game.MapConf.GameType==(int)GameMode.PVP){
 				//观战断线重连
 				_lastReconnectTime=Time.realtimeSinceStartup;
-			}else{
+			}else if(App.Game.LocalScene==null){
 				App.Game.Stop ();
 
 				App.Instance.Dialog.ShowOK (Constant.NET_ERROR_TIP, () => {
