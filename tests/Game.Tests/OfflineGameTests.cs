@@ -21,9 +21,10 @@ public class OfflineGameTests
     static GameHost StartLocal()
     {
         var host = GameHost.Start();
-        Assert.True(host.RunUntil(() => Active(host, "Login/ServersPanel/BtnGuest"), 60), host.Show());
+        Assert.True(host.RunUntil(() => Active(host, "Login/ServersPanel/BtnGuest")), host.Show());
         host.Do("click Login/ServersPanel/BtnGuest");
-        Assert.True(host.RunUntil(() => App.State.Current == EState.HALL), host.Show()); App.State.Enter(EState.GAME); App.Game.StartLocal(); // TEMP
+        Assert.True(host.RunUntil(() => Active(host, "Hall/BattleGroup/Local")), host.Show());
+        host.Do("click Hall/BattleGroup/Local");
         return host;
     }
 
@@ -185,7 +186,7 @@ public class OfflineGameTests
         again.SnakePoints[0].pos = new Vector3(100, 0, 0);
         Assert.True(host.RunUntil(() => Active(host, "MatchAbort/Btns/BtnHall"), 3), host.Show());
         host.Do("click MatchAbort/Btns/BtnHall");
-        Assert.True(host.RunUntil(() => App.State.Current == EState.HALL, 3), host.Show()); // TEMP
+        Assert.True(host.RunUntil(() => Active(host, "Hall/BattleGroup/Local"), 3), host.Show());
         Assert.Equal(EState.HALL, App.State.Current);
         Assert.Null(App.Game.LocalScene);
         Assert.Empty(App.Game.Snakes);
