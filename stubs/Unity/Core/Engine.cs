@@ -25,7 +25,8 @@ namespace UnityEngine
         {
             frameCount++;
             s_realtime += unscaledDelta;
-            deltaTime = unscaledDelta * timeScale;
+            // As in Unity, a long frame counts at most a third of a second of game time.
+            deltaTime = Math.Min(unscaledDelta, 1 / 3f) * timeScale;
             s_time += deltaTime;
             smoothDeltaTime = frameCount == 1 ? deltaTime : smoothDeltaTime + (deltaTime - smoothDeltaTime) * 0.2f;
         }
