@@ -131,8 +131,8 @@ public class OfflineGameTests
         // Once their spawn protection is over, a robot that runs into another dies and drops food.
         Assert.True(host.RunUntil(() => LiveRobots().Length >= 2, 5));
         Assert.Contains(App.Game.Snakes, s => s != self && s.Length > length);
-        var robots2 = LiveRobots();
-        var (victim, killer) = (robots2[0], robots2[1]);
+        var live = LiveRobots();
+        var (victim, killer) = (live[0], live[1]);
         var lv = victim.LvConf;
         int lastID = App.Game.Foos.Max(f => f.FoodID);
         HeadOnto(victim, killer);
@@ -169,6 +169,7 @@ public class OfflineGameTests
         using var host = StartLocal();
         var self = App.Game.SelfSnake;
         var scene = App.Game.LocalScene;
+        // Off the map: the snake crashes.
         self.SnakePoints[0].pos = new Vector3(100, 0, 0);
         Assert.True(host.RunUntil(() => Active(host, "MatchAbort/Btns/BtnGoOn"), 3), host.Show());
         Assert.Equal(ClientTextConfig.Dic[5].Value, Text(host, "MatchAbort/Desc"));
