@@ -12,13 +12,13 @@ using Xunit;
 /// <summary>
 /// The game as the Launcher starts it, for a test: a fresh world and save folder, the servers'
 /// stand-in on free ports with the settings' URLs pointed at it, and App booted from the prefab
-/// Main. Frames are stepped with a fixed delta of 1/30 s, at most ten times faster than the wall
+/// Main. Frames are stepped with a fixed delta of 1/30 s, at most five times faster than the wall
 /// clock so that the servers' replies come in the game time they would on a device.
 /// </summary>
 public sealed class GameHost : IDisposable
 {
     public const float FrameTime = 1 / 30f;
-    const double MinFrameSeconds = FrameTime / 10;
+    const double MinFrameSeconds = FrameTime / 5;
 
     string _tempPath;
 
