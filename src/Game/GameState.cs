@@ -36,7 +36,7 @@ namespace Game
 			App.Game.Reset();
 			App.UI.DeActiveAll ();
 
-			App.GameRPC.Disconnect();
+			App.GameRPC.Disconnect(true);
 		}
 
 		public void Update() {

@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the console program.
-//   dotnet run --project stubs/Servers [-- --oss N --login N --main N --match N --verbose --quiet]
+//   dotnet run --project stubs/Servers [-- --oss N --login N --main N --match N --match-seconds N --verbose --quiet]
 // Runs until Ctrl+C (or SIGTERM); it does not stop when standard input closes, so it can run in
 // the background.
 using System;
@@ -15,6 +15,7 @@ namespace Servers
             int login = ServerHost.DefaultLoginPort;
             int main = ServerHost.DefaultMainPort;
             int match = ServerHost.DefaultMatchPort;
+            int matchSeconds = 0;
             for (int i = 0; i < args.Length; i++)
             {
                 string a = args[i];
@@ -30,6 +31,7 @@ namespace Servers
                     case "--login": login = value; break;
                     case "--main": main = value; break;
                     case "--match": match = value; break;
+                    case "--match-seconds": matchSeconds = value; break;
                     default: return Usage(a);
                 }
             }
@@ -38,6 +40,7 @@ namespace Servers
             try
             {
                 host = ServerHost.Start(oss, login, main, match);
+                host.Match.MatchSeconds = matchSeconds;
             }
             catch (Exception e)
             {
@@ -61,7 +64,7 @@ namespace Servers
         private static int Usage(string arg)
         {
             Console.Error.WriteLine("bad argument: " + arg);
-            Console.Error.WriteLine("usage: Servers [--oss N] [--login N] [--main N] [--match N] [--verbose] [--quiet]");
+            Console.Error.WriteLine("usage: Servers [--oss N] [--login N] [--main N] [--match N] [--match-seconds N] [--verbose] [--quiet]");
             return 2;
         }
     }
