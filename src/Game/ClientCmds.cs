@@ -65,15 +65,6 @@ namespace Game
             //save login username
             PlayerSetting.SetLastAccountInfo(accountInfo);
 
-            // While a crazy-mode match is running, a re-login only refreshes player and account
-            // data and stays in the game: the head sprite load and the switch to the hall are
-            // skipped.
-            if (App.State.Current == EState.GAME
-                && App.Game.MapConf.GameType==(int)GameMode.CRAZY)
-            {
-                return;
-            }
-
             // The indexer throws when IconID has no entry in SkinConfig, and the rest of the login
             // flow then does not run.
             SkinConfig skinConfig = SkinConfig.Dic[playerWrap.IconID];

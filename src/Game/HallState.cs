@@ -93,6 +93,8 @@ namespace Game
 					_noticeShowed=true;
 				}
 			};
+			if(ui.Loaded)
+				ui.OnLoadedEvent();
 
 			App.Instance.LoadingFrame.ShowVersion (true);
 			if (string.IsNullOrEmpty(App.Game.AccountInfo.ShortUrl)) {

@@ -397,7 +397,6 @@ namespace Servers
             PlayerData p = s.Player;
             int rank = Rank(match, s);
             p.Coin += s.Len / 10;
-            p.TotalScore += s.Len;
             p.MaxLength = Math.Max(p.MaxLength, s.Len);
             p.MaxMatchKill = Math.Max(p.MaxMatchKill, s.Kill);
             FightRecordWrap fr = new FightRecordWrap { NickName = s.Name, Rank = (short)rank, Kill = (short)s.Kill, Die = (short)s.Death, LiveTime = (int)s.Lived, Score = s.Len, MapID = (short)match.Map.Id };
@@ -405,9 +404,10 @@ namespace Servers
             Host.Main.Push(p, ClientCmdsCodes.UPDATE_COIN, p.Coin);
             Host.Main.Push(p, ClientCmdsCodes.UPDATE_DATA, new PlayerDataWrap
             {
-                DataKey = new[] { "Score", "MaxSnakeLength", "MaxMatchKill" },
-                DataValue = new long[] { p.TotalScore, p.MaxLength, p.MaxMatchKill },
+                DataKey = new[] { "MaxSnakeLength", "MaxMatchKill" },
+                DataValue = new long[] { p.MaxLength, p.MaxMatchKill },
             });
+            Host.Main.AddScore(p, s.Len);
             Host.Main.Push(p, ClientCmdsCodes.ADD_FIGHTRECORD, fr);
         }
 
