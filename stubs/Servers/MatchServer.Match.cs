@@ -15,9 +15,9 @@ namespace Servers
     {
         /// <summary>Seconds a timed match lasts; 0 = the map's PlayTime.</summary>
         public float MatchSeconds;
-        public int Robots = 3;
+        private const int Robots = 3;
         /// <summary>Seconds a dead robot waits before it comes back.</summary>
-        public const float RobotRespawn = 3;
+        private const float RobotRespawn = 3;
 
         /// <summary>11100 ENTERGAME: i16 gameMode, i16 subMode, str nickName, i32 skinId.</summary>
         [Op(11100)]
@@ -34,7 +34,7 @@ namespace Servers
             if (match == null || match.Map != map)
             {
                 Leave(c.Player);
-                match = NewMatch(map);
+                match = NewMatch(map, c.Player);
             }
             Join(match, c, nick, skin);
         }
@@ -120,10 +120,11 @@ namespace Servers
             }
         }
 
-        public Match NewMatch(GameMapConfig map)
+        /// <summary>A match on the map, with robots played as seeded players other than <paramref name="player"/>.</summary>
+        private Match NewMatch(GameMapConfig map, PlayerData player)
         {
             Match match = new Match { Room = State.NextRoom++, Map = map, Left = MatchSeconds > 0 ? MatchSeconds : map.PlayTime };
-            List<PlayerData> robots = new List<PlayerData>(State.Players.Values).FindAll(p => p.Pid == "Robot");
+            List<PlayerData> robots = new List<PlayerData>(State.Players.Values).FindAll(p => p.Pid == "Robot" && p != player);
             for (int i = 0; i < Robots && robots.Count > 0; i++)
             {
                 PlayerData p = robots[State.Rng.Next(robots.Count)];
@@ -278,6 +279,7 @@ namespace Servers
                         SendDir(match, s);
                 }
                 SendRanks(match);
+                ServerHost.Trace("match: room " + match.Room + ": " + string.Join(", ", match.Snakes.FindAll(s => !s.Dead).ConvertAll(s => s.Name + " at " + (int)s.Pos.X + "," + (int)s.Pos.Y)));
             }
         }
 

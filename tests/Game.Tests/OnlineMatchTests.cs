@@ -273,7 +273,10 @@ public class OnlineMatchTests
         g.Do("click SimpleInfo/BtnGame");
         Until(g, () => App.State.Current == EState.GAME && App.Game.SelfSnake != null);
         Assert.Same(g.Servers.State.MatchOf(friend), MatchOf(g));
+        // The friend's snake, and no robot of the same name.
         Until(g, () => App.Game.Snakes.Any(s => s.Name == friend.NickName));
+        g.Run(0.5f);
+        Assert.Single(App.Game.Snakes, s => s.Name == friend.NickName);
     }
 
     [Fact]
