@@ -117,11 +117,9 @@ public class OnlineMatchTests
     }
 
     /// <summary>The path of the k-th item row of a mode screen (rows share the template's name).</summary>
-    static string Row(GameHost g, string list, int k)
-    {
-        string name = g.Find(list).transform.GetChild(1).name;
-        return list + "/" + name + (k > 1 ? "#" + k : "");
-    }
+    static string Row(GameHost g, string list, int k) => list + "/" + g.Find(list).transform.GetChild(1).name + (k > 1 ? "#" + k : "");
+
+    static bool Selected(GameHost g, string list, int k) => g.Find(list).transform.GetChild(k).Find("Select").gameObject.activeSelf;
 
     static string Tip(GameHost g)
     {
@@ -136,19 +134,19 @@ public class OnlineMatchTests
         g.Do("click Hall/BattleGroup/PVP");
         const string list = "PvpMode/Instrument/ItemList";
         Until(g, () => g.Find(list)?.transform.childCount == 5);
-        Assert.Equal("5", Text(g, Row(g, list, 1) + "/Count/Text"));
+        Assert.Equal("5", g.Find(list).transform.GetChild(1).Find("Count/Text").GetComponent<Text>().text);
 
         g.Do("click " + Row(g, list, 1));
-        Until(g, () => Active(g, Row(g, list, 1) + "/Select"));
+        Until(g, () => Selected(g, list, 1));
         Assert.Contains(Me(g).TakeInstruments, t => t.Id == 1 && t.GameType == 1);
         Assert.Equal(string.Format(ClientTextConfig.Dic[234].Value, "(1/1)", 3, 2), Text(g, "PvpMode/Instrument/instrumentCount"));
         // Grade 1 carries one item: a second is refused with its tip.
         g.Do("click " + Row(g, list, 2));
         Until(g, () => Tip(g) == ErrorConfig.Dic[MainServer.ITEM_CARRY_LIMIT].Value);
-        Assert.False(Active(g, Row(g, list, 2) + "/Select"));
+        Assert.False(Selected(g, list, 2));
 
         g.Do("click " + Row(g, list, 1));
-        Until(g, () => !Active(g, Row(g, list, 1) + "/Select"));
+        Until(g, () => !Selected(g, list, 1));
         Assert.Empty(Me(g).TakeInstruments);
 
         // An item not owned opens the buy popup.
