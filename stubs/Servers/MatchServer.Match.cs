@@ -348,6 +348,8 @@ namespace Servers
             ServerHost.Log("match: room " + match.Room + ": " + s.Name + " ran into " + killer.Name);
             if (s.Robot)
                 return;
+            // The killer becomes the player's rival (the social lists' third tab).
+            s.Player.Against[killer.Player.Uid] = State.Now;
             int history = s.Player.MaxLength;
             Record(match, s);
             if (s.Conn != null)

@@ -197,6 +197,7 @@ public class OnlineMatchTests
         Assert.Equal(me.Len.ToString(), Text(g, "MatchAbort/Length/Text"));
         Assert.Contains(robot.Name, Text(g, "MatchAbort/Desc"));
         Assert.Equal(me.Len, Me(g).MaxLength);
+        Assert.True(Me(g).Against.ContainsKey(robot.Player.Uid));
 
         g.Do("click MatchAbort/Btns/BtnGoOn");
         Until(g, () => !Active(g, "MatchAbort") && App.Game.SelfSnake != null && App.Game.SelfSnake.DieTime <= 0);
