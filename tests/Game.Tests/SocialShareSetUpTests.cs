@@ -355,10 +355,10 @@ public class SocialShareSetUpTests
         Assert.Equal(string.Format(ClientTextConfig.Dic[232].Value, 4), Text(g, "Levelup/Unlock/nextUnlock/WillUnlockGroup/Item1/Level"));
         Assert.True(Active(g, "Levelup/BtnClose"));
         Assert.False(Active(g, "Levelup/BtnNext"));
-        g.Do("click Levelup/BtnClose");
-        Until(g, () => !Active(g, "Levelup"));
-        g.Do("click Hall/SetLayout/Social");
-        Until(g, () => Active(g, "Social"));
+        // Team battle's item opens the battle modes.
+        int team = Enumerable.Range(1, 3).First(i => Text(g, $"Levelup/Unlock/thisUnlock/UnlockGroup/Item{i}/Name") == "团队战");
+        g.Do($"click Levelup/Unlock/thisUnlock/UnlockGroup/Item{team}");
+        Until(g, () => !Active(g, "Levelup") && Active(g, "PvpMode"));
     }
 
     [Fact]
