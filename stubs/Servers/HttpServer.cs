@@ -12,24 +12,9 @@ using Common.MiniJSON;
 
 namespace Servers
 {
-    public abstract class HttpServer : IDisposable
+    public abstract class HttpServer : Listener
     {
-        private TcpListener _listener;
-        private Thread _acceptThread;
-        private volatile bool _stopped;
-
-        public readonly ServerHost Host;
-        public readonly State State;
-        public readonly string Name;
-
-        protected HttpServer(ServerHost host, string name)
-        {
-            Host = host;
-            State = host.State;
-            Name = name;
-        }
-
-        public int Port { get; private set; }
+        protected HttpServer(ServerHost host, string name) : base(host, name) { }
 
         /// <summary>
         /// Answers one request: <paramref name="endpoint"/> is the last segment of the path (e.g.
@@ -38,42 +23,18 @@ namespace Servers
         /// </summary>
         protected abstract Dictionary<string, object> Handle(string endpoint, Dictionary<string, string> query);
 
-        internal void Start(int port)
+        protected override void Accepted(Socket sock)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            _acceptThread = new Thread(AcceptLoop) { IsBackground = true, Name = Name + " accept" };
-            _acceptThread.Start();
+            ThreadPool.QueueUserWorkItem(_ => Serve(sock));
         }
 
-        private void AcceptLoop()
+        private void Serve(Socket sock)
         {
-            while (!_stopped)
-            {
-                TcpClient client;
-                try
-                {
-                    client = _listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    if (_stopped)
-                        return;
-                    continue;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Serve(client));
-            }
-        }
-
-        private void Serve(TcpClient client)
-        {
-            using (client)
+            using (NetworkStream stream = new NetworkStream(sock, true))
             {
                 try
                 {
-                    client.ReceiveTimeout = 10000;
-                    NetworkStream stream = client.GetStream();
+                    sock.ReceiveTimeout = 10000;
                     string head = ReadHead(stream);
                     if (head == null)
                         return;
@@ -179,12 +140,6 @@ namespace Servers
         {
             string v;
             return query.TryGetValue(name, out v) ? v : string.Empty;
-        }
-
-        public void Dispose()
-        {
-            _stopped = true;
-            try { _listener.Stop(); } catch (Exception) { }
         }
     }
 }

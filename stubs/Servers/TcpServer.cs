@@ -211,29 +211,16 @@ namespace Servers
     /// A TCP listener on 127.0.0.1 with one reader thread per connection. Handlers, ticks and close
     /// handlers all run while holding the lock of the shared <see cref="State"/>, one at a time.
     /// </summary>
-    public abstract class TcpServer : IDisposable
+    public abstract class TcpServer : Listener
     {
         private readonly Dictionary<short, Action<Conn, Msg>> _handlers = new Dictionary<short, Action<Conn, Msg>>();
         private readonly List<Action<float>> _tickers = new List<Action<float>>();
         private readonly List<Action<Conn>> _closers = new List<Action<Conn>>();
         private readonly List<Conn> _conns = new List<Conn>();
-        private TcpListener _listener;
-        private Thread _acceptThread;
-        private volatile bool _stopped;
-
-        public readonly ServerHost Host;
-        public readonly State State;
-        public readonly string Name;
-
-        protected TcpServer(ServerHost host, string name)
+        protected TcpServer(ServerHost host, string name) : base(host, name)
         {
-            Host = host;
-            State = host.State;
-            Name = name;
             BindHandlers();
         }
-
-        public int Port { get; private set; }
 
         /// <summary>The opcodes that have a handler.</summary>
         public ICollection<short> Opcodes { get { return _handlers.Keys; } }
@@ -276,38 +263,14 @@ namespace Servers
             }
         }
 
-        internal void Start(int port)
+        protected override void Accepted(Socket sock)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            _acceptThread = new Thread(AcceptLoop) { IsBackground = true, Name = Name + " accept" };
-            _acceptThread.Start();
-        }
-
-        private void AcceptLoop()
-        {
-            while (!_stopped)
+            Conn conn = new Conn(this, sock);
+            lock (_conns)
             {
-                Socket sock;
-                try
-                {
-                    sock = _listener.AcceptSocket();
-                }
-                catch (Exception)
-                {
-                    if (_stopped)
-                        return;
-                    continue;
-                }
-                Conn conn = new Conn(this, sock);
-                lock (_conns)
-                {
-                    _conns.Add(conn);
-                }
-                Thread t = new Thread(() => ReadLoop(conn)) { IsBackground = true, Name = Name + " conn" };
-                t.Start();
+                _conns.Add(conn);
             }
+            new Thread(() => ReadLoop(conn)) { IsBackground = true, Name = Name + " conn" }.Start();
         }
 
         private void ReadLoop(Conn conn)
@@ -370,10 +333,9 @@ namespace Servers
 
         internal bool HasTickers { get { return _tickers.Count > 0; } }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            _stopped = true;
-            try { _listener.Stop(); } catch (Exception) { }
+            base.Dispose();
             foreach (Conn c in Connections)
                 c.Close();
         }

@@ -36,7 +36,7 @@ public class FrameworkTests
     public void ScreensKeepTheStateAskedForWhileTheyLoad()
     {
         using var host = GameHost.Start();
-        Assert.True(host.RunUntil(() => App.State.Current == EState.LOGIN && App.UI.GetUI("Notice").Loaded), host.Show());
+        host.Until(() => App.State.Current == EState.LOGIN && App.UI.GetUI("Notice").Loaded);
 
         // Asked for and taken back before its prefab has loaded: it loads hidden.
         var hall = App.UI.Active("Hall");
@@ -59,7 +59,7 @@ public class FrameworkTests
     public void EnteringAStateExitsTheOldOne()
     {
         using var host = GameHost.Start();
-        Assert.True(host.RunUntil(() => App.State.Current == EState.LOGIN && App.UI.GetUI("Login").Loaded), host.Show());
+        host.Until(() => App.State.Current == EState.LOGIN && App.UI.GetUI("Login").Loaded);
 
         App.State.Enter(EState.UNKNOWN);
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Game;
 using Servers;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -13,36 +12,25 @@ public class HallScreensTests
     const string Items = "Store/Instrument/ScrollView/Viewport/Content/";
     const string Rows = "Rank/ScrollView/Viewport/Content/";
 
-    /// <summary>What show prints after the path (e.g. "\"text\"" or "[button]"), or null when it is not shown.</summary>
-    static string Shown(GameHost g, string path) =>
-        g.Show().Split('\n').FirstOrDefault(l => l == path || l.StartsWith(path + " "))?.Substring(path.Length).Trim();
+    /// <summary>Show prints the path: unlike GameHost.Active, rows of one template are found as name#k.</summary>
+    static bool IsShown(GameHost g, string path) => g.Shown(path) != null;
 
-    static bool Active(GameHost g, string path) => Shown(g, path) != null;
+    static bool Says(GameHost g, string path, string text) => g.Shown(path) == "\"" + text + "\"";
 
-    static bool Says(GameHost g, string path, string text) => Shown(g, path) == "\"" + text + "\"";
-
-    /// <summary>The guest player of this machine, made on the server and prepared there, then logged in to the hall.</summary>
-    static PlayerData LogIn(GameHost g, Action<PlayerData> prepare)
-    {
-        var p = g.Servers.State.CreatePlayer("Device", SystemInfo.deviceUniqueIdentifier);
-        p.NickName = "Tester";
-        prepare(p);
-        Assert.True(g.RunUntil(() => Active(g, "Login/ServersPanel/BtnGuest")), g.Show());
-        g.Do("click Login/ServersPanel/BtnGuest");
-        Assert.True(g.RunUntil(() => Active(g, "Hall/SetLayout")), g.Show());
-        return p;
-    }
+    /// <summary>The guest player of this machine, named Tester and prepared on the server, then logged in to the hall.</summary>
+    static PlayerData LogIn(GameHost g, Action<PlayerData> prepare) =>
+        g.GuestInHall(p => { p.NickName = "Tester"; prepare(p); }, closeNotice: false);
 
     static void Confirm(GameHost g)
     {
-        Assert.True(g.RunUntil(() => Shown(g, "Dialog/Text") is string t && t.Length > 2), g.Show());
+        g.Until(() => g.Shown("Dialog/Text") is string t && t.Length > 2);
         g.Do("click Dialog/BtnYes");
     }
 
     static void Open(GameHost g, string button, string shownPath)
     {
         g.Do("click " + button);
-        Assert.True(g.RunUntil(() => Active(g, shownPath)), g.Show());
+        g.Until(() => IsShown(g, shownPath));
     }
 
     [Fact]
@@ -54,24 +42,24 @@ public class HallScreensTests
         Assert.True(Says(g, Skins + "skinTmp#7/Name", "暗影"), g.Show());
 
         g.Do($"click {Skins}skinTmp#3/BtnChoose");
-        Assert.True(g.RunUntil(() => Shown(g, Skins + "skinTmp#3/Chosen") != null), g.Show());
+        g.Until(() => g.Shown(Skins + "skinTmp#3/Chosen") != null);
         Assert.Equal(3, p.SkinId);
-        Assert.NotNull(Shown(g, Skins + "skinTmp/BtnChoose"));
+        Assert.NotNull(g.Shown(Skins + "skinTmp/BtnChoose"));
 
         // The shadow skin: 20 diamonds for 24 hours.
         g.Do($"click {Skins}skinTmp#7/BtnBuy");
         Confirm(g);
-        Assert.True(g.RunUntil(() => Shown(g, Skins + "skinTmp#7/BtnChoose") != null), g.Show());
+        g.Until(() => g.Shown(Skins + "skinTmp#7/BtnChoose") != null);
         Assert.Equal(50, p.Money);
         Assert.InRange(p.Skins[7] - State.Now, 24 * 3600 - 60, 24 * 3600);
-        Assert.Matches("Expires in 2[34]h", Shown(g, Skins + "skinTmp#7/Time"));
+        Assert.Matches("Expires in 2[34]h", g.Shown(Skins + "skinTmp#7/Time"));
         Assert.True(Says(g, "MoneyBar/Diamond/Text", "50"));
 
         // The golden dragon costs 60: the store's own check shows the tip and sends nothing.
         g.Do($"click {Skins}skinTmp#6/BtnBuy");
         g.Run(1);
         Assert.True(Says(g, "ErrorTip/ErrorTip1/Text", ClientTextConfig.Dic[214].Value), g.Show());
-        Assert.False(Active(g, "Dialog"));
+        Assert.False(IsShown(g, "Dialog"));
         Assert.Equal(50, p.Money);
         Assert.False(p.Skins.ContainsKey(6));
     }
@@ -83,27 +71,27 @@ public class HallScreensTests
         var p = LogIn(g, p => { p.Grade = 2; p.Coin = 300; });
         Open(g, "Hall/SetLayout/Skin", "Store/Skin");
         g.Do("toggle Store/Tabs/TogInstrument");
-        Assert.True(g.RunUntil(() => Says(g, Items + "instrumentTmp#2/Title", "灵巧")), g.Show());
+        g.Until(() => Says(g, Items + "instrumentTmp#2/Title", "灵巧"));
         Open(g, Items + "instrumentTmp#2/BtnBuy", "BuyInstruments/BtnYes");
 
         g.Do("click BuyInstruments/DesBtn");
-        Assert.Equal("[input \"1\"]", Shown(g, "BuyInstruments/Item/Count"));
+        Assert.Equal("[input \"1\"]", g.Shown("BuyInstruments/Item/Count"));
         g.Do("press BuyInstruments/AddBtn");
         g.Run(5);
         g.Do("release BuyInstruments/AddBtn");
-        Assert.Equal("[input \"99\"]", Shown(g, "BuyInstruments/Item/Count"));
+        Assert.Equal("[input \"99\"]", g.Shown("BuyInstruments/Item/Count"));
         Assert.True(Says(g, "BuyInstruments/Item/Money", "7920"));
         g.Do("press BuyInstruments/DesBtn");
         g.Run(5);
         g.Do("release BuyInstruments/DesBtn");
         g.Do("click BuyInstruments/AddBtn");
         g.Do("click BuyInstruments/AddBtn");
-        Assert.Equal("[input \"3\"]", Shown(g, "BuyInstruments/Item/Count"));
+        Assert.Equal("[input \"3\"]", g.Shown("BuyInstruments/Item/Count"));
 
         g.Do("click BuyInstruments/BtnYes");
-        Assert.True(g.RunUntil(() => Says(g, "Dialog/Text", "Confirm purchase: 3 x 灵巧 for 240 coins?")), g.Show());
+        g.Until(() => Says(g, "Dialog/Text", "Confirm purchase: 3 x 灵巧 for 240 coins?"));
         g.Do("click Dialog/BtnYes");
-        Assert.True(g.RunUntil(() => Says(g, Items + "instrumentTmp#2/Count/Text", "3")), g.Show());
+        g.Until(() => Says(g, Items + "instrumentTmp#2/Count/Text", "3"));
         Assert.Equal(60, p.Coin);
         Assert.Equal(3, p.Instruments[2]);
         Assert.True(Says(g, "MoneyBar/Coin/Text", "60"), g.Show());
@@ -114,7 +102,7 @@ public class HallScreensTests
         g.Do("release BuyInstruments/AddBtn");
         g.Do("click BuyInstruments/BtnYes");
         Confirm(g);
-        Assert.True(g.RunUntil(() => Says(g, "ErrorTip/ErrorTip2/Text", ErrorConfig.Dic[MainServer.ERR_NO_COINS].Value)), g.Show());
+        g.Until(() => Says(g, "ErrorTip/ErrorTip2/Text", ErrorConfig.Dic[MainServer.ERR_NO_COINS].Value));
         Assert.Equal(60, p.Coin);
         Assert.Equal(3, p.Instruments[2]);
     }
@@ -152,9 +140,9 @@ public class HallScreensTests
         Open(g, "Info/Home/Icon", "ChooseIcon/ScrollView");
         int icon = CreatePlayerConfig.Arr[0].RandIconIDs[4];
         g.Do("click ChooseIcon/ScrollView/Viewport/Content/GameIcons/Icon4");
-        Assert.True(g.RunUntil(() => App.Game.Player.IconID == icon), g.Show());
+        g.Until(() => App.Game.Player.IconID == icon);
         Assert.Equal(icon, p.IconId);
-        Assert.NotNull(Shown(g, "ChooseIcon/ScrollView/Viewport/Content/GameIcons/Icon4/Choosed"));
+        Assert.NotNull(g.Shown("ChooseIcon/ScrollView/Viewport/Content/GameIcons/Icon4/Choosed"));
         Assert.Equal(SkinConfig.Dic[icon].Head, g.Find("Hall/Account/Icon/Image").GetComponent<Image>().sprite.name);
     }
 
@@ -187,12 +175,12 @@ public class HallScreensTests
             }
         }
 
-        string second = Shown(g, Rows + "Temp#2/Name").Trim('"');
+        string second = g.Shown(Rows + "Temp#2/Name").Trim('"');
         var other = players.First(x => x.NickName == second);
         g.Do($"click {Rows}Temp#2/BG");
-        Assert.True(g.RunUntil(() => Says(g, "Info/Home/UName", other.UserName)), g.Show());
+        g.Until(() => Says(g, "Info/Home/UName", other.UserName));
         Assert.True(Says(g, "Info/Home/NikeName/Text", second));
-        Assert.NotNull(Shown(g, "Info/Home/BtnGroup/BtnFollow"));
+        Assert.NotNull(g.Shown("Info/Home/BtnGroup/BtnFollow"));
     }
 
     [Fact]
@@ -202,17 +190,17 @@ public class HallScreensTests
         LogIn(g, p => p.Grade = 3);
         Open(g, "Hall/SetLayout/Ranking", Rows + "Temp#2");
         g.Do($"click {Rows}Temp#2/BG");
-        Assert.True(g.RunUntil(() => Active(g, "Info/Home/BtnGroup")), g.Show());
+        g.Until(() => IsShown(g, "Info/Home/BtnGroup"));
         g.Do("toggle Info/Titles/TogReport");
-        Assert.Null(Shown(g, "Info/Report/Share"));
+        Assert.Null(g.Shown("Info/Report/Share"));
         g.Do("click Info/Report/Icon");
         g.Run(1);
-        Assert.False(Active(g, "ChooseIcon"));
+        Assert.False(IsShown(g, "ChooseIcon"));
         g.Do("click Info/BtnClose");
         g.Run(1);
 
         Open(g, "Hall/Account", "Info/Report");
-        Assert.NotNull(Shown(g, "Info/Report/Share"));
+        Assert.NotNull(g.Shown("Info/Report/Share"));
         Open(g, "Info/Report/Icon", "ChooseIcon/ScrollView");
     }
 
@@ -234,20 +222,20 @@ public class HallScreensTests
         const string Daily = "AchieveMent/daily/ScrollView/Viewport/Content/dailyTmp/";
         Open(g, "Hall/SetLayout/Achieve", Daily + "BtnGet");
         g.Do("click " + Daily + "BtnGet");
-        Assert.True(g.RunUntil(() => Says(g, Daily + "BtnGet/Text", ClientTextConfig.Dic[230].Value)), g.Show());
+        g.Until(() => Says(g, Daily + "BtnGet/Text", ClientTextConfig.Dic[230].Value));
         Assert.Equal(30, p.Coin);
         Assert.Equal(MainServer.ACH_CLAIMED, p.Achievements.Find(a => a.AchId == 101).AchState);
 
         // Kill 10 snakes: 100 coins and the title 1; then 10 matches: 5 experience, grade 3.
         const string Achieve = "AchieveMent/achieve/ScrollView/Viewport/Content/acheveTmp";
         g.Do("toggle AchieveMent/Tabs/TogAchieve");
-        Assert.True(g.RunUntil(() => Active(g, Achieve + "#3/BtnGet")), g.Show());
+        g.Until(() => IsShown(g, Achieve + "#3/BtnGet"));
         g.Do($"click {Achieve}/BtnGet");
-        Assert.True(g.RunUntil(() => Says(g, Achieve + "/Desc", AchievementConfig.Dic[2].Ach_desc)), g.Show());
+        g.Until(() => Says(g, Achieve + "/Desc", AchievementConfig.Dic[2].Ach_desc));
         Assert.Equal(130, p.Coin);
         Assert.Equal(new[] { 1 }, p.Designations);
         g.Do($"click {Achieve}#3/BtnGet");
-        Assert.True(g.RunUntil(() => App.Game.Player.Grade == 3), g.Show());
+        g.Until(() => App.Game.Player.Grade == 3);
         Assert.Equal(253, p.TotalScore);
         Assert.Equal(3, p.Grade);
         Assert.Equal(new[] { 1, 4 }, p.Designations);
@@ -255,12 +243,12 @@ public class HallScreensTests
 
         const string Title = "AchieveMent/designation/Viewport/Content/Designation0/";
         g.Do("toggle AchieveMent/Tabs/TogDesignation");
-        Assert.True(g.RunUntil(() => Says(g, Title + "State", ClientTextConfig.Dic[227].Value)), g.Show());
+        g.Until(() => Says(g, Title + "State", ClientTextConfig.Dic[227].Value));
         g.Do($"click {Title}SelectBtn");
-        Assert.True(g.RunUntil(() => Says(g, Title + "State", ClientTextConfig.Dic[228].Value)), g.Show());
+        g.Until(() => Says(g, Title + "State", ClientTextConfig.Dic[228].Value));
         Assert.Equal(1, p.DesignationId);
         g.Do($"click {Title}SelectBtn");
-        Assert.True(g.RunUntil(() => Says(g, Title + "State", ClientTextConfig.Dic[227].Value)), g.Show());
+        g.Until(() => Says(g, Title + "State", ClientTextConfig.Dic[227].Value));
         Assert.Equal(0, p.DesignationId);
 
         g.Do("click AchieveMent/BtnClose");

@@ -12,63 +12,41 @@ public class LoginTests
     // Game time; the servers answer in wall time, which a busy machine stretches.
     const float Timeout = 60;
 
-    static bool Active(GameHost host, string path)
-    {
-        var go = host.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
-    static string Text(GameHost host, string path) => host.Find(path).GetComponent<Text>().text;
-
     static string Input(GameHost host, string path) => host.Find(path).GetComponent<InputField>().text;
-
-    /// <summary>The newest error tip's text.</summary>
-    static string Tip(GameHost host)
-    {
-        var tips = host.Find("ErrorTip").transform;
-        return tips.GetChild(tips.childCount - 1).Find("Text").GetComponent<Text>().text;
-    }
 
     static PlayerData ServerPlayer(GameHost host, string pid, string guid)
     {
         lock (host.Servers.State) return host.Servers.State.FindByLogin(pid, guid);
     }
 
-    static GameHost AtLogin(string persistentDataPath = null)
+    static GameHost AtLogin()
     {
-        var host = GameHost.Start(persistentDataPath: persistentDataPath);
-        Assert.True(host.RunUntil(() => Active(host, "Notice"), Timeout), host.Show());
+        var host = GameHost.Start();
+        host.Until(() => host.Active("Notice"), Timeout);
         host.Do("click Notice/BtnOK");
         return host;
     }
 
-    static void InHall(GameHost host) => Assert.True(host.RunUntil(() => Active(host, "Hall") && Active(host, "MoneyBar"), Timeout), host.Show());
-
-    static GameHost GuestInHall()
-    {
-        var host = AtLogin();
-        host.Do("click Login/ServersPanel/BtnGuest");
-        InHall(host);
-        return host;
-    }
+    static void InHall(GameHost host) => host.Until(() => host.Active("Hall") && host.Active("MoneyBar"), Timeout);
 
     [Fact]
     public void AGuestReachesTheHallWithNameIconGradeAndMoney()
     {
-        using var host = GuestInHall();
+        using var host = GameHost.Start();
+        host.GuestInHall();
 
         var p = ServerPlayer(host, "Device", SystemInfo.deviceUniqueIdentifier);
         Assert.NotNull(p);
         Assert.Equal(EState.HALL, App.State.Current);
-        Assert.Equal(p.UserName, Text(host, "Hall/Account/User/ID"));
+        Assert.Equal(p.UserName, host.Text("Hall/Account/User/ID"));
         var icon = host.Find("Hall/Account/Icon/Image").GetComponent<Image>();
         Assert.True(host.RunUntil(() => icon.enabled));
         Assert.Equal(SkinConfig.Dic[p.IconId].Head, icon.sprite.name);
-        Assert.Equal(ClientTextConfig.Dic[82].Value + ":" + p.Grade, Text(host, "Hall/Account/Grade/Level"));
-        Assert.Equal("0/" + GradeConfig.Dic[p.Grade].Scores, Text(host, "Hall/Account/Grade/Number"));
+        Assert.Equal(ClientTextConfig.Dic[82].Value + ":" + p.Grade, host.Text("Hall/Account/Grade/Level"));
+        Assert.Equal("0/" + GradeConfig.Dic[p.Grade].Scores, host.Text("Hall/Account/Grade/Number"));
         Assert.Equal(0f, host.Find("Hall/Account/Grade/Bar").GetComponent<Slider>().value);
-        Assert.Equal(CreatePlayerConfig.Arr[0].InitMoney.ToString(), Text(host, "MoneyBar/Diamond/Text"));
-        Assert.Equal("0", Text(host, "MoneyBar/Coin/Text"));
+        Assert.Equal(CreatePlayerConfig.Arr[0].InitMoney.ToString(), host.Text("MoneyBar/Diamond/Text"));
+        Assert.Equal("0", host.Text("MoneyBar/Coin/Text"));
         // A new player has no nickname: the hall picks one and the server keeps it.
         Assert.Contains(RandomName.Arr, r => r.PlayerName == Input(host, "Hall/InputName"));
         Assert.True(host.RunUntil(() => ServerPlayer(host, "Device", SystemInfo.deviceUniqueIdentifier).NickName == Input(host, "Hall/InputName"), Timeout));
@@ -86,7 +64,7 @@ public class LoginTests
             host.Do("type Login/RegPanel/InputPwd " + pwd);
             host.Do("type Login/RegPanel/InputPwd2 " + pwd2);
             host.Do("click Login/RegPanel/BtnReg");
-            Assert.True(host.RunUntil(() => Tip(host) == ClientTextConfig.Dic[tip].Value, Timeout), host.Show());
+            host.Until(() => host.NewestTip() == ClientTextConfig.Dic[tip].Value, Timeout);
         }
         Register("player1", "123456", "123457", 11);
         Register("admin01", "123456", "123456", 13);
@@ -95,21 +73,21 @@ public class LoginTests
         lock (host.Servers.State) Assert.Empty(host.Servers.State.Accounts);
         Register("player1", "123456", "123456", 20);
         Assert.Equal("player1", Input(host, "Login/LoginPanel/InputName"));
-        Assert.True(host.RunUntil(() => !Active(host, "Login/RegPanel")));
+        Assert.True(host.RunUntil(() => !host.Active("Login/RegPanel")));
         host.Do("click Login/LoginPanel/BtnReg");
         Register("player1", "123456", "123456", 12);
         host.Do("click Login/RegPanel/BtnBack");
 
         host.Do("type Login/LoginPanel/InputPwd 654321");
         host.Do("click Login/LoginPanel/BtnLoginNor");
-        Assert.True(host.RunUntil(() => Tip(host) == ClientTextConfig.Dic[16].Value, Timeout), host.Show());
+        host.Until(() => host.NewestTip() == ClientTextConfig.Dic[16].Value, Timeout);
         host.Do("type Login/LoginPanel/InputPwd 123456");
         host.Do("click Login/LoginPanel/BtnLoginNor");
 
         InHall(host);
         Assert.Equal("Alrelix", App.Game.AccountInfo.PID);
         Assert.Equal("player1", App.Game.AccountInfo.GUID);
-        Assert.Equal(ServerPlayer(host, "Alrelix", "player1").UserName, Text(host, "Hall/Account/User/ID"));
+        Assert.Equal(ServerPlayer(host, "Alrelix", "player1").UserName, host.Text("Hall/Account/User/ID"));
     }
 
     [Fact]
@@ -123,7 +101,7 @@ public class LoginTests
         string uid = App.ShareSdk.GetAuthInfo(PlatformType.SinaWeibo)["uid"].ToString();
         Assert.Equal("Weibo", App.Game.AccountInfo.PID);
         Assert.Equal(uid, App.Game.AccountInfo.GUID);
-        Assert.Equal(ServerPlayer(host, "Weibo", uid).UserName, Text(host, "Hall/Account/User/ID"));
+        Assert.Equal(ServerPlayer(host, "Weibo", uid).UserName, host.Text("Hall/Account/User/ID"));
     }
 
     [Fact]
@@ -132,11 +110,7 @@ public class LoginTests
         string dir = Directory.CreateTempSubdirectory("game-").FullName;
         try
         {
-            using (var host = AtLogin(dir))
-            {
-                host.Do("click Login/ServersPanel/BtnGuest");
-                InHall(host);
-            }
+            using (var host = GameHost.Start(persistentDataPath: dir)) host.GuestInHall();
             using (var host = GameHost.Start(persistentDataPath: dir))
             {
                 InHall(host);
@@ -153,7 +127,8 @@ public class LoginTests
     [Fact]
     public void TheHallNicknameAndTheRandomNameChangeTheNameTheServerKeeps()
     {
-        using var host = GuestInHall();
+        using var host = GameHost.Start();
+        host.GuestInHall();
         string Kept() => ServerPlayer(host, "Device", SystemInfo.deviceUniqueIdentifier).NickName;
 
         host.Do("type Hall/InputName admin蛇王");

@@ -3,27 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using Game;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // The offline game (issue 7): the hall's "Local" button, play against robots, death, continue and back.
 public class OfflineGameTests
 {
-    static bool Active(GameHost host, string path)
-    {
-        var go = host.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
-    static string Text(GameHost host, string path) => host.Find(path).GetComponent<Text>().text;
-
     /// <summary>Logs in as a guest and clicks the hall's "Local" button.</summary>
     static GameHost StartLocal()
     {
         var host = GameHost.Start();
-        Assert.True(host.RunUntil(() => Active(host, "Login/ServersPanel/BtnGuest")), host.Show());
-        host.Do("click Login/ServersPanel/BtnGuest");
-        Assert.True(host.RunUntil(() => Active(host, "Hall/BattleGroup/Local")), host.Show());
+        host.GuestInHall(closeNotice: false);
         host.Do("click Hall/BattleGroup/Local");
         return host;
     }
@@ -31,7 +20,7 @@ public class OfflineGameTests
     /// <summary>Drags the joystick from the screen's centre towards the map's centre, away from the walls.</summary>
     static Vector3 SteerToCentre(GameHost host)
     {
-        Assert.True(host.RunUntil(() => Active(host, "Joystack/Bg")), host.Show());
+        host.Until(() => host.Active("Joystack/Bg"));
         Vector3 to = -App.Game.SelfSnake.HeadPos.normalized;
         host.Do("press Joystack/Bg");
         host.Do(FormattableString.Invariant($"drag Joystack/Bg {to.x * 300} {to.y * 300}"));
@@ -59,13 +48,13 @@ public class OfflineGameTests
         // The food is spread evenly: InitResource over the 256-unit cells, plus one a cell.
         Assert.Equal((map.InitResource / ((map.Width / 256) * (map.Height / 256)) + 1) * (map.Width / 256) * (map.Height / 256), App.Game.Foos.Sum(f => f.Res));
 
-        Assert.True(host.RunUntil(() => Active(host, "Game/RankBoard/ShowAll"), 5), host.Show());
-        Assert.True(Active(host, "Joystack/Bg"));
-        Assert.Equal("[" + map.Description + "]", Text(host, "Game/Time/Mode"));
-        Assert.StartsWith("#1  ", Text(host, "Game/RankBoard/ShowAll/Rank0/RankName"));
-        Assert.Equal("#" + App.Game.SelfRank.Rank + "  " + self.Name, Text(host, "Game/RankBoard/ShowAll/RankSelf/RankName"));
-        Assert.Equal(self.Length + "(0/0)", Text(host, "Game/RankBoard/ShowAll/RankSelf/Length"));
-        Assert.False(Active(host, "Game/InstrumentList/Instruments"));
+        host.Until(() => host.Active("Game/RankBoard/ShowAll"), 5);
+        Assert.True(host.Active("Joystack/Bg"));
+        Assert.Equal("[" + map.Description + "]", host.Text("Game/Time/Mode"));
+        Assert.StartsWith("#1  ", host.Text("Game/RankBoard/ShowAll/Rank0/RankName"));
+        Assert.Equal("#" + App.Game.SelfRank.Rank + "  " + self.Name, host.Text("Game/RankBoard/ShowAll/RankSelf/RankName"));
+        Assert.Equal(self.Length + "(0/0)", host.Text("Game/RankBoard/ShowAll/RankSelf/Length"));
+        Assert.False(host.Active("Game/InstrumentList/Instruments"));
         // The snakes wear their skins, and the food in view has its sprite.
         var head = self.HeadNode.Obj;
         Assert.True(head.activeSelf);
@@ -139,7 +128,7 @@ public class OfflineGameTests
         host.Run(GameHost.FrameTime);
         Assert.True(victim.DieTime > 0);
         Assert.Equal(lv.LostNum, App.Game.Foos.Count(f => f.FoodID > lastID && f.Res == lv.LostExp));
-        Assert.Contains(killer.Name, Text(host, "Game/KillTips/Text"));
+        Assert.Contains(killer.Name, host.Text("Game/KillTips/Text"));
     }
 
     [Fact]
@@ -152,15 +141,15 @@ public class OfflineGameTests
         var robot = LiveRobots()[0];
 
         HeadOnto(self, robot);
-        Assert.True(host.RunUntil(() => Active(host, "MatchAbort/Btns/BtnGoOn"), 3), host.Show());
+        host.Until(() => host.Active("MatchAbort/Btns/BtnGoOn"), 3);
 
         Assert.Null(App.Game.SelfSnake);
-        Assert.Equal(self.Length.ToString(), Text(host, "MatchAbort/Length/Text"));
+        Assert.Equal(self.Length.ToString(), host.Text("MatchAbort/Length/Text"));
         Assert.True(App.Game.AccountInfo.LocalMaxLength >= self.Length);
-        Assert.Equal(App.Game.AccountInfo.LocalMaxLength.ToString(), Text(host, "MatchAbort/MaxLength/Text"));
-        Assert.Equal((self.Length / GameMapConfig.Dic[11].LengthReward).ToString(), Text(host, "MatchAbort/AwardPerson/Money"));
-        Assert.Contains(robot.Name, Text(host, "MatchAbort/Desc"));
-        Assert.Equal("00:03", Text(host, "MatchAbort/Time/Text"));
+        Assert.Equal(App.Game.AccountInfo.LocalMaxLength.ToString(), host.Text("MatchAbort/MaxLength/Text"));
+        Assert.Equal((self.Length / GameMapConfig.Dic[11].LengthReward).ToString(), host.Text("MatchAbort/AwardPerson/Money"));
+        Assert.Contains(robot.Name, host.Text("MatchAbort/Desc"));
+        Assert.Equal("00:03", host.Text("MatchAbort/Time/Text"));
     }
 
     [Fact]
@@ -171,8 +160,8 @@ public class OfflineGameTests
         var scene = App.Game.LocalScene;
         // Off the map: the snake crashes.
         self.SnakePoints[0].pos = new Vector3(100, 0, 0);
-        Assert.True(host.RunUntil(() => Active(host, "MatchAbort/Btns/BtnGoOn"), 3), host.Show());
-        Assert.Equal(ClientTextConfig.Dic[5].Value, Text(host, "MatchAbort/Desc"));
+        host.Until(() => host.Active("MatchAbort/Btns/BtnGoOn"), 3);
+        Assert.Equal(ClientTextConfig.Dic[5].Value, host.Text("MatchAbort/Desc"));
 
         host.Do("click MatchAbort/Btns/BtnGoOn");
         var again = App.Game.SelfSnake;
@@ -181,17 +170,17 @@ public class OfflineGameTests
         Assert.Same(scene, App.Game.LocalScene);
         Assert.Equal((int)GlobalConfig.Dic[7].Value, again.Length);
         host.Run(1);
-        Assert.False(Active(host, "MatchAbort"));
+        Assert.False(host.Active("MatchAbort"));
         Assert.Contains(again, App.Game.Snakes);
 
         again.SnakePoints[0].pos = new Vector3(100, 0, 0);
-        Assert.True(host.RunUntil(() => Active(host, "MatchAbort/Btns/BtnHall"), 3), host.Show());
+        host.Until(() => host.Active("MatchAbort/Btns/BtnHall"), 3);
         host.Do("click MatchAbort/Btns/BtnHall");
-        Assert.True(host.RunUntil(() => Active(host, "Hall/BattleGroup/Local"), 3), host.Show());
+        host.Until(() => host.Active("Hall/BattleGroup/Local"), 3);
         Assert.Equal(EState.HALL, App.State.Current);
         Assert.Null(App.Game.LocalScene);
         Assert.Empty(App.Game.Snakes);
-        Assert.False(Active(host, "Game"));
+        Assert.False(host.Active("Game"));
     }
 
     [Fact]

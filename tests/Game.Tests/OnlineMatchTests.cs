@@ -12,33 +12,15 @@ using Xunit;
 // and reborn, the end on time with result and rank, joining a player's room, back to a match.
 public class OnlineMatchTests
 {
-    // Game time; the servers answer in wall time, which a busy machine stretches.
-    const float Timeout = 60;
-
-    static bool Active(GameHost g, string path)
-    {
-        var go = g.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
-    static string Text(GameHost g, string path) => g.Find(path).GetComponent<Text>().text;
-
-    static void Until(GameHost g, Func<bool> condition) => Assert.True(g.RunUntil(condition, Timeout), g.Show());
-
     /// <summary>A guest in the hall; the server knows the player beforehand with that grade and items owned.</summary>
     static GameHost Hall(int grade = 1, params (int id, int count)[] items)
     {
         var g = GameHost.Start();
-        lock (g.Servers.State)
+        g.GuestInHall(p =>
         {
-            var p = g.Servers.State.CreatePlayer("Device", SystemInfo.deviceUniqueIdentifier);
             p.Grade = grade;
             foreach (var (id, count) in items) p.Instruments[id] = count;
-        }
-        Until(g, () => Active(g, "Notice"));
-        g.Do("click Notice/BtnOK");
-        g.Do("click Login/ServersPanel/BtnGuest");
-        Until(g, () => Active(g, "Hall") && Active(g, "MoneyBar"));
+        });
         return g;
     }
 
@@ -58,9 +40,9 @@ public class OnlineMatchTests
     static void Enter(GameHost g, string mode, string button, int mapId)
     {
         g.Do("click Hall/BattleGroup/" + mode);
-        Until(g, () => Active(g, button));
+        g.Until(() => g.Active(button));
         g.Do("click " + button);
-        Until(g, () => App.State.Current == EState.GAME && App.Game.SelfSnake != null && MatchOf(g) != null && Active(g, "Joystack/Bg") && Active(g, "Game"));
+        g.Until(() => App.State.Current == EState.GAME && App.Game.SelfSnake != null && MatchOf(g) != null && g.Active("Joystack/Bg") && g.Active("Game"));
         Assert.Equal(mapId, App.Game.MapConf.Id);
         Assert.Equal(mapId, MatchOf(g).Map.Id);
         Assert.Equal(MySnake(g).Id, App.Game.SelfSnake.SnakeID);
@@ -86,9 +68,9 @@ public class OnlineMatchTests
     static void BackToHallFromDeath(GameHost g)
     {
         Crash(g);
-        Until(g, () => Active(g, "MatchAbort/Btns/BtnHall"));
+        g.Until(() => g.Active("MatchAbort/Btns/BtnHall"));
         g.Do("click MatchAbort/Btns/BtnHall");
-        Until(g, () => App.State.Current == EState.HALL && Active(g, "Hall"));
+        g.Until(() => App.State.Current == EState.HALL && g.Active("Hall"));
     }
 
     [Fact]
@@ -96,10 +78,10 @@ public class OnlineMatchTests
     {
         using var g = Hall();
         g.Do("click Hall/BattleGroup/PVP");
-        Until(g, () => Active(g, "PvpMode/PVPGroup/PVP"));
+        g.Until(() => g.Active("PvpMode/PVPGroup/PVP"));
         // Grade 1 opens only the solo battle.
         Assert.False(g.Find("PvpMode/PVPGroup/GVG").GetComponent<Button>().interactable);
-        Assert.Equal(string.Format(ClientTextConfig.Dic[232].Value, 4), Text(g, "PvpMode/PVPGroup/RVB/lock/tip"));
+        Assert.Equal(string.Format(ClientTextConfig.Dic[232].Value, 4), g.Text("PvpMode/PVPGroup/RVB/lock/tip"));
         g.Do("click PvpMode/BtnBack");
         lock (g.Servers.State) Me(g).Grade = App.Game.Player.Grade = 4;
 
@@ -121,37 +103,31 @@ public class OnlineMatchTests
 
     static bool Selected(GameHost g, string list, int k) => g.Find(list).transform.GetChild(k).Find("Select").gameObject.activeSelf;
 
-    static string Tip(GameHost g)
-    {
-        var tips = g.Find("ErrorTip").transform;
-        return tips.GetChild(tips.childCount - 1).Find("Text").GetComponent<Text>().text;
-    }
-
     [Fact]
     public void CarryingAnItemIntoAModeAndCancellingIt()
     {
         using var g = Hall(1, (1, 5), (2, 3));
         g.Do("click Hall/BattleGroup/PVP");
         const string list = "PvpMode/Instrument/ItemList";
-        Until(g, () => g.Find(list)?.transform.childCount == 5);
+        g.Until(() => g.Find(list)?.transform.childCount == 5);
         Assert.Equal("5", g.Find(list).transform.GetChild(1).Find("Count/Text").GetComponent<Text>().text);
 
         g.Do("click " + Row(g, list, 1));
-        Until(g, () => Selected(g, list, 1));
+        g.Until(() => Selected(g, list, 1));
         Assert.Contains(Me(g).TakeInstruments, t => t.Id == 1 && t.GameType == 1);
-        Assert.Equal(string.Format(ClientTextConfig.Dic[234].Value, "(1/1)", 3, 2), Text(g, "PvpMode/Instrument/instrumentCount"));
+        Assert.Equal(string.Format(ClientTextConfig.Dic[234].Value, "(1/1)", 3, 2), g.Text("PvpMode/Instrument/instrumentCount"));
         // Grade 1 carries one item: a second is refused with its tip.
         g.Do("click " + Row(g, list, 2));
-        Until(g, () => Tip(g) == ErrorConfig.Dic[MainServer.ITEM_CARRY_LIMIT].Value);
+        g.Until(() => g.NewestTip() == ErrorConfig.Dic[MainServer.ITEM_CARRY_LIMIT].Value);
         Assert.False(Selected(g, list, 2));
 
         g.Do("click " + Row(g, list, 1));
-        Until(g, () => !Selected(g, list, 1));
+        g.Until(() => !Selected(g, list, 1));
         Assert.Empty(Me(g).TakeInstruments);
 
         // An item not owned opens the buy popup.
         g.Do("click " + Row(g, list, 3));
-        Until(g, () => Active(g, "BuyInstruments"));
+        g.Until(() => g.Active("BuyInstruments"));
     }
 
     [Fact]
@@ -163,21 +139,21 @@ public class OnlineMatchTests
 
         g.Do("press Joystack/Bg");
         g.Do("drag Joystack/Bg 0 100");
-        Until(g, () => MySnake(g).Dir.Y > 0.9f);
-        Until(g, () => Math.Abs(App.Game.SelfSnake.WantedDir.x - MySnake(g).Dir.X) < 0.01f && Math.Abs(App.Game.SelfSnake.WantedDir.y - MySnake(g).Dir.Y) < 0.01f);
+        g.Until(() => MySnake(g).Dir.Y > 0.9f);
+        g.Until(() => Math.Abs(App.Game.SelfSnake.WantedDir.x - MySnake(g).Dir.X) < 0.01f && Math.Abs(App.Game.SelfSnake.WantedDir.y - MySnake(g).Dir.Y) < 0.01f);
         g.Do("release Joystack/Bg");
 
         g.Do("press Game/InstrumentList/SpeedUp/SpeedController");
-        Until(g, () => MySnake(g).SpdUp && App.Game.SelfSnake.SpdUp);
+        g.Until(() => MySnake(g).SpdUp && App.Game.SelfSnake.SpdUp);
         g.Do("release Game/InstrumentList/SpeedUp/SpeedController");
-        Until(g, () => !MySnake(g).SpdUp && !App.Game.SelfSnake.SpdUp);
+        g.Until(() => !MySnake(g).SpdUp && !App.Game.SelfSnake.SpdUp);
 
         // Grade 1 uses up to three of the five owned in a match.
         const string slot = "Game/InstrumentList/Instruments/Instrument1";
-        Until(g, () => Active(g, slot + "/Instrument") && g.Find(slot + "/InstrumentBtn").GetComponent<Button>().interactable);
-        Assert.Contains("(3)", Text(g, slot + "/Instrument/Title"));
+        g.Until(() => g.Active(slot + "/Instrument") && g.Find(slot + "/InstrumentBtn").GetComponent<Button>().interactable);
+        Assert.Contains("(3)", g.Text(slot + "/Instrument/Title"));
         g.Do("click " + slot + "/InstrumentBtn");
-        Until(g, () => Text(g, slot + "/Instrument/Title").Contains("(2)"));
+        g.Until(() => g.Text(slot + "/Instrument/Title").Contains("(2)"));
         Assert.False(g.Find(slot + "/InstrumentBtn").GetComponent<Button>().interactable);
         Assert.True(g.Find(slot + "/Instrument/Mask").GetComponent<Image>().fillAmount > 0.9f);
         Assert.Equal(4, Me(g).Instruments[1]);
@@ -191,16 +167,16 @@ public class OnlineMatchTests
         using var g = Hall();
         Enter(g, "Endless", "EndlessMode/SpeedGroup/Normal", 2);
         var robot = Crash(g);
-        Until(g, () => Active(g, "MatchAbort/Btns/BtnGoOn"));
+        g.Until(() => g.Active("MatchAbort/Btns/BtnGoOn"));
         var me = MySnake(g);
         Assert.True(me.Dead);
-        Assert.Equal(me.Len.ToString(), Text(g, "MatchAbort/Length/Text"));
-        Assert.Contains(robot.Name, Text(g, "MatchAbort/Desc"));
+        Assert.Equal(me.Len.ToString(), g.Text("MatchAbort/Length/Text"));
+        Assert.Contains(robot.Name, g.Text("MatchAbort/Desc"));
         Assert.Equal(me.Len, Me(g).MaxLength);
         Assert.True(Me(g).Against.ContainsKey(robot.Player.Uid));
 
         g.Do("click MatchAbort/Btns/BtnGoOn");
-        Until(g, () => !Active(g, "MatchAbort") && App.Game.SelfSnake != null && App.Game.SelfSnake.DieTime <= 0);
+        g.Until(() => !g.Active("MatchAbort") && App.Game.SelfSnake != null && App.Game.SelfSnake.DieTime <= 0);
         Assert.False(MySnake(g).Dead);
         Assert.Equal(MySnake(g).Id, App.Game.SelfSnake.SnakeID);
 
@@ -216,31 +192,31 @@ public class OnlineMatchTests
         Enter(g, "PVP", "PvpMode/PVPGroup/PVP", 4);
         var match = MatchOf(g);
         var me = MySnake(g);
-        Until(g, () => Active(g, "MatchResult/Btns/BtnRestart"));
+        g.Until(() => g.Active("MatchResult/Btns/BtnRestart"));
         Assert.True(match.Ended);
-        Assert.Equal(me.Len.ToString(), Text(g, "MatchResult/Length/Text"));
-        Assert.Equal(me.MaxLen.ToString(), Text(g, "MatchResult/MaxLength/Text"));
-        Assert.Equal((me.Len / 10).ToString(), Text(g, "MatchResult/AwardBG/AwardPerson/Money"));
-        Assert.Equal((1 + match.Snakes.Count(s => s.Len > me.Len)).ToString(), Text(g, "MatchResult/ScoreRank/Text"));
-        Until(g, () => App.Game.Player.Coin == me.Len / 10);
+        Assert.Equal(me.Len.ToString(), g.Text("MatchResult/Length/Text"));
+        Assert.Equal(me.MaxLen.ToString(), g.Text("MatchResult/MaxLength/Text"));
+        Assert.Equal((me.Len / 10).ToString(), g.Text("MatchResult/AwardBG/AwardPerson/Money"));
+        Assert.Equal((1 + match.Snakes.Count(s => s.Len > me.Len)).ToString(), g.Text("MatchResult/ScoreRank/Text"));
+        g.Until(() => App.Game.Player.Coin == me.Len / 10);
 
         g.Do("click MatchResult/BtnRank");
-        Until(g, () => Active(g, "MatchRank/ScrollView/Viewport/Content/Temp3"));
+        g.Until(() => g.Active("MatchRank/ScrollView/Viewport/Content/Temp3"));
         var rows = Enumerable.Range(0, 4).Select(i => "MatchRank/ScrollView/Viewport/Content/Temp" + i).ToArray();
-        Assert.Equal(match.Snakes.OrderByDescending(s => s.Len).Select(s => s.Len.ToString()), rows.Select(r => Text(g, r + "/MaxLength")));
+        Assert.Equal(match.Snakes.OrderByDescending(s => s.Len).Select(s => s.Len.ToString()), rows.Select(r => g.Text(r + "/MaxLength")));
         // A follow button on each row but the player's own.
-        Assert.Equal(3, rows.Count(r => Active(g, r + "/BtnFollow")));
-        var other = rows.First(r => Active(g, r + "/BtnFollow"));
+        Assert.Equal(3, rows.Count(r => g.Active(r + "/BtnFollow")));
+        var other = rows.First(r => g.Active(r + "/BtnFollow"));
         g.Do("click " + other + "/BtnFollow");
-        Until(g, () => Me(g).Follows.Count == 1);
+        g.Until(() => Me(g).Follows.Count == 1);
         g.Do("click MatchRank/BtnClose");
 
         g.Do("click MatchResult/Btns/BtnRestart");
-        Until(g, () => MatchOf(g) != null && MatchOf(g) != match && !Active(g, "MatchResult"));
+        g.Until(() => MatchOf(g) != null && MatchOf(g) != match && !g.Active("MatchResult"));
         Assert.Equal(MySnake(g).Id, App.Game.SelfSnake.SnakeID);
-        Until(g, () => Active(g, "MatchResult/Btns/BtnHall"));
+        g.Until(() => g.Active("MatchResult/Btns/BtnHall"));
         g.Do("click MatchResult/Btns/BtnHall");
-        Until(g, () => App.State.Current == EState.HALL && Active(g, "Hall"));
+        g.Until(() => App.State.Current == EState.HALL && g.Active("Hall"));
         Assert.DoesNotContain(g.Servers.State.Matches, m => !m.Ended);
     }
 
@@ -262,18 +238,18 @@ public class OnlineMatchTests
             second.GetStream().Write(BitConverter.GetBytes(pk.Size));
             second.GetStream().Write(pk.Buffer, 0, pk.Size);
         }
-        Until(g, () => { lock (g.Servers.State) return g.Servers.State.MatchOf(friend) != null; });
+        g.Until(() => { lock (g.Servers.State) return g.Servers.State.MatchOf(friend) != null; });
 
         g.Do("click Hall/SetLayout/Social");
-        Until(g, () => Active(g, "Social"));
+        g.Until(() => g.Active("Social"));
         g.Do("type Social/SearchBar/ITSearch " + friend.Uid);
         g.Do("click Social/SearchBar/BtnSearch");
-        Until(g, () => Active(g, "SimpleInfo/BtnGame"));
+        g.Until(() => g.Active("SimpleInfo/BtnGame"));
         g.Do("click SimpleInfo/BtnGame");
-        Until(g, () => App.State.Current == EState.GAME && App.Game.SelfSnake != null);
+        g.Until(() => App.State.Current == EState.GAME && App.Game.SelfSnake != null);
         Assert.Same(g.Servers.State.MatchOf(friend), MatchOf(g));
         // The friend's snake, and no robot of the same name.
-        Until(g, () => App.Game.Snakes.Any(s => s.Name == friend.NickName));
+        g.Until(() => App.Game.Snakes.Any(s => s.Name == friend.NickName));
         g.Run(0.5f);
         Assert.Single(App.Game.Snakes, s => s.Name == friend.NickName);
     }
@@ -290,13 +266,13 @@ public class OnlineMatchTests
             g.Servers.Main.FindConn(Me(g).Uid).Close();
             if (map == 7)
             {
-                Until(g, () => Active(g, "Dialog/BtnOK") && Text(g, "Dialog/Text") == Constant.NET_ERROR_TIP);
+                g.Until(() => g.Active("Dialog/BtnOK") && g.Text("Dialog/Text") == Constant.NET_ERROR_TIP);
                 g.Do("click Dialog/BtnOK");
             }
-            Assert.True(g.RunUntil(() => Active(g, "Dialog/BtnYes") && Text(g, "Dialog/Text") == ClientTextConfig.Dic[8].Value, 20), "map " + map);
+            Assert.True(g.RunUntil(() => g.Active("Dialog/BtnYes") && g.Text("Dialog/Text") == ClientTextConfig.Dic[8].Value, 20), "map " + map);
             Assert.Equal(EState.HALL, App.State.Current);
             g.Do("click Dialog/BtnYes");
-            Until(g, () => App.State.Current == EState.GAME && App.Game.SelfSnake != null);
+            g.Until(() => App.State.Current == EState.GAME && App.Game.SelfSnake != null);
             Assert.Same(match, MatchOf(g));
             Assert.Equal(map, App.Game.MapConf.Id);
             BackToHallFromDeath(g);

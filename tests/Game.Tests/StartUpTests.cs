@@ -11,33 +11,25 @@ using Xunit;
 // The start-up job (issue 5): BOOT → OSS → PRELOAD → LOGIN, and the branches it rests on.
 public class StartUpTests
 {
-    static bool Active(GameHost host, string path)
-    {
-        var go = host.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
-    static string Text(GameHost host, string path) => host.Find(path).GetComponent<Text>().text;
-
-    static bool DialogSays(GameHost host, string text) => Active(host, "Dialog") && Text(host, "Dialog/Text") == text;
+    static bool DialogSays(GameHost host, string text) => host.Active("Dialog") && host.Text("Dialog/Text") == text;
 
     [Fact]
     public void StartsAtTheLoginScreenWithTheServerListAndTheNotice()
     {
         using var host = GameHost.Start();
 
-        Assert.True(host.RunUntil(() => Active(host, "Notice")), host.Show());
+        host.Until(() => host.Active("Notice"));
 
         Assert.Equal(EState.LOGIN, App.State.Current);
-        Assert.True(Active(host, "Login/ServersPanel/BtnGuest"));
-        Assert.True(Active(host, "Login/ServersPanel/BtnLogin"));
-        Assert.False(Active(host, "Login/LoginPanel"));
+        Assert.True(host.Active("Login/ServersPanel/BtnGuest"));
+        Assert.True(host.Active("Login/ServersPanel/BtnLogin"));
+        Assert.False(host.Active("Login/LoginPanel"));
         var servers = host.Find("Login/ServersPanel/DropServers").GetComponent<Dropdown>();
         Assert.Equal(new[] { host.Servers.Oss.ServerName }, servers.options.Select(o => o.text));
         Assert.Equal(host.Servers.Oss.ServerName, servers.captionText.text);
-        Assert.Equal(host.Servers.Oss.NoticeContent, Text(host, "Notice/ScrollView/Viewport/Content"));
+        Assert.Equal(host.Servers.Oss.NoticeContent, host.Text("Notice/ScrollView/Viewport/Content"));
         Assert.Equal(7, App.ShareIcons.Count);
-        Assert.False(Active(host, "LoadingFrame/LoadingBar"));
+        Assert.False(host.Active("LoadingFrame/LoadingBar"));
     }
 
     [Fact]
@@ -46,15 +38,15 @@ public class StartUpTests
         using var host = GameHost.Start();
         host.Servers.Oss.FailNext = 1;
 
-        Assert.True(host.RunUntil(() => DialogSays(host, Constant.NET_ERROR_TIP)), host.Show());
+        host.Until(() => DialogSays(host, Constant.NET_ERROR_TIP));
         Assert.Equal(EState.OSS, App.State.Current);
-        Assert.True(Active(host, "Dialog/BtnOK"));
-        Assert.False(Active(host, "Dialog/BtnYes"));
+        Assert.True(host.Active("Dialog/BtnOK"));
+        Assert.False(host.Active("Dialog/BtnYes"));
 
         host.Do("click Dialog/BtnOK");
 
-        Assert.True(host.RunUntil(() => Active(host, "Login")), host.Show());
-        Assert.False(Active(host, "Dialog"));
+        host.Until(() => host.Active("Login"));
+        Assert.False(host.Active("Dialog"));
     }
 
     [Fact]
@@ -63,16 +55,16 @@ public class StartUpTests
         using var host = GameHost.Start();
         host.Servers.Oss.UpdateFlag = "1";
 
-        Assert.True(host.RunUntil(() => DialogSays(host, Constant.UPGRADE_TIP)), host.Show());
-        Assert.True(Active(host, "Dialog/BtnYes"));
-        Assert.True(Active(host, "Dialog/BtnNo"));
-        Assert.False(Active(host, "Dialog/BtnOK"));
+        host.Until(() => DialogSays(host, Constant.UPGRADE_TIP));
+        Assert.True(host.Active("Dialog/BtnYes"));
+        Assert.True(host.Active("Dialog/BtnNo"));
+        Assert.False(host.Active("Dialog/BtnOK"));
         host.Run(1);
         Assert.Equal(EState.OSS, App.State.Current);
 
         host.Do("click Dialog/BtnNo");
 
-        Assert.True(host.RunUntil(() => Active(host, "Login")), host.Show());
+        host.Until(() => host.Active("Login"));
     }
 
     [Fact]
@@ -89,12 +81,12 @@ public class StartUpTests
             // Dated old, so that the next build lays the table out again should this run be killed.
             File.SetLastWriteTimeUtc(file, DateTime.UnixEpoch);
 
-            Assert.True(host.RunUntil(() => ConfLoader.LoadedCount == ConfLoader.TotalCount - 1), host.Show());
+            host.Until(() => ConfLoader.LoadedCount == ConfLoader.TotalCount - 1);
             host.Run(2);
 
             Assert.False(ConfLoader.IsAllLoaded);
             Assert.Equal(EState.PRELOAD, App.State.Current);
-            Assert.True(Active(host, "LoadingFrame/LoadingBar"));
+            Assert.True(host.Active("LoadingFrame/LoadingBar"));
         }
         finally
         {
