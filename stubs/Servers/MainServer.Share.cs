@@ -21,6 +21,8 @@ namespace Servers
                 return;
             p.ValidShareReward += (int)GlobalConfig.Dic[100].Value;
             c.Send(ClientCmdsCodes.UPDATE_SHARE_REWARD_INFO, p.TotalShareReward, p.ValidShareReward);
+            // The daily share task of AchievementConfig (type 13).
+            Progress(p, 13, 1);
         }
 
         /// <summary>11110: the share rewards to claim become diamonds → UPDATE_SHARE_REWARD_INFO, UPDATE_MONEY; or PLAYER_ERROR 110.</summary>

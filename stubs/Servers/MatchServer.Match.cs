@@ -413,6 +413,12 @@ namespace Servers
             });
             Host.Main.AddScore(p, s.Len);
             Host.Main.Push(p, ClientCmdsCodes.ADD_FIGHTRECORD, fr);
+            // The tasks of AchievementConfig: kills (1, today 12), best length (2), matches (3, today 11).
+            Host.Main.Progress(p, 1, s.Kill);
+            Host.Main.Progress(p, 12, s.Kill);
+            Host.Main.Progress(p, 2, s.Len, true);
+            Host.Main.Progress(p, 3, 1);
+            Host.Main.Progress(p, 11, 1);
         }
 
         private static int Rank(Match match, MatchSnake s)

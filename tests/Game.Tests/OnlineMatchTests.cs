@@ -199,6 +199,8 @@ public class OnlineMatchTests
         Assert.Equal((me.Len / 10).ToString(), g.Text("MatchResult/AwardBG/AwardPerson/Money"));
         Assert.Equal((1 + match.Snakes.Count(s => s.Len > me.Len)).ToString(), g.Text("MatchResult/ScoreRank/Text"));
         g.Until(() => App.Game.Player.Coin == me.Len / 10);
+        // The match counts for the tasks "play matches".
+        lock (g.Servers.State) Assert.Contains(Me(g).Achievements, a => a.AchType == 3 && a.AchScore == 1);
 
         g.Do("click MatchResult/BtnRank");
         g.Until(() => g.Active("MatchRank/ScrollView/Viewport/Content/Temp3"));
