@@ -29,8 +29,10 @@ public class OfflineGameTests
     }
 
     /// <summary>Puts the head onto the middle of another snake's body.</summary>
+    // Onto the other's tail end, as far as can be from its head, so that the other can't run into
+    // the moved head first.
     static void HeadOnto(Snake snake, Snake other) =>
-        snake.HeadPos = snake.SnakePoints[0].pos = other.SnakePoints[other.SnakePoints.Count / 2].pos;
+        snake.HeadPos = snake.SnakePoints[0].pos = other.SnakePoints[other.SnakePoints.Count - 1].pos;
 
     static Snake[] LiveRobots() => App.Game.Snakes.Where(s => s != App.Game.SelfSnake && s.DieTime < 0 && !s.Protected).ToArray();
 
