@@ -51,8 +51,6 @@ namespace Servers
 
         public short Short() { return Pack.Remaining >= 2 ? Pack.GetShort() : (short)0; }
         public int Int() { return Pack.Remaining >= 4 ? Pack.GetInt() : 0; }
-        public long Long() { return Pack.Remaining >= 8 ? Pack.GetLong() : 0; }
-        public float Float() { return Pack.Remaining >= 4 ? Pack.GetFloat() : 0f; }
         public bool Bool() { return Pack.Remaining >= 1 && Pack.GetBool(); }
 
         public string Str()
@@ -221,9 +219,6 @@ namespace Servers
         {
             BindHandlers();
         }
-
-        /// <summary>The opcodes that have a handler.</summary>
-        public ICollection<short> Opcodes { get { return _handlers.Keys; } }
 
         /// <summary>Open connections (a copy).</summary>
         public List<Conn> Connections

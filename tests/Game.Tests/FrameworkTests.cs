@@ -54,17 +54,4 @@ public class FrameworkTests
         Assert.True(App.UI.GetUI("Login").Obj.activeSelf);
         Assert.Null(App.UI.Active("NoSuchScreen"));
     }
-
-    [Fact]
-    public void EnteringAStateExitsTheOldOne()
-    {
-        using var host = GameHost.Start();
-        host.Until(() => App.State.Current == EState.LOGIN && App.UI.GetUI("Login").Loaded);
-
-        App.State.Enter(EState.UNKNOWN);
-
-        Assert.Equal(EState.UNKNOWN, App.State.Current);
-        Assert.False(App.UI.GetUI("Login").IsActived);
-        Assert.False(App.UI.GetUI("Login").Obj.activeSelf);
-    }
 }

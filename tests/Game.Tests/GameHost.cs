@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Servers;
 using UnityEngine;
@@ -28,23 +26,16 @@ public sealed class GameHost : IDisposable
     /// <summary>The UIRoot canvas: the root of the commands' paths.</summary>
     public Transform UI { get; private set; }
 
-    /// <summary>
-    /// Without servers, the OSS and login URLs point at a closed port, so every request fails.
-    /// </summary>
-    public static GameHost Start(bool servers = true, string persistentDataPath = null)
+    public static GameHost Start(string persistentDataPath = null)
     {
         var host = new GameHost();
         try
         {
             if (persistentDataPath == null) persistentDataPath = host._tempPath = Directory.CreateTempSubdirectory("game-").FullName;
             PlayerLoop.Reset(persistentDataPath);
-            if (servers)
-            {
-                host.Servers = ServerHost.Start();
-                ExportSetting.OssUrl = host.Servers.OssUrl;
-                ExportSetting.LoginUrl = host.Servers.LoginUrl;
-            }
-            else ExportSetting.OssUrl = ExportSetting.LoginUrl = "http://127.0.0.1:" + ClosedPort();
+            host.Servers = ServerHost.Start();
+            ExportSetting.OssUrl = host.Servers.OssUrl;
+            ExportSetting.LoginUrl = host.Servers.LoginUrl;
             host.UI = Launcher.Program.Boot().UIRoot.transform;
             return host;
         }
@@ -155,14 +146,5 @@ public sealed class GameHost : IDisposable
         PlayerLoop.Frame(FrameTime);
         double left = MinFrameSeconds - clock.Elapsed.TotalSeconds;
         if (left > 0) Thread.Sleep(TimeSpan.FromSeconds(left));
-    }
-
-    static int ClosedPort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 }

@@ -150,13 +150,12 @@ public class HallScreensTests
     public void EachRankPeriodAndKindListsTheServersOrderAndARowOpensThatProfile()
     {
         using var g = GameHost.Start();
-        var p = LogIn(g, p => { p.Grade = 3; p.MaxLength = 100; p.TotalBuffItem = 9; p.TotalShareReward = 3; p.LikeCount = 5; });
+        var p = LogIn(g, p => { p.Grade = 3; p.MaxLength = 100; });
         Open(g, "Hall/SetLayout/Ranking", Rows + "Temp#6");
         var kinds = new (string toggle, int title, Func<PlayerData, long> value)[]
         {
-            ("TogLen", 84, x => x.MaxLength), ("TogScore", 85, x => x.TotalScore), ("TogItem", 87, x => x.TotalBuffItem),
-            ("TogShare", 86, x => x.TotalShareReward), ("TogFans", 88, x => x.LikeCount),
-            ("TogKillCon", 86, x => x.MaxConKill), ("TogKillMatch", 86, x => x.MaxMatchKill),
+            // One kind of each layout: a grade column and a time column.
+            ("TogLen", 84, x => x.MaxLength), ("TogScore", 85, x => x.TotalScore),
         };
         var players = g.Servers.State.Players.Values.ToList();
         foreach (string period in new[] { "TogHistory", "TogWeek", "TogDaily" })

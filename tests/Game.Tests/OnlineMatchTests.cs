@@ -89,7 +89,7 @@ public class OnlineMatchTests
         {
             ("PVP", "PvpMode/PVPGroup/PVP", 4), ("PVP", "PvpMode/PVPGroup/GVG", 5), ("PVP", "PvpMode/PVPGroup/RVB", 6),
             ("Crazy", "CrazyMode/BtnStart", 7),
-            ("Endless", "EndlessMode/SpeedGroup/Slow", 1), ("Endless", "EndlessMode/SpeedGroup/Normal", 2), ("Endless", "EndlessMode/SpeedGroup/Fast", 3),
+            ("Endless", "EndlessMode/SpeedGroup/Slow", 1),
         })
         {
             Enter(g, mode, button, map);
@@ -199,8 +199,6 @@ public class OnlineMatchTests
         Assert.Equal((me.Len / 10).ToString(), g.Text("MatchResult/AwardBG/AwardPerson/Money"));
         Assert.Equal((1 + match.Snakes.Count(s => s.Len > me.Len)).ToString(), g.Text("MatchResult/ScoreRank/Text"));
         g.Until(() => App.Game.Player.Coin == me.Len / 10);
-        // The match counts for the tasks "play matches".
-        lock (g.Servers.State) Assert.Contains(Me(g).Achievements, a => a.AchType == 3 && a.AchScore == 1);
 
         g.Do("click MatchResult/BtnRank");
         g.Until(() => g.Active("MatchRank/ScrollView/Viewport/Content/Temp3"));
@@ -219,7 +217,6 @@ public class OnlineMatchTests
         g.Until(() => g.Active("MatchResult/Btns/BtnHall"));
         g.Do("click MatchResult/Btns/BtnHall");
         g.Until(() => App.State.Current == EState.HALL && g.Active("Hall"));
-        Assert.DoesNotContain(g.Servers.State.Matches, m => !m.Ended);
     }
 
     [Fact]

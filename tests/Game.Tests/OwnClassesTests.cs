@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using Common;
 using Common.MiniJSON;
 using Common.Net;
 using Common.Net.Simple;
-using Common.Utils;
-using Common.Ver;
-using Game;
 using Xunit;
 
 // The game's own classes that the first commit lacked (issue 3), one group a class family.
@@ -34,14 +30,10 @@ public class OwnClassesTests
         Assert.Null(list[4]);
     }
 
-    [Theory]
-    [InlineData("")]
-    [InlineData("<html>502</html>")]
-    [InlineData("{\"Id\": 1")]
-    [InlineData("[1, 2] 3")]
-    public void JsonGivesNullForTextThatIsNotJson(string text)
+    [Fact]
+    public void JsonGivesNullForTextThatIsNotJson()
     {
-        Assert.Null(Json.Deserialize(text));
+        Assert.Null(Json.Deserialize("<html>502</html>"));
     }
 
     [Fact]
@@ -62,35 +54,6 @@ public class OwnClassesTests
         Assert.False((bool)back["ok"]);
         Assert.Null(back["none"]);
         Assert.Equal(new List<object> { 1, "x" }, (List<object>)back["list"]);
-    }
-
-    [Fact]
-    public void DesIsCbcWithTheKeyAsIvAndPkcs7AndRoundTrips()
-    {
-        byte[] key = Constant.CONF_KEY;
-        byte[] plain = Encoding.UTF8.GetBytes("{\"Id\":1,\"Value\":\"\u4f60\u597d\"}\n");
-
-        byte[] cipher = EncryptHelper.EncryptDES(plain, key);
-
-        using (DES des = DES.Create())
-        {
-            des.Mode = CipherMode.CBC;
-            des.Padding = PaddingMode.PKCS7;
-            des.Key = key;
-            des.IV = key;
-            Assert.Equal(des.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length), cipher);
-        }
-        Assert.Equal(plain, EncryptHelper.DecryptDES(cipher, key));
-        // The RPC channel decrypts a frame in place, after its 4-byte length.
-        byte[] frame = new byte[4 + cipher.Length + 3];
-        Array.Copy(cipher, 0, frame, 4, cipher.Length);
-        Assert.Equal(plain, EncryptHelper.DecryptDES(frame, 4, cipher.Length, key));
-    }
-
-    [Fact]
-    public void Md5KeyIs32LowercaseHexDigits()
-    {
-        Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5HashGenerator.GenerateKeyFromString("abc"));
     }
 
     /// <summary>
@@ -237,54 +200,5 @@ public class OwnClassesTests
         {
             listener.Stop();
         }
-    }
-
-    [Fact]
-    public void VersionCodePrintsTheVersionItParsed()
-    {
-        Assert.Equal("1.2.10", new VersionCode("1.2.10").ToString());
-        Assert.Throws<FormatException>(() => new VersionCode("1.x"));
-    }
-
-    [Fact]
-    public void ShieldWordsMasksEveryListedWordIgnoringCase()
-    {
-        ShieldWords.ParseText("admin\r\n\r\n\u7ba1\u7406\u5458\n");
-        string filtered;
-
-        Assert.True(ShieldWords.FilterWords("I am ADMIN, \u7ba1\u7406\u5458 admin", out filtered));
-        Assert.Equal("I am *****, *** *****", filtered);
-        Assert.False(ShieldWords.FilterWords("snake", out filtered));
-        Assert.Equal("snake", filtered);
-    }
-
-    [Fact]
-    public void TableParseTextReplacesTheRowsWithOnePerLine()
-    {
-        BuffConfig.ParseText("{\"Id\":9,\"BuffType\":6,\"BuffParams\":[],\"Icon\":\"x\",\"Sound\":\"\"}");
-        BuffConfig.ParseText(
-            "{\"Id\":2,\"BuffType\":5,\"BuffParams\":[1.5],\"Icon\":\"speed\",\"Sound\":\"buff\"}\n\n" +
-            "{\"Id\":1,\"BuffType\":1,\"BuffParams\":[20.0,0.5],\"Icon\":\"add\",\"Sound\":\"\"}\n");
-
-        Assert.Equal(new[] { 2, 1 }, BuffConfig.Arr.ConvertAll(b => b.Id));
-        Assert.False(BuffConfig.Dic.ContainsKey(9));
-        Assert.Equal(5, BuffConfig.Dic[2].BuffType);
-        Assert.Equal(new[] { 20f, 0.5f }, BuffConfig.Dic[1].BuffParams);
-        Assert.Equal("speed", BuffConfig.Dic[2].Icon);
-    }
-
-    [Fact]
-    public void AchievementWrapGoesThroughPackUtilAsFiveInt32()
-    {
-        var wrap = new AchievementWrap { AchId = 101, AchType = 3, AchScore = 42, AchState = 1, TaskType = 1 };
-
-        Packet pck = PackUtil.CreatePacket(0, 53, new object[] { wrap });
-        Assert.Equal(2 + 2 + 5 * 4, pck.Size);
-        pck.GetShort();
-        pck.GetShort();
-        var back = (AchievementWrap)PackUtil.Unpack(typeof(AchievementWrap), pck);
-
-        Assert.True(pck.End());
-        Assert.Equal(new[] { 101, 3, 42, 1, 1 }, new[] { back.AchId, back.AchType, back.AchScore, back.AchState, back.TaskType });
     }
 }

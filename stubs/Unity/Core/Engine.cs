@@ -2,7 +2,6 @@
 // 1136x640), Input (keys pressed by the host), Application (a desktop player; paths beside the
 // running program), Debug (to stderr), SystemInfo, Handheld and GUI, and the enums the game names.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -48,29 +47,10 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_pending = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
-
         public static Vector3 acceleration => Vector3.zero;
 
-        /// <summary>True during the one frame after the host pressed the key.</summary>
-        public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-
-        internal static void Press(KeyCode key) => s_pending.Add(key);
-
-        internal static void BeginFrame()
-        {
-            s_down.UnionWith(s_pending);
-            s_pending.Clear();
-        }
-
-        internal static void EndFrame() => s_down.Clear();
-
-        internal static void Reset()
-        {
-            s_pending.Clear();
-            s_down.Clear();
-        }
+        /// <summary>No key is ever pressed: the host has no keyboard.</summary>
+        public static bool GetKeyDown(KeyCode key) => false;
     }
 
     public static class Application
@@ -158,12 +138,5 @@ namespace UnityEngine
 
     public enum TextureFormat { RGB24, RGBA32, ARGB32 }
 
-    public enum KeyCode
-    {
-        None, Backspace, Tab, Return, Escape, Space, Delete, Menu,
-        UpArrow, DownArrow, RightArrow, LeftArrow,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-    }
+    public enum KeyCode { Escape }
 }

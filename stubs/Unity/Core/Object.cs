@@ -40,8 +40,6 @@ namespace UnityEngine
 
         public static void DestroyObject(Object obj) => Destroy(obj, 0f);
 
-        public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
-
         /// <summary>There are no scenes to load here, so every object already lives until it is destroyed.</summary>
         public static void DontDestroyOnLoad(Object target) { }
 

@@ -24,9 +24,6 @@ namespace cn.sharesdk.unity3d
         /// <summary>The content of the last share, as the game built it; null before any share.</summary>
         public ShareContent LastShared { get; private set; }
 
-        /// <summary>The platform the last share went to.</summary>
-        public PlatformType LastSharedPlatform { get; private set; }
-
         public int Authorize(PlatformType type)
         {
             int reqID = ++_lastReqID;
@@ -59,7 +56,6 @@ namespace cn.sharesdk.unity3d
             int reqID = ++_lastReqID;
             PlatformType platform = types != null && types.Length > 0 ? types[0] : DefaultSharePlatform;
             LastShared = content;
-            LastSharedPlatform = platform;
             Hashtable shared = content != null ? content.ValuesFor(platform) : new Hashtable();
             Debug.Log("ShareSDK stand-in: shared to " + platform + ": " + MiniJSON.jsonEncode(shared));
             StartCoroutine(AnswerLater(() => shareHandler, reqID, platform, shared));

@@ -21,14 +21,10 @@ namespace UnityEngine.StandIn
         static double s_fixedTime;
         static bool s_quitSent;
 
-        /// <summary>True once the game (or the `quit` command) called Application.Quit.</summary>
-        public static bool QuitRequested => Application.QuitRequested;
-
         /// <summary>Runs one frame that advances the clock by deltaTime seconds (scaled by Time.timeScale).</summary>
         public static void Frame(float deltaTime)
         {
             Time.BeginFrame(deltaTime);
-            Input.BeginFrame();
             FlushDestroys();
             foreach (var mb in s_behaviours.ToArray())
                 if (mb && mb.Awoken && !mb.Started && mb.enabled && mb.gameObject.activeInHierarchy)
@@ -50,7 +46,6 @@ namespace UnityEngine.StandIn
             Broadcast("LateUpdate");
             FlushDestroys();
             s_behaviours.RemoveAll(mb => !mb);
-            Input.EndFrame();
         }
 
         /// <summary>
@@ -76,7 +71,7 @@ namespace UnityEngine.StandIn
 
         /// <summary>
         /// Ends the world: OnApplicationQuit, then every scene object is destroyed (OnDestroy) and
-        /// all coroutines dropped; the clock, keys and quit flag start afresh. Assets loaded from
+        /// all coroutines dropped; the clock and quit flag start afresh. Assets loaded from
         /// bundles survive. A given persistentDataPath is used from now on; PlayerPrefs are reloaded.
         /// </summary>
         public static void Reset(string persistentDataPath = null)
@@ -92,14 +87,10 @@ namespace UnityEngine.StandIn
             s_fixedTime = 0;
             s_quitSent = false;
             Time.Reset();
-            Input.Reset();
             UICommands.Reset();
             Application.Reset(persistentDataPath);
             PlayerPrefs.Load();
         }
-
-        /// <summary>Makes Input.GetKeyDown(key) true during the next frame.</summary>
-        public static void PressKey(KeyCode key) => Input.Press(key);
 
         static void SendQuit()
         {

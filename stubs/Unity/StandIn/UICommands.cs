@@ -181,7 +181,7 @@ namespace UnityEngine.StandIn
 
         /// <summary>
         /// Runs one command line: show, click PATH, type PATH TEXT, toggle PATH, select PATH N,
-        /// press PATH, drag PATH DX DY, release PATH, key NAME, wait SECONDS, quit. Returns the
+        /// press PATH, drag PATH DX DY, release PATH, wait SECONDS, quit. Returns the
         /// text to print (null if none); waitSeconds is what `wait` asks the caller to run frames for.
         /// </summary>
         public static string Execute(Transform root, string line, out float waitSeconds)
@@ -206,10 +206,6 @@ namespace UnityEngine.StandIn
                     if (d.Length == 2 && float.TryParse(d[0], NumberStyles.Float, inv, out float dx) && float.TryParse(d[1], NumberStyles.Float, inv, out float dy))
                         return Drag(root, arg, dx, dy);
                     break;
-                case "key" when arg != null:
-                    if (!Enum.TryParse(arg, true, out KeyCode key)) return "error: no key " + arg;
-                    PlayerLoop.PressKey(key);
-                    return null;
                 case "wait" when float.TryParse(arg, NumberStyles.Float, inv, out float seconds) && seconds >= 0:
                     waitSeconds = seconds;
                     return null;
@@ -217,7 +213,7 @@ namespace UnityEngine.StandIn
                     Application.Quit();
                     return null;
             }
-            return "error: cannot read '" + line.Trim() + "'; commands: show, click PATH, type PATH TEXT, toggle PATH, select PATH N, press PATH, drag PATH DX DY, release PATH, key NAME, wait SECONDS, quit";
+            return "error: cannot read '" + line.Trim() + "'; commands: show, click PATH, type PATH TEXT, toggle PATH, select PATH N, press PATH, drag PATH DX DY, release PATH, wait SECONDS, quit";
         }
     }
 }

@@ -23,7 +23,6 @@ namespace UnityEngine.UI
         [SerializeField] string _text = "";
 
         public string text { get => _text; set => _text = value ?? ""; }
-        [field: SerializeField] public int fontSize { get; set; } = 14;
     }
 
     public class Image : Graphic
