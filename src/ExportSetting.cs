@@ -41,6 +41,8 @@ public class ExportSetting : ScriptableObject
     [SerializeField]
     private string[] _loginUrls = new string[2];
     [SerializeField]
+    private string[] _shortUrlServiceUrls = new string[2];
+    [SerializeField]
     private string[] _downloadUrls = new string[2];
     [SerializeField]
     private int[] _parternerIdxs = new int[2];
@@ -176,6 +178,19 @@ public class ExportSetting : ScriptableObject
         set
         {
             Instance._loginUrls[(int)Location] = value;
+            DirtyEditor();
+        }
+    }
+
+    public static string ShortUrlServiceUrl
+    {
+        get
+        {
+            return Instance._shortUrlServiceUrls[(int)Location];
+        }
+        set
+        {
+            Instance._shortUrlServiceUrls[(int)Location] = value;
             DirtyEditor();
         }
     }

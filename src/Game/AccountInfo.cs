@@ -204,7 +204,7 @@ namespace Game
         {
             string longUrlEx = string.Format("{0}&guid={1}", LongUrl, Common.Utils.SysUtil.CreateGUID());
             string longUrl = Common.Utils.SysUtil.UrlEncode(longUrlEx);
-            string url = string.Format("{0}?source={1}&url_long={2}", "http://api.t.sina.com.cn/short_url/shorten.json", "YOUR_SINA_APP_KEY", longUrl);
+            string url = string.Format("{0}?source={1}&url_long={2}", ExportSetting.ShortUrlServiceUrl, "YOUR_SINA_APP_KEY", longUrl);
             Common.Res.ResLoader.LoadTxt(url, (text) =>
             {
                 // The service answers with an array, and only its first entry is read. Any other

@@ -1,6 +1,6 @@
-// Stand-in for the game's servers: a tiny HTTP/1.1 server on 127.0.0.1 for the OSS and login
-// stand-ins. The client only sends GETs with a query string (through WWW); each request gets one
-// JSON reply and the connection is closed.
+// Stand-in for the game's servers: a tiny HTTP/1.1 server on 127.0.0.1 for the OSS, login and
+// short-link stand-ins. The client only sends GETs with a query string (through WWW); each request
+// gets one JSON reply (or a redirect) and the connection is closed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,10 +18,10 @@ namespace Servers
 
         /// <summary>
         /// Answers one request: <paramref name="endpoint"/> is the last segment of the path (e.g.
-        /// "server_list"), the query is URL-decoded. Returns the JSON object to send, or null for
-        /// an unknown endpoint (404). Runs under the State lock.
+        /// "server_list"), the query is URL-decoded. Returns the JSON value to send, a Uri to
+        /// redirect to (302), or null for an unknown endpoint (404). Runs under the State lock.
         /// </summary>
-        protected abstract Dictionary<string, object> Handle(string endpoint, Dictionary<string, string> query);
+        protected abstract object Handle(string endpoint, Dictionary<string, string> query);
 
         protected override void Accepted(Socket sock)
         {
@@ -50,14 +50,15 @@ namespace Servers
                     endpoint = endpoint.Substring(endpoint.LastIndexOf('/') + 1);
                     Dictionary<string, string> query = ParseQuery(q < 0 ? string.Empty : target.Substring(q + 1));
 
-                    Dictionary<string, object> reply;
+                    object reply;
                     lock (State)
                     {
                         reply = Handle(endpoint, query);
                     }
-                    string json = reply == null ? "{\"return_code\":-404}" : Json.Serialize(reply);
-                    ServerHost.Log(Name + ": " + requestLine[0] + " " + path + " -> " + json);
-                    WriteReply(stream, reply == null ? "404 Not Found" : "200 OK", json);
+                    Uri location = reply as Uri;
+                    string json = reply == null ? "{\"return_code\":-404}" : location != null ? string.Empty : Json.Serialize(reply);
+                    ServerHost.Log(Name + ": " + requestLine[0] + " " + path + " -> " + (location != null ? "302 " + location : json));
+                    WriteReply(stream, reply == null ? "404 Not Found" : location != null ? "302 Found" : "200 OK", json, location);
                 }
                 catch (Exception e)
                 {
@@ -101,10 +102,11 @@ namespace Servers
             }
         }
 
-        private static void WriteReply(NetworkStream stream, string status, string json)
+        private static void WriteReply(NetworkStream stream, string status, string json, Uri location)
         {
             byte[] body = Encoding.UTF8.GetBytes(json);
             string head = "HTTP/1.1 " + status + "\r\n"
+                + (location != null ? "Location: " + location.AbsoluteUri + "\r\n" : string.Empty)
                 + "Content-Type: application/json; charset=utf-8\r\n"
                 + "Content-Length: " + body.Length + "\r\n"
                 + "Connection: close\r\n\r\n";

@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the console program.
-//   dotnet run --project stubs/Servers [-- --oss N --login N --main N --match N --match-seconds N --verbose --quiet]
+//   dotnet run --project stubs/Servers [-- --oss N --login N --short-url N --main N --match N --match-seconds N --verbose --quiet]
 // Runs until Ctrl+C (or SIGTERM); it does not stop when standard input closes, so it can run in
 // the background.
 using System;
@@ -13,6 +13,7 @@ namespace Servers
         {
             int oss = ServerHost.DefaultOssPort;
             int login = ServerHost.DefaultLoginPort;
+            int shortUrl = ServerHost.DefaultShortUrlPort;
             int main = ServerHost.DefaultMainPort;
             int match = ServerHost.DefaultMatchPort;
             int matchSeconds = 0;
@@ -29,6 +30,7 @@ namespace Servers
                 {
                     case "--oss": oss = value; break;
                     case "--login": login = value; break;
+                    case "--short-url": shortUrl = value; break;
                     case "--main": main = value; break;
                     case "--match": match = value; break;
                     case "--match-seconds": matchSeconds = value; break;
@@ -39,7 +41,7 @@ namespace Servers
             ServerHost host;
             try
             {
-                host = ServerHost.Start(oss, login, main, match);
+                host = ServerHost.Start(oss, login, main, match, shortUrl);
                 host.Match.MatchSeconds = matchSeconds;
             }
             catch (Exception e)
@@ -49,6 +51,7 @@ namespace Servers
             }
             Console.WriteLine("OSS    http://127.0.0.1:" + host.OssPort);
             Console.WriteLine("login  http://127.0.0.1:" + host.LoginPort);
+            Console.WriteLine("short  " + host.ShortUrlServiceUrl);
             Console.WriteLine("main   127.0.0.1:" + host.MainPort);
             Console.WriteLine("match  127.0.0.1:" + host.MatchPort);
             Console.WriteLine("Running; Ctrl+C stops.");
@@ -64,7 +67,7 @@ namespace Servers
         private static int Usage(string arg)
         {
             Console.Error.WriteLine("bad argument: " + arg);
-            Console.Error.WriteLine("usage: Servers [--oss N] [--login N] [--main N] [--match N] [--match-seconds N] [--verbose] [--quiet]");
+            Console.Error.WriteLine("usage: Servers [--oss N] [--login N] [--short-url N] [--main N] [--match N] [--match-seconds N] [--verbose] [--quiet]");
             return 2;
         }
     }

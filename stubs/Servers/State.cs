@@ -14,6 +14,9 @@ namespace Servers
         /// <summary>Login ("openid") server accounts: user name → password.</summary>
         public readonly Dictionary<string, string> Accounts = new Dictionary<string, string>();
 
+        /// <summary>Short-link service: the short link's code → the long link.</summary>
+        public readonly Dictionary<string, string> ShortLinks = new Dictionary<string, string>();
+
         /// <summary>Players by uid.</summary>
         public readonly Dictionary<string, PlayerData> Players = new Dictionary<string, PlayerData>();
 

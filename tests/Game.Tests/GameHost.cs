@@ -29,7 +29,7 @@ public sealed class GameHost : IDisposable
     public Transform UI { get; private set; }
 
     /// <summary>
-    /// Without servers, the OSS and login URLs point at a closed port, so every request fails.
+    /// Without servers, the OSS, login and short-link URLs point at a closed port, so every request fails.
     /// </summary>
     public static GameHost Start(bool servers = true, string persistentDataPath = null)
     {
@@ -43,8 +43,9 @@ public sealed class GameHost : IDisposable
                 host.Servers = ServerHost.Start();
                 ExportSetting.OssUrl = host.Servers.OssUrl;
                 ExportSetting.LoginUrl = host.Servers.LoginUrl;
+                ExportSetting.ShortUrlServiceUrl = host.Servers.ShortUrlServiceUrl;
             }
-            else ExportSetting.OssUrl = ExportSetting.LoginUrl = "http://127.0.0.1:" + ClosedPort();
+            else ExportSetting.OssUrl = ExportSetting.LoginUrl = ExportSetting.ShortUrlServiceUrl = "http://127.0.0.1:" + ClosedPort();
             host.UI = Launcher.Program.Boot().UIRoot.transform;
             return host;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using Game;
 using Servers;
@@ -158,8 +159,15 @@ public class SocialShareSetUpTests
     public void ShareClaimTheRewardAndRedeemGiftCodes()
     {
         using var g = Guest();
+        // The short link the stand-in made on entering the hall, for the player's long link, which it redirects to.
+        g.Until(() => !string.IsNullOrEmpty(App.Game.AccountInfo.ShortUrl));
+        string link = App.Game.AccountInfo.ShortUrl;
         g.Do("click Hall/SetLayout/Award");
         g.Until(() => g.Active("Share/SharePage"));
+        Assert.StartsWith($"http://127.0.0.1:{g.Servers.ShortUrlPort}/", link);
+        Assert.Equal("Your link: " + link, g.Text("Share/SharePage/Link/LinkText"));
+        using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+        Assert.StartsWith($"{ExportSetting.DownloadUrl}?uid={App.Game.AccountInfo.UID}&", http.Send(new(HttpMethod.Get, link)).Headers.Location.AbsoluteUri);
         g.Do("click Share/SharePage/BtnShare");
         g.Until(() => g.Text("Share/SharePage/Receive/NotRe/Count") == "x20");
         Assert.NotNull(App.ShareSdk.LastShared);
