@@ -36,6 +36,7 @@ public sealed class GameHost : IDisposable
             host.Servers = ServerHost.Start();
             ExportSetting.OssUrl = host.Servers.OssUrl;
             ExportSetting.LoginUrl = host.Servers.LoginUrl;
+            ExportSetting.ShortUrlServiceUrl = host.Servers.ShortUrlServiceUrl;
             host.UI = Launcher.Program.Boot().UIRoot.transform;
             return host;
         }
