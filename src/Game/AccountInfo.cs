@@ -345,7 +345,7 @@ namespace Game
             // replaces any earlier handler.
             AidTools.AidTool.Instance.OnSavePhoto = (msg) =>
             {
-                if (msg == "success")
+                if (msg == "0")
                 {
                     App.Instance.ErrorTip.Show(ClientTextConfig.Dic[21].Value);
                 }

@@ -300,7 +300,7 @@ namespace Game
             if (b) {
                 // 成功或者失败
                 AidTools.AidTool.Instance.OnSavePhoto = msg => {
-                    if (msg == "success") {
+                    if (msg == "0") {
                         App.Instance.ErrorTip.Show(ClientTextConfig.Dic[21].Value);   
                     }
                     else {

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using cn.sharesdk.unity3d;
 using Game;
@@ -6,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Login to the hall (issue 6): guest, account and register, Weibo, auto-login, the hall's nickname.
+// Login to the hall (issue 6): guest, account and register, Weibo, the channel SDK (issue 14), auto-login, the hall's nickname.
 public class LoginTests
 {
     // Game time; the servers answer in wall time, which a busy machine stretches.
@@ -102,6 +103,26 @@ public class LoginTests
         Assert.Equal("Weibo", App.Game.AccountInfo.PID);
         Assert.Equal(uid, App.Game.AccountInfo.GUID);
         Assert.Equal(ServerPlayer(host, "Weibo", uid).UserName, host.Text("Hall/Account/User/ID"));
+    }
+
+    [Fact]
+    public void WithTheQuickPartnerTheLoginButtonLogsInThroughTheChannelSDK()
+    {
+        int partner = ExportSetting.ParternerIdx;
+        ExportSetting.ParternerIdx = Array.IndexOf(ExportSetting.PARTERNERS, "1000:Quick");
+        try
+        {
+            using var host = AtLogin();
+            host.Do("click Login/ServersPanel/BtnLogin");
+
+            InHall(host);
+            Assert.Equal("Quick", App.Game.AccountInfo.PID);
+            Assert.Equal(ServerPlayer(host, "Quick", App.Game.AccountInfo.GUID).UserName, host.Text("Hall/Account/User/ID"));
+        }
+        finally
+        {
+            ExportSetting.ParternerIdx = partner;
+        }
     }
 
     [Fact]

@@ -4,10 +4,11 @@ using System.Linq;
 using System.Reflection;
 using Game;
 using Servers;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// The social, share and settings screens, the level-up popup and the notice (issue 10).
+// The social, share and settings screens, the level-up popup and the notice (issue 10); the QQ group copy (issue 14).
 public class SocialShareSetUpTests
 {
     static T Locked<T>(GameHost g, Func<State, T> read) { lock (g.Servers.State) return read(g.Servers.State); }
@@ -191,6 +192,15 @@ public class SocialShareSetUpTests
         // A tip fades out over 8 s.
         g.Run(6);
         Assert.Equal(ErrorConfig.Dic[MainServer.GIFT_CODE_UNKNOWN].Value, g.NewestTip());
+    }
+
+    [Fact]
+    public void TheHallsQQGroupTextIsCopiedToTheClipboard()
+    {
+        using var g = Guest();
+        g.Do("click Hall/QQ/Text");
+        g.Until(() => g.NewestTip() == ClientTextConfig.Dic[19].Value);
+        Assert.Equal(ClientTextConfig.Dic[141].Value, AndroidDevice.Clipboard);
     }
 
     static void LogIn(GameHost g, string user, string pwd)

@@ -94,6 +94,7 @@ namespace UnityEngine.StandIn
             Time.Reset();
             Input.Reset();
             UICommands.Reset();
+            AndroidDevice.Reset();
             Application.Reset(persistentDataPath);
             PlayerPrefs.Load();
         }
@@ -118,6 +119,9 @@ namespace UnityEngine.StandIn
         // ---- objects and life cycle (called by the engine types) ----
 
         internal static void AddSceneObject(GameObject go) => s_sceneObjects.Add(go);
+
+        /// <summary>An active scene object of that name, as Unity's GameObject.Find(name) finds it; null if none.</summary>
+        internal static GameObject Find(string name) => s_sceneObjects.FirstOrDefault(go => go && go.name == name && go.activeInHierarchy);
 
         /// <summary>Registers a new scene behaviour; Awake and OnEnable follow at once if its object is active.</summary>
         internal static void BehaviourAdded(MonoBehaviour mb, bool wake = true)

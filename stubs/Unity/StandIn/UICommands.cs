@@ -180,7 +180,7 @@ namespace UnityEngine.StandIn
         }
 
         /// <summary>
-        /// Runs one command line: show, click PATH, type PATH TEXT, toggle PATH, select PATH N,
+        /// Runs one command line: show, click PATH, type PATH TEXT, toggle PATH, select PATH N, scan TEXT,
         /// press PATH, drag PATH DX DY, release PATH, key NAME, wait SECONDS, quit. Returns the
         /// text to print (null if none); waitSeconds is what `wait` asks the caller to run frames for.
         /// </summary>
@@ -201,6 +201,9 @@ namespace UnityEngine.StandIn
                 case "select" when int.TryParse(rest, out int n): return Select(root, arg, n);
                 case "press" when arg != null: return Press(root, arg);
                 case "release" when arg != null: return Release(root, arg);
+                case "scan" when arg != null:
+                    AndroidDevice.BeforeCamera = rest == null ? arg : arg + " " + rest;
+                    return null;
                 case "drag" when rest != null:
                     var d = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                     if (d.Length == 2 && float.TryParse(d[0], NumberStyles.Float, inv, out float dx) && float.TryParse(d[1], NumberStyles.Float, inv, out float dy))
@@ -217,7 +220,7 @@ namespace UnityEngine.StandIn
                     Application.Quit();
                     return null;
             }
-            return "error: cannot read '" + line.Trim() + "'; commands: show, click PATH, type PATH TEXT, toggle PATH, select PATH N, press PATH, drag PATH DX DY, release PATH, key NAME, wait SECONDS, quit";
+            return "error: cannot read '" + line.Trim() + "'; commands: show, click PATH, type PATH TEXT, toggle PATH, select PATH N, scan TEXT, press PATH, drag PATH DX DY, release PATH, key NAME, wait SECONDS, quit";
         }
     }
 }
