@@ -10,11 +10,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Encodings.Web;
-using System.Text.Json;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -105,8 +102,6 @@ namespace UnityEngine.StandIn
         // DranoZa.ResultCode
         internal const int CODE_LOGIN_SUCCESS = 4, CODE_LOGOUT_SUCCESS = 8, CODE_SWITCHACCOUNT_SUCCESS = 21;
 
-        static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-
         /// <summary>The text last copied to the clipboard; null before any copy.</summary>
         public static string Clipboard { get; internal set; }
 
@@ -120,20 +115,18 @@ namespace UnityEngine.StandIn
         }
 
         internal static void AnswerAidTool(int resultCode, string expansion) =>
-            SendLater("AidTool", "OnResult", Json(new Dictionary<string, object> { ["resultCode"] = resultCode, ["expansion"] = expansion }));
+            SendLater("AidTool", "OnResult", MiniJSON.jsonEncode(new Dictionary<string, object> { ["resultCode"] = resultCode, ["expansion"] = expansion }));
 
         internal static void AnswerSDK(string platform, int resultCode, string expansion) =>
-            SendLater("AlrelixSDK", "OnResult", Json(new Dictionary<string, object> { ["resultCode"] = resultCode, ["platform"] = platform, ["expansion"] = expansion }));
+            SendLater("AlrelixSDK", "OnResult", MiniJSON.jsonEncode(new Dictionary<string, object> { ["resultCode"] = resultCode, ["platform"] = platform, ["expansion"] = expansion }));
 
         /// <summary>A signed-in channel user whose id is the platform and a short hash of this machine's id: the same on every run here.</summary>
         internal static string LoginResult(string platform)
         {
             byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(SystemInfo.deviceUniqueIdentifier ?? string.Empty));
             string sid = platform + "_" + Convert.ToHexString(hash, 0, 8).ToLowerInvariant();
-            return Json(new Dictionary<string, object> { ["sid"] = sid, ["channel"] = "0", ["platform"] = platform, ["expansion"] = "" });
+            return MiniJSON.jsonEncode(new Dictionary<string, object> { ["sid"] = sid, ["channel"] = "0", ["platform"] = platform, ["expansion"] = "" });
         }
-
-        static string Json(Dictionary<string, object> values) => JsonSerializer.Serialize(values, s_json);
 
         /// <summary>As UnitySendMessage: the named active object's method that takes the string, on the next frame.</summary>
         static void SendLater(string objectName, string methodName, string message)
@@ -151,13 +144,7 @@ namespace UnityEngine.StandIn
         static IEnumerator Send(GameObject receiver, string methodName, string message)
         {
             yield return null;
-            foreach (var mb in receiver.GetComponents<MonoBehaviour>())
-            {
-                var m = mb.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
-                if (m == null) continue;
-                try { m.Invoke(mb, new object[] { message }); }
-                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-            }
+            receiver.SendMessage(methodName, message);
         }
     }
 }

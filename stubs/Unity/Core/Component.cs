@@ -97,23 +97,23 @@ namespace UnityEngine.StandIn
     /// <summary>Finds message methods (any access, declared anywhere up the class chain) and calls them.</summary>
     internal static class Messages
     {
-        static readonly Dictionary<(Type, string), MethodInfo> s_cache = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, Type), MethodInfo> s_cache = new Dictionary<(Type, string, Type), MethodInfo>();
 
-        /// <summary>The most derived parameterless method of that name, or null; cached per type.</summary>
-        static MethodInfo Find(Type type, string name)
+        /// <summary>The most derived method of that name that takes nothing (arg null) or one arg, or null; cached per type.</summary>
+        static MethodInfo Find(Type type, string name, Type arg)
         {
-            if (s_cache.TryGetValue((type, name), out var found)) return found;
+            if (s_cache.TryGetValue((type, name, arg), out var found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
-                found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-            return s_cache[(type, name)] = found;
+                found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, arg == null ? Type.EmptyTypes : new[] { arg }, null);
+            return s_cache[(type, name, arg)] = found;
         }
 
-        /// <summary>Calls the parameterless method if the behaviour has one; an exception is logged and goes no further, as in Unity.</summary>
-        public static bool Send(MonoBehaviour mb, string name)
+        /// <summary>Calls the method if the behaviour has one; an exception is logged and goes no further, as in Unity.</summary>
+        public static bool Send(MonoBehaviour mb, string name, object arg = null)
         {
-            var m = Find(mb.GetType(), name);
+            var m = Find(mb.GetType(), name, arg?.GetType());
             if (m == null) return false;
-            try { m.Invoke(mb, null); }
+            try { m.Invoke(mb, arg == null ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (Exception e) { Debug.LogException(e); }
             return true;

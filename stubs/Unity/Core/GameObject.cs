@@ -107,13 +107,13 @@ namespace UnityEngine
             return found;
         }
 
-        /// <summary>Calls the named parameterless method (any access) on every MonoBehaviour of this active object.</summary>
-        public void SendMessage(string methodName)
+        /// <summary>Calls the named method (any access), parameterless or taking value, on every MonoBehaviour of this active object.</summary>
+        public void SendMessage(string methodName, object value = null)
         {
             if (!activeInHierarchy) return;
             bool received = false;
             foreach (var c in Components.ToArray())
-                if (c is MonoBehaviour mb && mb) received |= Messages.Send(mb, methodName);
+                if (c is MonoBehaviour mb && mb) received |= Messages.Send(mb, methodName, value);
             if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver on '" + name + "'");
         }
 
