@@ -119,7 +119,7 @@ namespace Common.Audio
         {
             _bgmVolume = volume;
             // The new volume is applied at once only while the music is playing; otherwise it
-            // takes effect on the next load through OnBgmLoad.
+            // takes effect when the music next starts (OnBgmLoad, DisableBgm).
             if (_bgm.isPlaying)
                 _bgm.volume = volume;
         }
@@ -142,7 +142,7 @@ namespace Common.Audio
                 // enabled source.
                 _bgm.enabled = !flag;
                 if (!_bgm.isPlaying)
-                    PlayBgm(_bgm.clip, _bgm.volume);
+                    PlayBgm(_bgm.clip, _bgmVolume);
             }
             else
             {

@@ -36,7 +36,7 @@ namespace Common.OSS
             ///< 加载
             ResLoader.LoadTxt(sb.ToString(), (string text) =>
             {
-                var dict = Json.Deserialize(text) as Dictionary<string, object>;
+                var dict = Json.Deserialize(text) as Dictionary<string, object> ?? new Dictionary<string, object>();
                 int code = RET_CODE_ERROR;
                 string msg = string.Empty;
                 if (dict.ContainsKey("return_code"))
@@ -99,7 +99,7 @@ namespace Common.OSS
             sb.Append(url).Append("?user=").Append(SysUtil.UrlEncode(uname)).Append("&pwd=").Append(SysUtil.UrlEncode(pwd)).Append("&timestamp=").Append(ts).Append("&sign=").Append(sign);
             ResLoader.LoadTxt(sb.ToString(), (string text) =>
             {
-                var dict = Json.Deserialize(text) as Dictionary<string, object>;
+                var dict = Json.Deserialize(text) as Dictionary<string, object> ?? new Dictionary<string, object>();
                 int code = RET_CODE_ERROR;
                 string msg = string.Empty;
                 if (dict.ContainsKey("return_code"))
@@ -160,12 +160,16 @@ namespace Common.OSS
             sb.Append(url).Append("?user=").Append(SysUtil.UrlEncode(uname)).Append("&pwd=").Append(SysUtil.UrlEncode(pwd)).Append("&newpwd=").Append(SysUtil.UrlEncode(newPwd)).Append("&timestamp=").Append(ts).Append("&sign=").Append(sign);
             ResLoader.LoadTxt(sb.ToString(), (string text) =>
             {
-                var dict = Json.Deserialize(text) as Dictionary<string, object>;
+                var dict = Json.Deserialize(text) as Dictionary<string, object> ?? new Dictionary<string, object>();
                 int code = RET_CODE_ERROR;
                 string msg = string.Empty;
                 if (dict.ContainsKey("return_code"))
                 {
                     code = (int)dict["return_code"];
+                }
+                if (dict.ContainsKey("return_msg"))
+                {
+                    msg = (string)dict["return_msg"];
                 }
                 switch (code)
                 {

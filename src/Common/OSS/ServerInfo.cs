@@ -101,8 +101,7 @@ namespace Common.OSS
 			Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("server_id", _id);
             dict.Add("server_name", _name);
-            // Throws NullReferenceException when the reply had no server_ip.
-            dict.Add("server_ip", _ip.ToString());
+            dict.Add("server_ip", _ip);
             dict.Add("server_domain", _domain);
             dict.Add("server_port", _port.ToString());
             dict.Add("server_memo", _desc);

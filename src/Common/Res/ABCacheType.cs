@@ -10,7 +10,5 @@ namespace Common.Res
         NO_CACHE = 0,
 		TEMP_CACHE = 1,
         ALWAYS_CACHE = 2,
-        // Not cached: unloaded right after onLoaded, so a new version is read next time.
-        ALWAYS_ALLOW_NEW_VERSION = 3,
 	}
 }

@@ -204,7 +204,7 @@ namespace Common.Res
                 }
                 // Uncached bundles are unloaded right after onLoaded returns, with loaded assets
                 // kept, so callers must load what they need inside the callback.
-                if (cacheType == ABCacheType.ALWAYS_ALLOW_NEW_VERSION)
+                if (cacheType == ABCacheType.NO_CACHE)
                 {
                     bundle.Unload(false);
                 }
@@ -253,6 +253,7 @@ namespace Common.Res
                 // asset from the same bundle downloads it again.
                 ab.Unload(false);
             }
+            www.Dispose();
             if (objLoaded != null)
             {
                 // A failed load is never cached; every later request retries it.

@@ -320,7 +320,10 @@ namespace Common.Net.Gemini
     						// silently.
     						if (_lastRequest != null && _lastRequest.SeqID == msg.SeqID)
     						{
-
+                                // Cleared before the reply is read, so neither a bad reply nor a
+                                // throwing callback keeps Call from accepting a new request.
+                                GeminiRequest req = _lastRequest;
+                                _lastRequest = null;
                                 List<object> respInfo = (List<object>)obj[0];
                                 // The error code is expected as a boxed long in the first slot of
                                 // obj[0]; 0 means success.
@@ -328,23 +331,19 @@ namespace Common.Net.Gemini
                                 if (errno == 0)
                                 {
                                     object objret = obj[1];
-                                    if (_lastRequest.Callback != null)
+                                    if (req.Callback != null)
                                     {
-                                        _lastRequest.Callback((List<object>)objret);
+                                        req.Callback((List<object>)objret);
                                     }
                                 }
                                 else
                                 {
                                     Logger.Error("receive msg error, seq id = {0}, reasion = {1}", msg.SeqID, respInfo[0]);
-                                    if (null != _lastRequest.OnError)
+                                    if (null != req.OnError)
                                     {
-                                        _lastRequest.OnError(errno);
+                                        req.OnError(errno);
                                     }
                                 }
-
-                                // Cleared after success or error, which lets Call accept a new
-                                // request.
-                                _lastRequest = null;
                             }
                             break;
                         }
@@ -472,8 +471,7 @@ namespace Common.Net.Gemini
         public void OnException(SocketException se)
         {
             Logger.Exception(se.Message, se);
-            // Closes without clearing queues or buffers, unlike Disconnect().
-            _sockConn.Disconnect(false);
+            Disconnect();
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Common.Net.Gemini
 			public string SerializeValue (object obj)
 			{
 				byte[] buffer = _SerializeBytes (obj);
-				return Encoding.Default.GetString (buffer);
+				return Encoding.GetEncoding ("iso-8859-1").GetString (buffer);
 			}
 
 			void _pack_nil ()
@@ -152,6 +152,14 @@ namespace Common.Net.Gemini
 				} else {
 					_pack_byte (0xcb); //float 64
 				}
+				Array.Reverse (buffer);
+				stream.Write (buffer, 0, buffer.Length);
+			}
+
+			void _pack_double (double d)
+			{
+				byte[] buffer = BitConverter.GetBytes (d);
+				_pack_byte (0xcb); //float 64
 				Array.Reverse (buffer);
 				stream.Write (buffer, 0, buffer.Length);
 			}
@@ -305,6 +313,8 @@ namespace Common.Net.Gemini
 					_pack_string (o.ToString ());
 				} else if (o is float) {
 					_pack_float ((float)o);
+				} else if (o is double) {
+					_pack_double ((double)o);
 				} else if (o is int) {
 					_pack_long ((int)o);
 				} else if (o is long) {
@@ -384,7 +394,7 @@ namespace Common.Net.Gemini
 
 			object DeSerializeValue (string stream)
 			{
-				mStream = Encoding.Default.GetBytes (stream);
+				mStream = Encoding.GetEncoding ("iso-8859-1").GetBytes (stream);
 				mOffset = 0;
 				return _unpackb ();
 			}
@@ -488,7 +498,7 @@ namespace Common.Net.Gemini
 					throw new MessagePackException (string.Format ("[ _unpack_binary ]logic error, not string. code:{0}, offset:{1}.", code, mOffset));
 				}
 
-				ext = new Ext (readBytes (1) [0], readBytes (count));
+				ext = new Ext (readBytes (1) [0], readBytes (count, false));
 
 				return ext;
 			}

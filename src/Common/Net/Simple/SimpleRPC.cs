@@ -340,16 +340,18 @@ namespace Common.Net.Simple
             }
             while (_sendQueue.Count > 0)
             {
-                Packet packet = _sendQueue.Dequeue();
+                Packet packet = _sendQueue.Peek();
                 // encrypt it
                 if (_encryptKey != null)
                 {
                     packet = new Packet(EncryptHelper.EncryptDES(packet.Buffer, _encryptKey));
                 }
-                if (packet.Size + _sendSize > SEND_BUFF_SIZE)
+                // a packet that does not fit stays queued for a later OnSend
+                if (packet.Size + 4 + _sendSize > SEND_BUFF_SIZE)
                 {
                     break;
                 }
+                _sendQueue.Dequeue();
                 int size = packet.Size;
                 // add size prefix
                 Array.Copy(BitConverter.GetBytes((Int32)size), 0, _sendBuffer, _sendSize, 4);
@@ -379,7 +381,7 @@ namespace Common.Net.Simple
         public void OnException(SocketException se)
         {
             Log.Logger.Exception(se.Message, se);
-            _sockConn.Disconnect();
+            Disconnect();
         }
     }
 }
