@@ -76,9 +76,7 @@ namespace Common.OSS
             ResLoader.LoadTxt(sb.ToString(),
             (text) =>
             {
-                // The cast assumes the body is a JSON object; other bodies make the cast or the
-                // ContainsKey calls throw, and the error callback is not reached.
-                var dic = (Dictionary<string, object>)Json.Deserialize(text);
+                var dic = Json.Deserialize(text) as Dictionary<string, object> ?? new Dictionary<string, object>();
                 // -99999 marks a missing return_code and lands in the default branch; it is also
                 // the code used for transport failures.
                 int code = -99999;
@@ -154,7 +152,7 @@ namespace Common.OSS
             ResLoader.LoadTxt(sb.ToString(),
             (text) =>
             {
-                var dic = (Dictionary<string, object>)Json.Deserialize(text);
+                var dic = Json.Deserialize(text) as Dictionary<string, object> ?? new Dictionary<string, object>();
                 int code = -99999;
                 string msg = string.Empty;
                 if (dic.ContainsKey("return_code")) code = (int)dic["return_code"];
@@ -207,7 +205,7 @@ namespace Common.OSS
             ResLoader.LoadTxt(sb.ToString(),
             (text) =>
             {
-                var dic = (Dictionary<string, object>)Json.Deserialize(text);
+                var dic = Json.Deserialize(text) as Dictionary<string, object> ?? new Dictionary<string, object>();
                 int code = -99999;
                 string msg = string.Empty;
                 if (dic.ContainsKey("return_code")) code = (int)dic["return_code"];
@@ -258,7 +256,7 @@ namespace Common.OSS
             ResLoader.LoadTxt(sb.ToString(),
             (text) =>
             {
-                var dic = (Dictionary<string, object>)Json.Deserialize(text);
+                var dic = Json.Deserialize(text) as Dictionary<string, object> ?? new Dictionary<string, object>();
                 int code = -99999;
                 string msg = string.Empty;
                 if (dic.ContainsKey("return_code")) code = (int)dic["return_code"];
@@ -309,7 +307,7 @@ namespace Common.OSS
             ResLoader.LoadTxt(sb.ToString(),
             (text) =>
             {
-                var dic = (Dictionary<string, object>)Json.Deserialize(text);
+                var dic = Json.Deserialize(text) as Dictionary<string, object> ?? new Dictionary<string, object>();
                 int code = -99999;
                 string msg = string.Empty;
                 if (dic.ContainsKey("return_code")) code = (int)dic["return_code"];
