@@ -146,15 +146,15 @@ namespace Game
                                 case "cancelPlayWithError":
                                 case "showVideoADError":
                                     App.RPC.Send(11045, (short)104, adsType);
+                                    onError();
                                     break;
 
                                 default:
                                     break;
                             }
                         };
-                        // A throw from ShowVideoAd reports an error and calls onError but leaves
-                        // pass false, so the loop moves on to the next network; if no other plays,
-                        // onError is called a second time below.
+                        // A throw from ShowVideoAd reports an error and leaves pass false, so the
+                        // loop moves on to the next network; if no other plays, onError runs below.
                         try
                         {
                             App.RPC.Send(11045, (short)101, adsType);
@@ -165,7 +165,6 @@ namespace Game
                         {
                             Logger.Exception(e.Message, e);
                             App.RPC.Send(11045, (short)104, adsType);
-                            onError();
                         }
                         break;
                     case AdsDef.UnityAds:

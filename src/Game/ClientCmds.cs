@@ -155,26 +155,24 @@ namespace Game
                 App.Instance.ErrorTip.Show(ErrorConfig.Dic[errorCode].Value);
             }
             
-            // These codes are failure replies to social actions. The same refresh helpers used for
-            // success run with the opposite flag, so the displayed follow and black state falls
-            // back to the state before the request.
+            // These codes are the "done" replies to social actions (ErrorConfig); the "failed"
+            // replies, one above each, only show their tip above.
             switch (errorCode)
             {
-                case 201://追踪失败
+                case 201://追踪成功
                     OnFollowedSuccess(false);
                     break;
-                case 203://屏蔽失败
+                case 203://屏蔽成功
                     OnBlackSuccess(false);
                     break;
-                // A failed like still runs the like refresh, which adds one to the shown like
-                // count on the info panel.
-                case 205://点赞失败
+                // A like adds one to the shown like count on the info panel.
+                case 205://点赞成功
                     OnLikeSuccess();
                     break;
-                case 207://取消追踪失败
+                case 207://取消追踪成功
                     OnFollowedSuccess(true);
                     break;
-                case 209://取消屏蔽失败
+                case 209://取消屏蔽成功
                     OnBlackSuccess(true);
                     break;
             }

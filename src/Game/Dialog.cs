@@ -66,8 +66,8 @@ namespace Game
         }
 
         /// <summary>
-        /// The text and handlers are applied only after the open tween finishes, so the box appears
-        /// empty while it scales in. With deActiveOnOK false the caller must hide it.
+        /// The text, buttons and handlers are applied only after the open tween finishes, so the box
+        /// appears empty while it scales in. With deActiveOnOK false the caller must hide it.
         /// </summary>
         public void ShowOK(string desc, Action onOK = null, bool deActiveOnOK = true)
         {
@@ -75,6 +75,10 @@ namespace Game
             gameObject.SetActive(true);
             gameObject.transform.SetAsLastSibling();
             _textDesc.text = string.Empty;
+            // The buttons of an earlier prompt stay hidden while this one scales in.
+            _btnOK.gameObject.SetActive(false);
+            _btnYes.gameObject.SetActive(false);
+            _btnNo.gameObject.SetActive(false);
             GameTools.TweenScale(gameObject, true, (go) =>
             {
                 _textDesc.text = desc;
@@ -109,6 +113,10 @@ namespace Game
             gameObject.SetActive(true);
             gameObject.transform.SetAsLastSibling();
             _textDesc.text = string.Empty;
+            // The buttons of an earlier prompt stay hidden while this one scales in.
+            _btnOK.gameObject.SetActive(false);
+            _btnYes.gameObject.SetActive(false);
+            _btnNo.gameObject.SetActive(false);
             GameTools.TweenScale(gameObject, true, (go) =>
             {
                 _textDesc.text = desc;

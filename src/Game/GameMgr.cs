@@ -217,9 +217,8 @@ namespace Game
         /// <returns>网格一维数据的索引</returns>
         public int GetZoomIdx(Vector3 pos)
         {
-            int x = (int)(pos.x/(0.01f)) % _gridWidth;
-            int y = (int)(pos.y/0.01f) % _gridHeight;
-            return x + y*_gridWidth;
+            var gridIdx = GetGridIdx(pos);
+            return gridIdx.Key + gridIdx.Value*_gridWidth;
         }
 
         /// <summary>
@@ -553,10 +552,10 @@ namespace Game
             var newFoodIDSet = new HashSet<int>();
             for (int i = 0; i < foods.Length; i++)
             {
-                if (!foodIDSet.Contains(foods[i].Uid))
+                // A food already tracked, in this cell or another, is kept rather than made again.
+                if (!_gameFoodDic.ContainsKey(foods[i].Uid))
                 {
                     Food food = Food.CreateFood(foods[i]);
-                    // Dictionary.Add throws if this id is already tracked in some other cell.
                     _gameFoodDic.Add(food.FoodID, food);
                     var gridIdx = GetGridIdx(food.Pos);
                     // The cell is trusted as sent by the server; a cell that differs from the
@@ -571,9 +570,10 @@ namespace Game
                 newFoodIDSet.Add(foods[i].Uid);
             }
 
+            // FoodRemove clears the computed cell only, so this cell may still hold a removed id.
             foreach (int foodId in foodIDSet)
             {
-                if (!newFoodIDSet.Contains(foodId))
+                if (!newFoodIDSet.Contains(foodId) && _gameFoodDic.ContainsKey(foodId))
                 {
                     _gameFoodDic[foodId].Destroy();
 

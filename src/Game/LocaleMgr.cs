@@ -56,7 +56,7 @@ namespace Game
                         return _twDic[input].Replace("\\n", "\n");
                     }
                     else {
-                        return input;
+                        return input.Replace("\\n", "\n");
                     }
 
                 default:

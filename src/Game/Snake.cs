@@ -147,14 +147,13 @@ namespace Game
             }
             textMesh.text = achStr + str + name;
 
-            // The error is only logged. The dictionary lookup below still throws when the skin id
-            // is unknown.
+            // An unknown skin id is logged and the name is drawn white, as its nodes are.
             if (!SkinConfig.Dic.ContainsKey(SkinID))
             {
                 Common.Log.Logger.Error("invalid skinID, id=" + skinID);
             }
-            var skinConf = SkinConfig.Dic[SkinID];
-            textMesh.color = new Color32((byte)skinConf.TextColor[0], (byte)skinConf.TextColor[1], (byte)skinConf.TextColor[2], 255);
+            var skinConf = SkinConfig.Dic.ContainsKey(SkinID) ? SkinConfig.Dic[SkinID] : null;
+            textMesh.color = skinConf != null ? new Color32((byte)skinConf.TextColor[0], (byte)skinConf.TextColor[1], (byte)skinConf.TextColor[2], 255) : new Color32(255, 255, 255, 255);
             textMesh.anchor = TextAnchor.MiddleCenter;
 
             _buffList.Clear();

@@ -141,9 +141,9 @@ namespace Game
                 _obj.layer = Parent.layer;
                 _obj.transform.SetParent(Parent.transform);
                 _lightObj = _obj.transform.FindChild("Light").gameObject;
-                // The object stays hidden until its skin sprite arrives, so the default prefab
-                // image is never shown.
-                _obj.SetActive(false);
+                // The object stays hidden until its skin sprite arrives; a skin the tables lack
+                // shows the prefab's own image in white at once.
+                _obj.SetActive(_skinConf == null);
 
                 var sr = _obj.GetComponent<SpriteRenderer>();
                 sr.sortingOrder = -_id;
@@ -176,6 +176,11 @@ namespace Game
                             _obj.SetActive(true);
                         }
                     }, null);
+                }
+                else
+                {
+                    // A pooled object may still hold the sprite of the skin it last wore.
+                    sr.sprite = obj.GetComponent<SpriteRenderer>().sprite;
                 }
                 
                 // Applies the position, scale and rotation that were set before the object existed

@@ -104,6 +104,18 @@ public class OnlineMatchTests
     static bool Selected(GameHost g, string list, int k) => g.Find(list).transform.GetChild(k).Find("Select").gameObject.activeSelf;
 
     [Fact]
+    public void ASnakeOfASkinTheTablesLackIsDrawnWithTheWhiteFallback()
+    {
+        using var g = Hall();
+        lock (g.Servers.State) foreach (var p in g.Servers.State.Players.Values.Where(p => p.Pid == "Robot")) p.SkinId = 99;
+        Enter(g, "PVP", "PvpMode/PVPGroup/PVP", 4);
+        g.Until(() => App.Game.Snakes.Count == MatchOf(g).Snakes.Count, 10);
+        var robot = App.Game.Snakes.First(s => s != App.Game.SelfSnake);
+        g.Until(() => robot.HeadNode.Obj && robot.HeadNode.Obj.activeSelf, 10);
+        Assert.Equal(Color.white, robot.Obj.transform.Find("name").GetComponent<TextMesh>().color);
+    }
+
+    [Fact]
     public void CarryingAnItemIntoAModeAndCancellingIt()
     {
         using var g = Hall(1, (1, 5), (2, 3));
