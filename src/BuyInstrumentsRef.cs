@@ -23,6 +23,8 @@ public class BuyInstrumentsRef : MonoBehaviour
     private int Count;
     
     private ButtonState btnState = ButtonState.BTN_UP;
+    // The button whose hold has just stepped the count; the click that ends that hold steps nothing.
+    private ButtonState heldBtn = ButtonState.BTN_UP;
     private Game.InstrumentConfig _config;
     private int changeDis;
     private float lastPresstime;
@@ -59,7 +61,7 @@ public class BuyInstrumentsRef : MonoBehaviour
         Button btnAdd = instrumentObj.transform.FindChild("AddBtn").GetComponent<Button>();
         
         if (unityAction1 == null)
-            unityAction1 = new UnityAction(delegate { AddCount(1); UpdateCount(); });
+            unityAction1 = new UnityAction(delegate { if (heldBtn != ButtonState.ADD_BTN_DOWN) AddCount(1); heldBtn = ButtonState.BTN_UP; UpdateCount(); });
 
         btnAdd.onClick.AddListener(unityAction1);
         
@@ -70,7 +72,7 @@ public class BuyInstrumentsRef : MonoBehaviour
         UnityAction unityAction2 = null;
         Button btnDes = instrumentObj.transform.FindChild("DesBtn").GetComponent<Button>();
         if (unityAction2 == null)
-            unityAction2 = new UnityAction(delegate { DesCount(1); UpdateCount(); });
+            unityAction2 = new UnityAction(delegate { if (heldBtn != ButtonState.DES_BTN_DOWN) DesCount(1); heldBtn = ButtonState.BTN_UP; UpdateCount(); });
 
         btnDes.onClick.AddListener(unityAction2);
 
@@ -203,6 +205,7 @@ public class BuyInstrumentsRef : MonoBehaviour
     }
     public void OnPointerUp(GameObject gameData)
     {
+        heldBtn = changeDis > 0 ? btnState : ButtonState.BTN_UP;
         // Resetting changeDis restarts the slow repeat phase on the next hold.
         changeDis = 0;
         btnState = ButtonState.BTN_UP;

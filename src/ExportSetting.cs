@@ -63,8 +63,14 @@ public class ExportSetting : ScriptableObject
                 s_instance = Resources.Load(ExportSettingAssetName) as ExportSetting;
                 if (s_instance == null)
                 {
-                    // If not found, autocreate the asset object.
+                    // If not found, autocreate the asset object; in the editor it is saved as the
+                    // Resources asset, so edited settings outlive a reload.
                     s_instance = CreateInstance<ExportSetting>();
+#if UNITY_EDITOR
+                    if (!AssetDatabase.IsValidFolder("Assets/" + ExportSettingAssetPath))
+                        AssetDatabase.CreateFolder("Assets", ExportSettingAssetPath);
+                    AssetDatabase.CreateAsset(s_instance, "Assets/" + ExportSettingAssetPath + "/" + ExportSettingAssetName + ExportSettingsAssetExtension);
+#endif
                 }
             }
             return s_instance;

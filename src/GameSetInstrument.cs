@@ -86,6 +86,10 @@ public class GameSetInstrument : MonoBehaviour
     public void SetCount(int count)
     {
         this.CurCount = count;
+        if (m_config != null)
+        {
+            updateInsCount();
+        }
         if (CurCount <= 0)
         {
             DisableSkill();

@@ -156,9 +156,9 @@ public class ScrollLoopFitter : MonoBehaviour {
 
 			node = node.Next;
 			idx ++;
-			// Stops once every pooled cell has been laid out, so the loop below only runs on
+			// Stops once ShowRows*ShowCols cells have been laid out, so the loop below only runs on
 			// leftover nodes.
-			if(idx >= _elems.Count){
+			if(idx >= count){
 				break;
 			}
 
