@@ -192,6 +192,7 @@ public class BuyInstrumentsRef : MonoBehaviour
     /// </summary>
     public void OnPointerDown(GameObject gameData, Vector2 v)
     {
+        heldBtn = ButtonState.BTN_UP;
         if (gameData.name == "AddBtn")
         {
             btnState = ButtonState.ADD_BTN_DOWN;
