@@ -282,7 +282,7 @@ namespace Game
 			_textMoney.text = _awardMoney.ToString();
 
 			//全体展示 全体模式或者检测当前是否为团队模式
-			bool show = (App.Game.MapConf.GameType==1 && App.Game.MapConf.SubType!=0 );
+			bool show = (App.Game.MapConf != null && App.Game.MapConf.GameType==1 && App.Game.MapConf.SubType!=0 );
 
 			_transTeamAward.gameObject.SetActive(show);
 			_textTeamRank.gameObject.SetActive(show);
@@ -390,6 +390,9 @@ namespace Game
 			// bundle.
 			ResLoader.LoadRes<Sprite>(iconName + "_" + App.LangTag, ResPath.GetResUrl(UITexABs.AB_MATCH_RESULT), (sp) =>
 				{
+					// A later refresh may have hidden this row or given it another badge.
+					if (idx >= _killTips.Count || _killTips[idx].Key != pair.Key)
+						return;
 					trans.FindChild("Image").GetComponent<Image>().sprite = sp;
 					trans.gameObject.SetActive(true);
 				});

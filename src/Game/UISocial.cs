@@ -212,16 +212,16 @@ namespace Game
             // An icon ID missing from SkinConfig leaves the icon hidden instead of throwing.
             SkinConfig sc = SkinConfig.Dic.ContainsKey(data.IconID) ? SkinConfig.Dic[data.IconID] : null;
             // The icon is hidden until the async load finishes, so a reused slot does not show the
-            // previous player's head. A late callback from an earlier load can still set its
-            // sprite.
+            // previous player's head; a late callback from an earlier load is ignored.
             elem.icon.enabled = false;
+            elem.iconID = data.IconID;
             // The scale is set before SetNativeSize, so the native-size head is drawn at 28%.
             elem.icon.transform.localScale = new Vector3(0.28f, 0.28f, 1);
             if (sc != null)
             {
                 ResLoader.LoadRes<Sprite>(sc.Head, ResPath.GetResUrl("sprites/snake/" + sc.Bundle), (sp) =>
                 {
-                    if (sp)
+                    if (sp && elem.iconID == data.IconID)
                     {
                         elem.icon.sprite = sp;
                         elem.icon.enabled = true;
@@ -315,6 +315,7 @@ namespace Game
             public Text state;
             public Text distance;
             public Button btnGame;
+            public int iconID;
             private bool _isActive = false;
             public bool IsActive { get { return _isActive; } }
             public void SetActive(bool b)

@@ -182,8 +182,8 @@ namespace Game
                     // turned into real line breaks here.
                     string strFormat = ClientTextConfig.Dic[215].Value.Replace(@"\n", "\n");
                     // Builds a rich-text color tag from the first three TextColor entries, written
-                    // in hex, followed by ff for full alpha.
-                    string skinNameTxt = string.Format("<color=#{0:x00}{1:x00}{2:x00}ff>[{3}]</color>", conf.TextColor[0], conf.TextColor[1], conf.TextColor[2], conf.Desc);
+                    // as two hex digits each, followed by ff for full alpha.
+                    string skinNameTxt = string.Format("<color=#{0:x2}{1:x2}{2:x2}ff>[{3}]</color>", conf.TextColor[0], conf.TextColor[1], conf.TextColor[2], conf.Desc);
                     App.Instance.Dialog.ShowYesNo(string.Format(strFormat, conf.Price, skinNameTxt), () =>
                     {
                         App.RPC.Send(11109, conf.Id);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Common.Res;
@@ -8,6 +9,8 @@ namespace Game
 	{
         // for my change
         private static Sprite[] s_genderSprites = new Sprite[3]; 
+        // The icon last asked for on each image, so a slower earlier load cannot overwrite it.
+        private static Dictionary<Image, int> s_iconIDs = new Dictionary<Image, int>();
         /// <summary>
         /// Loads run asynchronously into slots 0-2, and the slot order must match the Gender values
         /// used as indexes. Filled slots are skipped, but a load still in progress can be requested
@@ -48,9 +51,10 @@ namespace Game
             // Hidden first, so an unknown iconID or a failed load leaves the image hidden rather
             // than showing the old sprite.
             image.enabled = false;
+            s_iconIDs[image] = iconID;
             if (item != null) {
                 ResLoader.LoadRes<Sprite>(item.Head, ResPath.GetResUrl("sprites/snake/" + item.Bundle), (Sprite sp) => {
-                    if (sp) {
+                    if (sp && s_iconIDs[image] == iconID) {
                         image.sprite = sp;
                         image.enabled = true;
                         if (setNativeSize) {

@@ -21,9 +21,10 @@ public class HallScreensTests
     static PlayerData LogIn(GameHost g, Action<PlayerData> prepare) =>
         g.GuestInHall(p => { p.NickName = "Tester"; prepare(p); }, closeNotice: false);
 
-    static void Confirm(GameHost g)
+    static void Confirm(GameHost g, string saying = "")
     {
         g.Until(() => g.Shown("Dialog/Text") is string t && t.Length > 2);
+        Assert.Contains(saying, g.Text("Dialog/Text"));
         g.Do("click Dialog/BtnYes");
     }
 
@@ -46,9 +47,10 @@ public class HallScreensTests
         Assert.Equal(3, p.SkinId);
         Assert.NotNull(g.Shown(Skins + "skinTmp/BtnChoose"));
 
-        // The shadow skin: 20 diamonds for 24 hours.
+        // The shadow skin: 20 diamonds for 24 hours; a colour channel under 16 keeps two hex digits.
+        SkinConfig.Dic[7].TextColor[1] = 8;
         g.Do($"click {Skins}skinTmp#7/BtnBuy");
-        Confirm(g);
+        Confirm(g, "<color=#a008beff>[暗影]</color>");
         g.Until(() => g.Shown(Skins + "skinTmp#7/BtnChoose") != null);
         Assert.Equal(50, p.Money);
         Assert.InRange(p.Skins[7] - State.Now, 24 * 3600 - 60, 24 * 3600);
@@ -151,13 +153,22 @@ public class HallScreensTests
     {
         using var g = GameHost.Start();
         var p = LogIn(g, p => { p.Grade = 3; p.MaxLength = 100; });
+        var players = g.Servers.State.Players.Values.ToList();
+        lock (g.Servers.State) players.ForEach(x => x.IconId = 1);
         Open(g, "Hall/SetLayout/Ranking", Rows + "Temp#6");
+        // Two lists asked for at once: the first list's slower icon on a row doesn't replace the second's.
+        g.Run(0.5f);
+        lock (g.Servers.State) players.First(x => x.NickName == "Mamba").IconId = 2;
+        g.Do("toggle Rank/Menus/TogHistory/MenuView/Viewport/Content/TogScore");
+        g.Do("toggle Rank/Menus/TogHistory/MenuView/Viewport/Content/TogLen");
+        g.Run(1);
+        var icon = g.Find("Rank/ScrollView/Viewport/Content").GetComponentsInChildren<RankTempRef>(false).First(r => r.Name.text == "Tester").IconImg;
+        Assert.Equal(SkinConfig.Dic[1].Head, icon.sprite.name);
         var kinds = new (string toggle, int title, Func<PlayerData, long> value)[]
         {
             // One kind of each layout: a grade column and a time column.
             ("TogLen", 84, x => x.MaxLength), ("TogScore", 85, x => x.TotalScore),
         };
-        var players = g.Servers.State.Players.Values.ToList();
         foreach (string period in new[] { "TogHistory", "TogWeek", "TogDaily" })
         {
             if (period != "TogHistory") g.Do("toggle Rank/Menus/" + period);
