@@ -58,6 +58,7 @@ public class OfflineGameTests
         Assert.Equal(self.Length + "(0/0)", host.Text("Game/RankBoard/ShowAll/RankSelf/Length"));
         Assert.False(host.Active("Game/InstrumentList/Instruments"));
         // The snakes wear their skins, and the food in view has its sprite.
+        host.Until(() => self.HeadNode.Obj && App.Game.Foos.Any(f => f.Obj && f.Obj.activeSelf), 5);
         var head = self.HeadNode.Obj;
         Assert.True(head.activeSelf);
         Assert.Equal(SkinConfig.Dic[self.SkinID].Head, head.GetComponent<SpriteRenderer>().sprite.name);
