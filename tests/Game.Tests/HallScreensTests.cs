@@ -161,9 +161,10 @@ public class HallScreensTests
         lock (g.Servers.State) players.First(x => x.NickName == "Mamba").IconId = 2;
         g.Do("toggle Rank/Menus/TogHistory/MenuView/Viewport/Content/TogScore");
         g.Do("toggle Rank/Menus/TogHistory/MenuView/Viewport/Content/TogLen");
-        g.Run(1);
-        var icon = g.Find("Rank/ScrollView/Viewport/Content").GetComponentsInChildren<RankTempRef>(false).First(r => r.Name.text == "Tester").IconImg;
-        Assert.Equal(SkinConfig.Dic[1].Head, icon.sprite.name);
+        Image Icon() => g.Find("Rank/ScrollView/Viewport/Content").GetComponentsInChildren<RankTempRef>(false).FirstOrDefault(r => r.Name.text == "Tester")?.IconImg;
+        g.Until(() => Icon() is Image icon && icon.enabled);
+        g.Run(0.5f);
+        Assert.Equal(SkinConfig.Dic[1].Head, Icon().sprite.name);
         var kinds = new (string toggle, int title, Func<PlayerData, long> value)[]
         {
             // One kind of each layout: a grade column and a time column.
