@@ -52,7 +52,7 @@ namespace Common.Log
         /// </summary>
         public static void Exception(string msg,  Exception ex)
         {
-            string exMsg = "[EXCEPTION] " + "type: " + ex.GetType() + "\nmsg: " + ex.Message + "\nstack:\n" + ex.StackTrace;
+            string exMsg = HEAD_EXCEPTION + "type: " + ex.GetType() + "\nmsg: " + ex.Message + "\nstack:\n" + ex.StackTrace;
             if (ex.InnerException != null)
             {
                 exMsg += "\ninner exception:\ntype: " + ex.InnerException.GetType() + "\nmsg: " + ex.InnerException.Message + "\nstack:\n" + ex.InnerException.StackTrace;

@@ -451,7 +451,7 @@ namespace Common.Net.Gemini
 				Array.Copy (BigEndianHelper.GetBytes (msg.SeqID), 0, _sendBuffer, _sendSize + 1, 4);
 				Array.Copy (BigEndianHelper.GetBytes (msg.ContentLen), 0, _sendBuffer, _sendSize + 5, 4);
 				Array.Copy (msg.HashCode, 0, _sendBuffer, _sendSize + 9, 4);
-				Array.Copy (msg.Content, 0, _sendBuffer, _sendSize  + 13, msg.ContentLen);
+				Array.Copy (msg.Content, 0, _sendBuffer, _sendSize + GeminiMsg.REQ_HEADER_LEN, msg.ContentLen);
 				_sendSize += msg.TotalLen;
 			}
 
