@@ -354,13 +354,11 @@ namespace Common.Net.Gemini
 				if (n < 0 || n > mStream.Length - mOffset) {
 					throw new MessagePackException ("[ readValue ]Insufficien Data");
 				}
-				int t = mOffset + n;
-
 				byte[] value = new byte[n];
 				for (int i = 0; i < n; i++) {
 					value [i] = mStream [mOffset + i];
 				}
-				mOffset = t;
+				mOffset += n;
 
 				if (n > 1 && reverse == true && BitConverter.IsLittleEndian) {
 					Array.Reverse (value);

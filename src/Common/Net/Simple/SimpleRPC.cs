@@ -354,7 +354,7 @@ namespace Common.Net.Simple
                 _sendQueue.Dequeue();
                 int size = packet.Size;
                 // add size prefix
-                Array.Copy(BitConverter.GetBytes((Int32)size), 0, _sendBuffer, _sendSize, 4);
+                Array.Copy(BitConverter.GetBytes(size), 0, _sendBuffer, _sendSize, 4);
                 // rewind packet
                 packet.Rewind();
                 // copy to send buffer, note: don't override Size
