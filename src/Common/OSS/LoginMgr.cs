@@ -29,8 +29,8 @@ namespace Common.OSS
         public void Register(string url, string uname, string pwd, Action<string> onSuccess, Action<int> onError)
         {
             long ts = TimeUtil.GetTimestamp(DateTime.Now);
-            string s = string.Format("{0}{1}{2}", uname, ts, _key);
-            string sign = MD5HashGenerator.GenerateKeyFromString(s).Substring(2, 28);
+            string md5Original = string.Format("{0}{1}{2}", uname, ts, _key);
+            string sign = MD5HashGenerator.GenerateKeyFromString(md5Original).Substring(2, 28);
             StringBuilder sb = new StringBuilder();
             sb.Append(url).Append("?user=").Append(SysUtil.UrlEncode(uname)).Append("&pwd=").Append(SysUtil.UrlEncode(pwd)).Append("&timestamp=").Append(ts).Append("&sign=").Append(sign);
             ///< 加载
@@ -93,8 +93,8 @@ namespace Common.OSS
         public void Login(string url, string uname, string pwd, Action<string> onSuccess, Action<int> onError)
         {
             long ts = TimeUtil.GetTimestamp(DateTime.Now);
-            string s = string.Format("{0}{1}{2}", uname, ts, _key);
-            string sign = MD5HashGenerator.GenerateKeyFromString(s).Substring(2, 28);
+            string md5Original = string.Format("{0}{1}{2}", uname, ts, _key);
+            string sign = MD5HashGenerator.GenerateKeyFromString(md5Original).Substring(2, 28);
             StringBuilder sb = new StringBuilder();
             sb.Append(url).Append("?user=").Append(SysUtil.UrlEncode(uname)).Append("&pwd=").Append(SysUtil.UrlEncode(pwd)).Append("&timestamp=").Append(ts).Append("&sign=").Append(sign);
             ResLoader.LoadTxt(sb.ToString(), (string text) =>
@@ -154,8 +154,8 @@ namespace Common.OSS
         public void ChangePwd(string url, string uname, string pwd, string newPwd, Action onSuccess, Action<int> onError)
         {
             long ts = TimeUtil.GetTimestamp(DateTime.Now);
-            string s = string.Format("{0}{1}{2}", uname, ts, _key);
-            string sign = MD5HashGenerator.GenerateKeyFromString(s).Substring(2, 28);
+            string md5Original = string.Format("{0}{1}{2}", uname, ts, _key);
+            string sign = MD5HashGenerator.GenerateKeyFromString(md5Original).Substring(2, 28);
             StringBuilder sb = new StringBuilder();
             sb.Append(url).Append("?user=").Append(SysUtil.UrlEncode(uname)).Append("&pwd=").Append(SysUtil.UrlEncode(pwd)).Append("&newpwd=").Append(SysUtil.UrlEncode(newPwd)).Append("&timestamp=").Append(ts).Append("&sign=").Append(sign);
             ResLoader.LoadTxt(sb.ToString(), (string text) =>

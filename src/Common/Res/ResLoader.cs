@@ -286,8 +286,8 @@ namespace Common.Res
 
             foreach (var cache in _loadedObjDic)
             {
-                var tmp = cache.Key.Split('|');
-                if (!_commonAssetBundelDic.ContainsKey(tmp[0]))
+                var keyParts = cache.Key.Split('|');
+                if (!_commonAssetBundelDic.ContainsKey(keyParts[0]))
                 {
                     _removeObjList.Add(cache.Key);
                 }

@@ -298,12 +298,12 @@ namespace Common.Net.Simple
             _recvSize += bytesReceived;
             while (_recvSize >= 4)
             {
-                var sendLen = BitConverter.ToInt32(_recvBuffer, 0);
-                if (sendLen > RECV_BUFF_SIZE || sendLen < 0)
+                var packetLen = BitConverter.ToInt32(_recvBuffer, 0);
+                if (packetLen > RECV_BUFF_SIZE || packetLen < 0)
                 {
-                    throw new Exception("too huge package on receive, len=" + sendLen);
+                    throw new Exception("too huge package on receive, len=" + packetLen);
                 }
-                if (_recvSize < sendLen + 4)
+                if (_recvSize < packetLen + 4)
                 {
                     // Read so far, not enough to process this message.
                     break;
@@ -311,12 +311,12 @@ namespace Common.Net.Simple
                 byte[] data;
                 if (_encryptKey != null)
                 {
-                    data = EncryptHelper.DecryptDES(_recvBuffer, 4, sendLen, _encryptKey);
+                    data = EncryptHelper.DecryptDES(_recvBuffer, 4, packetLen, _encryptKey);
                 }
                 else
                 {
-                    data = new byte[sendLen];
-                    Array.Copy(_recvBuffer, 4, data, 0, sendLen);
+                    data = new byte[packetLen];
+                    Array.Copy(_recvBuffer, 4, data, 0, packetLen);
                 }
                 var packet = new Packet(data);
                 _recvQueue.Enqueue(packet);
@@ -324,10 +324,10 @@ namespace Common.Net.Simple
                 {
                     OnRecvEvent();
                 }
-                _recvSize -= sendLen + 4;
+                _recvSize -= packetLen + 4;
                 if (_recvSize > 0)
                 {
-                    Array.Copy(_recvBuffer, sendLen + 4, _recvBuffer, 0, _recvSize);
+                    Array.Copy(_recvBuffer, packetLen + 4, _recvBuffer, 0, _recvSize);
                 }
             }
         }
