@@ -141,7 +141,7 @@ namespace Game
 						// this config's id.
 						bt.onClick.RemoveAllListeners();
 						bt.onClick.AddListener(()=>{
-							App.RPC.Send(11116,new object[]{config.Id});
+							App.RPC.Send(ServerGSCmdsCodes.GETACHIEVEMENT,new object[]{config.Id});
 							_scrollFitter.Refresh();
 						});
 					}else{
@@ -183,7 +183,7 @@ namespace Game
 						var bt =achRef.AchievementBtn;
 						bt.onClick.RemoveAllListeners();
 						bt.onClick.AddListener(()=>{
-							App.RPC.Send(11116,new object[]{config.Id});
+							App.RPC.Send(ServerGSCmdsCodes.GETACHIEVEMENT,new object[]{config.Id});
 						});
 						achRef.SetComplete(false);
 					}else{
@@ -243,9 +243,9 @@ namespace Game
 						// Pressing the current title sends 0, clearing it; any other owned title
 						// is sent as its id.
 						if(desRef.des_state==DesignationTempRef.DesignationMode.Set){
-							App.RPC.Send(11115,new object[]{0});
+							App.RPC.Send(ServerGSCmdsCodes.SETDESIGNATION,new object[]{0});
 						}else{
-							App.RPC.Send(11115, new object[]{config.Id});
+							App.RPC.Send(ServerGSCmdsCodes.SETDESIGNATION, new object[]{config.Id});
 						}
 					});
 				}else{
@@ -433,9 +433,9 @@ namespace Game
 					desref.SelectBtn.onClick.RemoveAllListeners();
 					desref.SelectBtn.onClick.AddListener(()=>{
 						if(desref.des_state==DesignationTempRef.DesignationMode.Set){
-							App.RPC.Send(11115,new object[]{0});
+							App.RPC.Send(ServerGSCmdsCodes.SETDESIGNATION,new object[]{0});
 						}else{
-							App.RPC.Send(11115,new object[]{desref.DesId});
+							App.RPC.Send(ServerGSCmdsCodes.SETDESIGNATION,new object[]{desref.DesId});
 						}
 					});
 				}else{

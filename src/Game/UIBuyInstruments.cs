@@ -34,7 +34,7 @@ namespace Game
             _buyInstrumentRef.AddBuyListener((id, count, content) => {
                 // Asks the player to confirm before sending the purchase with id and count.
                 App.Instance.Dialog.ShowYesNo(content, () => {
-                    App.RPC.Send(11030, id, count);
+                    App.RPC.Send(ServerGSCmdsCodes.BUY_INSTRUMENTS, id, count);
                 });
             });
         }

@@ -45,7 +45,7 @@ namespace Game
                     int iconID = CreatePlayerConfig.Arr[0].RandIconIDs[i];
                     _gameIcons[i].onClick.AddListener(() =>
                     {
-                        App.RPC.Send(11106, iconID);
+                        App.RPC.Send(ServerGSCmdsCodes.SETICON, iconID);
                     });
                 }
             }

@@ -156,13 +156,13 @@ namespace Game
             _btnLvUp.onClick.AddListener(() => {
                 App.Audio.PlaySe("button", "audio/normal.bundle");
                 //请求提高等级
-                App.RPC.Send(11103, new object[] { "LvUp", "" });
+                App.RPC.Send(ServerGSCmdsCodes.GMCMD, new object[] { "LvUp", "" });
             });
 
             _btnLvDown.onClick.AddListener(() => {
                 App.Audio.PlaySe("button", "audio/normal.bundle");
                 //请求降低等级
-                App.RPC.Send(11103, new object[] { "LvDown", "" });
+                App.RPC.Send(ServerGSCmdsCodes.GMCMD, new object[] { "LvDown", "" });
             });
 
 
@@ -179,7 +179,7 @@ namespace Game
 
         private void GetInstrumentCount()
         {
-            App.RPC.Send(11034, new object[0]);
+            App.RPC.Send(ServerGSCmdsCodes.GET_TAKE_INSTRUMENTS, new object[0]);
         }
 
         public void ResetInstrumentCount()
@@ -311,7 +311,7 @@ namespace Game
                 // StartSkillCoolTime when the server confirms.
                 setInstrument.SetUseAction((int ins_id)=>{
                     App.Audio.PlaySe("button", "audio/normal.bundle");
-                    App.RPC.Send(11033, new object[] { ins_id });
+                    App.RPC.Send(ServerGSCmdsCodes.USE_INSTRUMENTS, new object[] { ins_id });
                 });
 
                 curCount++;
@@ -727,11 +727,11 @@ namespace Game
                 else
                     if (App.GameRPC.IsConnected)
                     {
-                        App.GameRPC.Send(11102, new object[] { true });
+                        App.GameRPC.Send(ServerGSCmdsCodes.SPEEDUP, new object[] { true });
                     }
                     else
                     {
-                        App.RPC.Send(11102, new object[] { true });
+                        App.RPC.Send(ServerGSCmdsCodes.SPEEDUP, new object[] { true });
                     }
             }
         }
@@ -751,11 +751,11 @@ namespace Game
                 else
                     if (App.GameRPC.IsConnected)
                     {
-                        App.GameRPC.Send(11102, new object[] { false });
+                        App.GameRPC.Send(ServerGSCmdsCodes.SPEEDUP, new object[] { false });
                     }
                     else
                     {
-                        App.RPC.Send(11102, new object[] { false });
+                        App.RPC.Send(ServerGSCmdsCodes.SPEEDUP, new object[] { false });
                     }
             }
         }

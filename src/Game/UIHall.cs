@@ -187,7 +187,7 @@ namespace Game
 				{
 					App.Game.Player.NickName = _inputName.text;
 
-					App.RPC.Send(11112, App.Game.Player.NickName);
+					App.RPC.Send(ServerGSCmdsCodes.SETNICKNAME, App.Game.Player.NickName);
 				}
 			});
 
@@ -344,10 +344,10 @@ namespace Game
 		        // whichever way it ends.
 		        AdsMgr.ShowAds(() =>
 		        {
-		            App.RPC.Send(11044, (short) 1);
+		            App.RPC.Send(ServerGSCmdsCodes.WATCH_AD_END, (short) 1);
 		        }, () =>
 		        {
-		            App.RPC.Send(11044, (short)1);
+		            App.RPC.Send(ServerGSCmdsCodes.WATCH_AD_END, (short)1);
 		        });
 		    });
 

@@ -289,9 +289,9 @@ namespace Game
                 // The game server connection is used when it is connected; otherwise the same
                 // command goes over the main RPC.
                 if (App.GameRPC.IsConnected)
-                    App.GameRPC.Send(11101, CmdUtils.GetVector2Wrap1E4(dir));
+                    App.GameRPC.Send(ServerGSCmdsCodes.CHANGEDIR, CmdUtils.GetVector2Wrap1E4(dir));
                 else
-				    App.RPC.Send(11101, CmdUtils.GetVector2Wrap1E4(dir));
+				    App.RPC.Send(ServerGSCmdsCodes.CHANGEDIR, CmdUtils.GetVector2Wrap1E4(dir));
 				_lastSendDir = dir;
 				_lastSendTime = Time.realtimeSinceStartup;
 				_lastMovePosNorm = _movePosNorm;

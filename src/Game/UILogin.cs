@@ -179,7 +179,7 @@ namespace Game
                 App.RPC.Disconnect();
                 App.RPC.TryConnectCall(info.Domain, info.Port, delegate() 
                 {
-                    App.RPC.Call(10001, SystemInfo.deviceUniqueIdentifier, "android", App.Instance.PlatformID);
+                    App.RPC.Call(ServerGWCmdsCodes.LOGIN_GUEST, SystemInfo.deviceUniqueIdentifier, "android", App.Instance.PlatformID);
                 });
             });
 
@@ -225,13 +225,13 @@ namespace Game
                         }
                         if (Binding)
                         {
-                            App.RPC.Call(10003, App.Game.Player.UID, platform, userId);
+                            App.RPC.Call(ServerGWCmdsCodes.BIND_ACCOUNT, App.Game.Player.UID, platform, userId);
                             return;
                         }
                         App.RPC.Disconnect();
                         App.RPC.TryConnectCall(si.Domain, si.Port, delegate
                         {
-                            App.RPC.Call(10002, platform, userId, "android", App.Instance.PlatformID);
+                            App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userId, "android", App.Instance.PlatformID);
                         });
                     };
                     QuickSDK.Instance.Login();
@@ -280,7 +280,7 @@ namespace Game
                 {
                     if (Binding)
                     {
-                        App.RPC.Call(10003, App.Game.Player.UID, "Alrelix", username);
+                        App.RPC.Call(ServerGWCmdsCodes.BIND_ACCOUNT, App.Game.Player.UID, "Alrelix", username);
                         return;
                     }
                     ServerInfo info = PlayerSetting.LastServerInfo;
@@ -289,7 +289,7 @@ namespace Game
                         App.RPC.Disconnect();
                         App.RPC.TryConnectCall(info.Domain, info.Port, delegate ()
                         {
-                            App.RPC.Call(10002, "Alrelix", username, "android", App.Instance.PlatformID);
+                            App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, "Alrelix", username, "android", App.Instance.PlatformID);
                         });
                     }
                 },delegate(int resCode)
@@ -527,7 +527,7 @@ namespace Game
                 }
                 if (Binding)
                 {
-                    App.RPC.Call(10003, App.Game.Player.UID, platform, userId);
+                    App.RPC.Call(ServerGWCmdsCodes.BIND_ACCOUNT, App.Game.Player.UID, platform, userId);
                 }
                 else
                 {
@@ -535,7 +535,7 @@ namespace Game
                     App.RPC.Disconnect();
                     App.RPC.TryConnectCall(info.Domain, info.Port, delegate()
                     {
-                        App.RPC.Call(10002, platform, userId, "android", App.Instance.PlatformID);
+                        App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userId, "android", App.Instance.PlatformID);
                     });
                 }
             }
@@ -567,7 +567,7 @@ namespace Game
                     App.RPC.Disconnect();
                     App.RPC.TryConnectCall(info.Domain, info.Port, delegate ()
                     {
-                        App.RPC.Call(10002, platform, userId, "android", App.Instance.PlatformID);
+                        App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userId, "android", App.Instance.PlatformID);
                     });
                 }
             }
@@ -624,7 +624,7 @@ namespace Game
                 }
                 if (shareType > 0)
                 {
-                    App.RPC.Send(11113, shareType, 1);
+                    App.RPC.Send(ServerGSCmdsCodes.NOTIFYLOG, shareType, 1);
                 }
             }
             else if (state == cn.sharesdk.unity3d.ResponseState.Fail)

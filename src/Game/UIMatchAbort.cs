@@ -102,7 +102,7 @@ namespace Game
             {
                 // The server message goes out before the tween, so the request is sent even if the
                 // state change comes later.
-                App.RPC.Send(11108);
+                App.RPC.Send(ServerGSCmdsCodes.BACKHALL);
                 GameTools.TweenScale(Obj, false, (go) =>
                 {
                     // This calls the base hide directly. It skips this class's DeActive, which
@@ -147,11 +147,11 @@ namespace Game
                 {
                     if (App.GameRPC.IsConnected)
                     {
-                        App.GameRPC.Send(11107);
+                        App.GameRPC.Send(ServerGSCmdsCodes.REBORN);
                     }
                     else
                     {
-                        App.RPC.Send(11107);
+                        App.RPC.Send(ServerGSCmdsCodes.REBORN);
                     }
                 }
             });

@@ -147,7 +147,7 @@ namespace Game
 						else
 						{
 							//退出房间
-							App.RPC.Send(11108);
+							App.RPC.Send(ServerGSCmdsCodes.BACKHALL);
 							
 							GameTools.TweenScale(Obj, false, (go) => 
 								{
@@ -163,7 +163,7 @@ namespace Game
 			_btnHall.onClick.AddListener(() =>
 				{
 					//退出房间
-					App.RPC.Send(11108);
+					App.RPC.Send(ServerGSCmdsCodes.BACKHALL);
 
 					// base.DeActive is called inside the tween callback. Calling this class's
 					// DeActive here would start a second shrink tween.
@@ -351,11 +351,11 @@ namespace Game
                         // button.
                         AdsMgr.ShowAds(() =>
                             {
-                                App.RPC.Send(11044, (short)2);
+                                App.RPC.Send(ServerGSCmdsCodes.WATCH_AD_END, (short)2);
                                 _btnAds.gameObject.SetActive(false);
                             }, () =>
                             {
-                                App.RPC.Send(11044, (short)2);
+                                App.RPC.Send(ServerGSCmdsCodes.WATCH_AD_END, (short)2);
                             });
                     });
 			}

@@ -276,7 +276,7 @@ namespace Game
                     {
                         // The lambda captures idx, so the UID is read when the tap happens, and it
                         // comes from whatever _rankData holds at that moment.
-                        App.RPC.Send(11120, _rankData[idx].UID);
+                        App.RPC.Send(ServerGSCmdsCodes.GETDETAILINFO, _rankData[idx].UID);
                     });
                     
                 };
@@ -338,7 +338,7 @@ namespace Game
                     _menuSubIdx = idxSub;
                     // A request is sent only when a toggle turns on, so the toggle that turns off
                     // in the same group does not also send one.
-                    App.RPC.Send(11114, RankPeriod, RankType);
+                    App.RPC.Send(ServerGSCmdsCodes.GETTOPLIST, RankPeriod, RankType);
                 }
             });
         }
@@ -361,7 +361,7 @@ namespace Game
                     // below send it.
                     if (_menuIdx == 0 && _menuSubIdx == 0)
                     {
-                        App.RPC.Send(11114, RankPeriod, RankType);
+                        App.RPC.Send(ServerGSCmdsCodes.GETTOPLIST, RankPeriod, RankType);
                     }
                     // Turning on the first period toggle shows only its sub-menu and sets
                     // _menuIdx; turning on its first category then sends 11114 with period index 0

@@ -296,7 +296,7 @@ namespace Game
                                 platform = "YingYongBao";
                                 break;
                         }
-                        App.RPC.Call(10003, App.Game.Player.UID, platform, userID);
+                        App.RPC.Call(ServerGWCmdsCodes.BIND_ACCOUNT, App.Game.Player.UID, platform, userID);
                     };
                     QuickSDK.Instance.Login();
                 }
@@ -346,7 +346,7 @@ namespace Game
                         App.RPC.Disconnect(true);
                         App.RPC.TryConnectCall(si.Domain, si.Port,
                             () =>
-                                App.RPC.Call(10002, platform, userID, "android", App.Instance.PlatformID));
+                                App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userID, "android", App.Instance.PlatformID));
                     };
                     QuickSDK.Instance.Login();
                 }
@@ -394,7 +394,7 @@ namespace Game
                     {
                         App.RPC.Disconnect(true);
                         App.RPC.TryConnectCall(si.Domain, si.Port, () =>
-                        App.RPC.Call(10002, acc.PID, acc.GUID, "android", App.Instance.PlatformID));
+                        App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID, acc.GUID, "android", App.Instance.PlatformID));
                     }
                 }
             });
@@ -412,7 +412,7 @@ namespace Game
             // this listener and resends the value.
             _dropConstellation.onValueChanged.AddListener((idx) =>
             {
-                App.RPC.Send(11105, idx);
+                App.RPC.Send(ServerGSCmdsCodes.SETCONSTELLATION, idx);
             });
         }
 
@@ -477,7 +477,7 @@ namespace Game
                 if (b)
                 {
                     //发送
-                    App.RPC.Send(11104, idx);
+                    App.RPC.Send(ServerGSCmdsCodes.SETGENDER, idx);
                 }
 
             });
@@ -724,7 +724,7 @@ namespace Game
                         return;
                     }
                 }
-                App.RPC.Send(10008, _inputChangeName.text);
+                App.RPC.Send(ServerGWCmdsCodes.SETNAME, _inputChangeName.text);
                 _transChangeName.gameObject.SetActive(false);
             });
         }

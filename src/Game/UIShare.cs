@@ -170,14 +170,14 @@ namespace Game
 
             _receive.onClick.AddListener(() =>
             {
-                App.RPC.Send(11110);
+                App.RPC.Send(ServerGSCmdsCodes.GETSHAREREWARD);
             });
 
             _receive2.onClick.AddListener(() =>
             {
                 // Sends the redeem code as typed. The filter below has already stripped it to
                 // ASCII letters.
-                App.RPC.Send(11043, _receiveNum.text);
+                App.RPC.Send(ServerGSCmdsCodes.USE_GIFTCODE, _receiveNum.text);
             });
 
             _share.onValueChanged.AddListener((b) =>

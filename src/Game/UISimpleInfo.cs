@@ -53,18 +53,18 @@ namespace Game
 
             _btnDetail.onClick.AddListener(() =>
             {
-                App.RPC.Send(11120, _info.UID);
+                App.RPC.Send(ServerGSCmdsCodes.GETDETAILINFO, _info.UID);
             });
 
             _btnFollow.onClick.AddListener(() =>
             {
                 // The argument 1 is sent with the UID to the follow request.
-                App.RPC.Send(11117, 1, _info.UID);
+                App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, 1, _info.UID);
             });
 
             _btnGame.onClick.AddListener(() =>
             {
-                App.RPC.Send(11124, _info.UID, App.Game.Player.NickName);
+                App.RPC.Send(ServerGSCmdsCodes.JOINGAME_BY_USER, _info.UID, App.Game.Player.NickName);
             });
         }
 

@@ -77,7 +77,7 @@ namespace Game
             _btnSearch.onClick.AddListener(() =>
             {
                 string uid = _inputSearchID.text;
-                App.RPC.Send(11119, uid);
+                App.RPC.Send(ServerGSCmdsCodes.GETSIMPLEINFO, uid);
             });
             _inputSearchID = _obj.transform.FindChild("SearchBar/ITSearch").GetComponent<InputField>();
             _inputSearchID.onValueChange.AddListener((str) =>
@@ -101,7 +101,7 @@ namespace Game
                 _sortIdx = idx;
                 // A sort change keeps the current page, unlike a tab change, which resets to page
                 // 1.
-                App.RPC.Send(11118, (int)SocialType, (short)_sortIdx, _currentPage, 6);
+                App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP, (int)SocialType, (short)_sortIdx, _currentPage, 6);
             });
             _togSocials = new Toggle[]{
                 _obj.transform.FindChild("SocialNum/Attantion").GetComponent<Toggle>(),
@@ -130,7 +130,7 @@ namespace Game
                     App.Instance.ErrorTip.Show(ClientTextConfig.Dic[154].Value);
                     return;
                 }
-                App.RPC.Send(11118, (int)SocialType, (short)_sortIdx, _currentPage - 1, 6);
+                App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP, (int)SocialType, (short)_sortIdx, _currentPage - 1, 6);
             });
             _btnNext.onClick.AddListener(() =>
             {
@@ -140,7 +140,7 @@ namespace Game
                     App.Instance.ErrorTip.Show(ClientTextConfig.Dic[155].Value);
                     return;
                 }
-                App.RPC.Send(11118, (int)SocialType, (short)_sortIdx, _currentPage + 1, 6);
+                App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP, (int)SocialType, (short)_sortIdx, _currentPage + 1, 6);
             });
             // Six slots, matching the page size of 6 sent in every request.
             _socialElems = new SocialElem[6];
@@ -170,7 +170,7 @@ namespace Game
                 {
                     _selectIdx = idx;
                     // A tab change always asks for page 1 with the current sort.
-                    App.RPC.Send(11118, (int)SocialType, (short)_sortIdx, 1, 6);
+                    App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP, (int)SocialType, (short)_sortIdx, 1, 6);
                 }
             });
         }
@@ -232,7 +232,7 @@ namespace Game
             elem.btn.onClick.RemoveAllListeners();
             elem.btn.onClick.AddListener(() =>
             {
-                App.RPC.Send(11120, data.UID);
+                App.RPC.Send(ServerGSCmdsCodes.GETDETAILINFO, data.UID);
             });
 
             // The game button is visible only for online players. This overrides the
@@ -241,7 +241,7 @@ namespace Game
             elem.btnGame.onClick.RemoveAllListeners();
             elem.btnGame.onClick.AddListener(() =>
             {
-                App.RPC.Send(11124, data.UID, App.Game.Player.NickName);
+                App.RPC.Send(ServerGSCmdsCodes.JOINGAME_BY_USER, data.UID, App.Game.Player.NickName);
             });
         }
 
@@ -279,7 +279,7 @@ namespace Game
                 }
                 GameTools.TweenScale(Obj, true, (go) =>
                 {
-                    App.RPC.Send(11118, (int)SocialType, (short)_sortIdx, 1, 6);
+                    App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP, (int)SocialType, (short)_sortIdx, 1, 6);
                 });
             }
             App.UI.Active("MoneyBar");

@@ -121,7 +121,7 @@ namespace Game
                 // Marks the player as followed locally straight after sending, without waiting for
                 // a reply. The Follow button hides and the Game button appears if the player is
                 // online.
-                App.RPC.Send(11117, 1, data.UID);
+                App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, 1, data.UID);
 
                 data.IsFollowed = true;
                 elem.btnFollow.gameObject.SetActive(!data.IsFollowed);
@@ -133,7 +133,7 @@ namespace Game
             elem.btnGame.onClick.RemoveAllListeners();
             elem.btnGame.onClick.AddListener(() =>
             {
-                App.RPC.Send(11124, data.UID, App.Game.Player.NickName);
+                App.RPC.Send(ServerGSCmdsCodes.JOINGAME_BY_USER, data.UID, App.Game.Player.NickName);
             });
 
             elem.btn.onClick.RemoveAllListeners();
@@ -166,7 +166,7 @@ namespace Game
             {
                 // Each time the screen is shown with its object loaded, the list is requested
                 // again.
-                App.RPC.Send(11123);
+                App.RPC.Send(ServerGSCmdsCodes.SEARCH_BY_CONSTELLATION);
                 GameTools.TweenScale(Obj, true);
             }
         }

@@ -61,7 +61,7 @@ namespace Game
             {
                 if (_info != null)
                 {
-                    App.RPC.Send(11117, 1, _info.UID);
+                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, 1, _info.UID);
                 }
             });
         }
@@ -117,7 +117,7 @@ namespace Game
                 // 10 seconds.
                 if (Time.realtimeSinceStartup - _lastSearchTime > 10)
                 {
-                    App.RPC.Send(11122);
+                    App.RPC.Send(ServerGSCmdsCodes.SEARCH_BY_RADAR);
                     _lastSearchTime = Time.realtimeSinceStartup;
                 }
             }

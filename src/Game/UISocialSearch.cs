@@ -91,7 +91,7 @@ namespace Game
                     // carries a uid argument. Anything else is just logged.
                     if (url == ExportSetting.DownloadUrl && args.ContainsKey("uid"))
                     {
-                        App.RPC.Send(11119, args["uid"]);
+                        App.RPC.Send(ServerGSCmdsCodes.GETSIMPLEINFO, args["uid"]);
                     }
                     else
                     {
@@ -134,7 +134,7 @@ namespace Game
             {
                 if (_info != null)
                 {
-                    App.RPC.Send(11117, 1, _info.UID);
+                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, 1, _info.UID);
                 }
             });
 
@@ -142,7 +142,7 @@ namespace Game
             {
                 if (_info != null)
                 {
-                    App.RPC.Send(11124, _info.UID, App.Game.Player.NickName);
+                    App.RPC.Send(ServerGSCmdsCodes.JOINGAME_BY_USER, _info.UID, App.Game.Player.NickName);
                 }
             });
         }        
@@ -183,7 +183,7 @@ namespace Game
             if (_searchTime > 0 && (Time.realtimeSinceStartup - _searchTime > 0.5f) &&
                 !string.IsNullOrEmpty(_searchName))
             {
-                App.RPC.Send(11119, _searchName);                    
+                App.RPC.Send(ServerGSCmdsCodes.GETSIMPLEINFO, _searchName);                    
                 _searchTime = 0;
                 _searchName = string.Empty;
             }

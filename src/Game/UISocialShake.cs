@@ -62,14 +62,14 @@ namespace Game
 
             _btnShake.onClick.AddListener(() =>
             {
-                App.RPC.Send(11121);
+                App.RPC.Send(ServerGSCmdsCodes.SEARCH_BY_SHAKE);
             });
 
             _btnFollowFound.onClick.AddListener(() =>
             {
                 if (_info != null)
                 {
-                    App.RPC.Send(11117, 1, _info.UID);
+                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, 1, _info.UID);
                 }
             });
 
@@ -77,7 +77,7 @@ namespace Game
             // visible only while a result is shown.
             _btnGameFound.onClick.AddListener(() =>
             {
-                App.RPC.Send(11124, _info.UID, App.Game.Player.NickName);
+                App.RPC.Send(ServerGSCmdsCodes.JOINGAME_BY_USER, _info.UID, App.Game.Player.NickName);
             });
         }        
 
@@ -135,7 +135,7 @@ namespace Game
             // request.
             Shake.Instance.onShake = () =>
                 {
-                    App.RPC.Send(11121);
+                    App.RPC.Send(ServerGSCmdsCodes.SEARCH_BY_SHAKE);
                 };
         }
 

@@ -164,7 +164,7 @@ namespace Game
                 tempRef.BtnChoose.onClick.RemoveAllListeners();
                 tempRef.BtnChoose.onClick.AddListener(() =>
                 {
-                    App.RPC.Send(11111, data.SkinID);
+                    App.RPC.Send(ServerGSCmdsCodes.SETSKIN, data.SkinID);
                 });
                 tempRef.BtnBuy.onClick.RemoveAllListeners();
                 tempRef.BtnBuy.onClick.AddListener(() =>
@@ -186,7 +186,7 @@ namespace Game
                     string skinNameTxt = string.Format("<color=#{0:x2}{1:x2}{2:x2}ff>[{3}]</color>", conf.TextColor[0], conf.TextColor[1], conf.TextColor[2], conf.Desc);
                     App.Instance.Dialog.ShowYesNo(string.Format(strFormat, conf.Price, skinNameTxt), () =>
                     {
-                        App.RPC.Send(11109, conf.Id);
+                        App.RPC.Send(ServerGSCmdsCodes.BUYSKIN, conf.Id);
                     });
                 });
                 ResLoader.LoadRes<Sprite>(conf.Head, resBundle, (Sprite sp) =>
