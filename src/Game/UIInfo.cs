@@ -291,14 +291,14 @@ namespace Game
                     // The action code depends on IsFollowed: 2 when already followed, 1 otherwise.
                     // The button text in RefreshHome switches between texts 162 and 161 on the
                     // same flag.
-                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)(_player.IsFollowed ? 2 : 1), _player.UID);
+                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)(_player.IsFollowed ? SocialAddEnum.UnFllow : SocialAddEnum.Follow), _player.UID);
                 }
             });
             _btnHomeLike.onClick.AddListener(delegate()
             {
                 if (_player != null && _player.UID != App.Game.Player.UID)
                 {
-                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)5, _player.UID);
+                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)SocialAddEnum.Like, _player.UID);
                 }
             });
             _btnHomeBlack.onClick.AddListener(delegate()
@@ -307,7 +307,7 @@ namespace Game
                 {
                     // This mirrors the follow button: 4 when IsBlacked is set, 3 otherwise. The
                     // label in RefreshHome switches between texts 164 and 163 on the same flag.
-                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)(_player.IsBlacked ? 4 : 3), _player.UID);
+                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)(_player.IsBlacked ? SocialAddEnum.UnBlack : SocialAddEnum.Black), _player.UID);
                 }
             });
             _btnHomeChat.onClick.AddListener(delegate()

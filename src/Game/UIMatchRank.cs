@@ -205,7 +205,7 @@ namespace Game
                 {
                     // The closure reads _ranks[idx] at click time, so it sends the UID of whoever
                     // fills that slot after later refreshes.
-                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, 1, _ranks[idx].UID);
+                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)SocialAddEnum.Follow, _ranks[idx].UID);
                 });
             }
 

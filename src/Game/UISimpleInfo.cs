@@ -59,7 +59,7 @@ namespace Game
             _btnFollow.onClick.AddListener(() =>
             {
                 // The argument 1 is sent with the UID to the follow request.
-                App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, 1, _info.UID);
+                App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)SocialAddEnum.Follow, _info.UID);
             });
 
             _btnGame.onClick.AddListener(() =>

@@ -121,7 +121,7 @@ namespace Game
                 // Marks the player as followed locally straight after sending, without waiting for
                 // a reply. The Follow button hides and the Game button appears if the player is
                 // online.
-                App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, 1, data.UID);
+                App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)SocialAddEnum.Follow, data.UID);
 
                 data.IsFollowed = true;
                 elem.btnFollow.gameObject.SetActive(!data.IsFollowed);

@@ -134,7 +134,7 @@ namespace Game
             {
                 if (_info != null)
                 {
-                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, 1, _info.UID);
+                    App.RPC.Send(ServerGSCmdsCodes.ADDUSERRELATIONSHIP, (int)SocialAddEnum.Follow, _info.UID);
                 }
             });
 
