@@ -54,13 +54,13 @@ namespace Game
             {
                 // Starts the crazy mode match with a second argument of 0, since this mode has no
                 // speed choice.
-                App.Game.GSInfo.EnterGame(3, 0);
+                App.Game.GSInfo.EnterGame((short)GameMode.CRAZY, 0);
             });
         }
 
         public void ResetTakeInstrument()
         {
-            this.itemList.SetInit(3);
+            this.itemList.SetInit((int)GameMode.CRAZY);
             this.itemList.UpdateInstrumentItems();
         }
 

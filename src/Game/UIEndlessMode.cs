@@ -81,7 +81,7 @@ namespace Game
         public void ResetTakeInstrument()
         {
             // Resets the item list for mode 0, the same mode number passed to EnterGame.
-            this.itemList.SetInit(0);
+            this.itemList.SetInit((int)GameMode.ENDLESS);
             this.itemList.UpdateInstrumentItems();
         }
 
@@ -89,7 +89,7 @@ namespace Game
         {
             // Mode 0 is the endless mode; the speed enum is passed as its short value as the
             // second argument.
-            App.Game.GSInfo.EnterGame(0, (short)mode);
+            App.Game.GSInfo.EnterGame((short)GameMode.ENDLESS, (short)mode);
         }
 
         #region UI API

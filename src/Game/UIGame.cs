@@ -255,7 +255,7 @@ namespace Game
         {
             Dictionary<int, int> instrumentsList = GetCanUseInTakeInstrument();
 
-            if (App.Game.MapConf.GameType == 5)
+            if (App.Game.MapConf.GameType == (int)GameMode.LOCAL)
             {
                 instrumentList.SetActive(false);
             }
@@ -346,7 +346,7 @@ namespace Game
                 _txtBlueKill.text = "-";
                 // GameType 1 with SubType 1 opens on the team standings (index 2); every other
                 // mode opens on the top ten.
-                if (App.Game.MapConf.GameType == 1 && App.Game.MapConf.SubType == 1)
+                if (App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.GROUP_KILL)
                     _showRankIdx = 2;
                 else
                     _showRankIdx = 0;
@@ -375,7 +375,7 @@ namespace Game
             {
                 // GameType 5 never shows delay; the same mode also hides the item bar and the
                 // clock.
-                if (App.Game.MapConf.GameType != 5)
+                if (App.Game.MapConf.GameType != (int)GameMode.LOCAL)
                 {
                     // Delay comes from the game connection when it is up, otherwise from the main
                     // connection, and is converted from seconds to whole milliseconds.
@@ -487,9 +487,9 @@ namespace Game
                 _instrumentPosCon.ResetPostion();
 
                 _txtBattleMode.text = "[" + App.Game.MapConf.Description + "]";
-                _remainTimeText.gameObject.SetActive(App.Game.MapConf.GameType != 0 && !(App.Game.MapConf.GameType == 5));
-                _imgClock.gameObject.SetActive(App.Game.MapConf.GameType != 0 && !(App.Game.MapConf.GameType == 5));
-                _transRival.gameObject.SetActive(App.Game.MapConf.GameType == 1 && App.Game.MapConf.SubType == 2);
+                _remainTimeText.gameObject.SetActive(App.Game.MapConf.GameType != (int)GameMode.ENDLESS && !(App.Game.MapConf.GameType == (int)GameMode.LOCAL));
+                _imgClock.gameObject.SetActive(App.Game.MapConf.GameType != (int)GameMode.ENDLESS && !(App.Game.MapConf.GameType == (int)GameMode.LOCAL));
+                _transRival.gameObject.SetActive(App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.KILL);
 
                 SetMyInstruments();
 
@@ -498,7 +498,7 @@ namespace Game
                 // only exists when GameType 1 with SubType 1, otherwise the cycle is two long.
                 // Example: with showRankMax 3, _showRankIdx 5 shows the team view; with 2, it
                 // shows the own-rank view.
-                int showRankMax = App.Game.MapConf.GameType == 1 && App.Game.MapConf.SubType == 1 ? 3 : 2;
+                int showRankMax = App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.GROUP_KILL ? 3 : 2;
                 // The whole board stays hidden until at least one ranking entry has arrived.
                 _transRank.gameObject.SetActive(App.Game.TopTen.Count > 0);
                 _transShowTop10.gameObject.SetActive(_showRankIdx % showRankMax == 0);
@@ -690,7 +690,7 @@ namespace Game
 
         void UpdateTime()
         {
-            if (_remainTimeText && App.Game.MapConf.GameType != 0)
+            if (_remainTimeText && App.Game.MapConf.GameType != (int)GameMode.ENDLESS)
             {
                 int sec = (int)App.Game.RemainSeconds;
                 int min = sec / 60;

@@ -153,7 +153,7 @@ namespace Game{
 
         private void EnterToGame(PvpMode mode)
         {
-            App.Game.GSInfo.EnterGame(1, (short)mode);
+            App.Game.GSInfo.EnterGame((short)GameMode.PVP, (short)mode);
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace Game{
         /// </summary>
         private void EnterToCrazyGame()
         {
-            App.Game.GSInfo.EnterGame(3, 0);
+            App.Game.GSInfo.EnterGame((short)GameMode.CRAZY, 0);
         }
 
     

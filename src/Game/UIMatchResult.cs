@@ -282,7 +282,7 @@ namespace Game
 			_textMoney.text = _awardMoney.ToString();
 
 			//全体展示 全体模式或者检测当前是否为团队模式
-			bool show = (App.Game.MapConf != null && App.Game.MapConf.GameType==1 && App.Game.MapConf.SubType!=0 );
+			bool show = (App.Game.MapConf != null && App.Game.MapConf.GameType==(int)GameMode.PVP && App.Game.MapConf.SubType!=0 );
 
 			_transTeamAward.gameObject.SetActive(show);
 			_textTeamRank.gameObject.SetActive(show);

@@ -75,7 +75,7 @@ namespace Game
         public void ResetTakeInstrument()
         {
             // This resets the item list before updating the items each time the screen opens.
-            itemList.SetInit(1);
+            itemList.SetInit((int)GameMode.PVP);
             itemList.UpdateInstrumentItems();
         }
 
@@ -83,7 +83,7 @@ namespace Game
 		{
 			// Every mode on this screen is entered as GameType 1, with the mode value as the sub
 			// type.
-			App.Game.GSInfo.EnterGame(1, (short)mode);
+			App.Game.GSInfo.EnterGame((short)GameMode.PVP, (short)mode);
 		}
 
 		public override void Active()
