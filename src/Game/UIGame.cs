@@ -427,7 +427,7 @@ namespace Game
                     {
                         // Reference comparison skips the local snake, which is drawn by
                         // _transSelfPoint instead.
-                        if ((object)s == (object)App.Game.SelfSnake)
+                        if (s == App.Game.SelfSnake)
                             continue;
                         if (!s.InView)
                             continue;
