@@ -322,11 +322,11 @@ namespace Game
 
 		//是否显示成就可领取
 		private void RefreshAchTip(){
-			var go = Obj.transform.FindChild ("Tabs/TogAchieve/AchievementIcon");
-			go.gameObject.SetActive (App.Game.Player.HaveAchievementCompeleteToGet());
+			var achievementIcon = Obj.transform.FindChild ("Tabs/TogAchieve/AchievementIcon");
+			achievementIcon.gameObject.SetActive (App.Game.Player.HaveAchievementCompeleteToGet());
 
-			var go2 = Obj.transform.FindChild ("Tabs/TogDaily/DailyIcon");
-			go2.gameObject.SetActive (App.Game.Player.HaveDailyCompeleteToGet());
+			var dailyIcon = Obj.transform.FindChild ("Tabs/TogDaily/DailyIcon");
+			dailyIcon.gameObject.SetActive (App.Game.Player.HaveDailyCompeleteToGet());
 		}
 
 		public void GetNewDesignation(int desid){

@@ -479,7 +479,7 @@ namespace Game
 	    /// </summary>
 	    private bool NeedHintStore()
 		{
-			bool flag = false;
+			bool needHint = false;
 
 			for (int i = 0; i < SkinConfig.Arr.Count; i++)
 			{
@@ -513,20 +513,20 @@ namespace Game
 					// triggers the hint.
 					if (skin.MoneyType == 1 && App.Game.Player.Money >= skin.Price)
 					{
-						flag = true;
+						needHint = true;
 						break;
 					}
 
 					if (skin.MoneyType == 2 && App.Game.Player.Coin >= skin.Price)
 					{
-						flag = true;
+						needHint = true;
 						break;
 					}
 
 				}
 			}
 
-			return flag;
+			return needHint;
 		}
 
 		///设置是否解锁项目---------------------------------
@@ -536,22 +536,22 @@ namespace Game
 			// mode is made non-interactable and shows its level message.
 			foreach (var kvp in lockDic)
 			{
-				Button obj = kvp.Value;
+				Button btn = kvp.Value;
 				int id = kvp.Key;
 
                 var tip = isBattleUnlock(id);
 				if (tip.Length == 0)
 				{		
-                    obj.interactable = true;
-					obj.transform.FindChild("Image").gameObject.SetActive(true);
-					obj.transform.FindChild("lock").gameObject.SetActive(false);
+                    btn.interactable = true;
+					btn.transform.FindChild("Image").gameObject.SetActive(true);
+					btn.transform.FindChild("lock").gameObject.SetActive(false);
 				}
 				else
 				{
-                    obj.interactable = false;
-					obj.transform.FindChild("Image").gameObject.SetActive(false);
-					obj.transform.FindChild("lock").gameObject.SetActive(true);
-					obj.transform.FindChild("lock/tip").GetComponent<Text>().text =tip;
+                    btn.interactable = false;
+					btn.transform.FindChild("Image").gameObject.SetActive(false);
+					btn.transform.FindChild("lock").gameObject.SetActive(true);
+					btn.transform.FindChild("lock/tip").GetComponent<Text>().text =tip;
 				}
 			}
 		}

@@ -151,16 +151,16 @@ namespace Game
             // The offset is taken from the pad background, not from _origin. In joystick mode the
             // knob is capped at 20 units from the pad. Arrow mode has no cap here; Update applies
             // the 640 limit.
-            var distance1 = Vector3.Distance(_joystackController.transform.localPosition, _bgJoystack.transform.localPosition);
+            var distance = Vector3.Distance(_joystackController.transform.localPosition, _bgJoystack.transform.localPosition);
             var dir = (_joystackController.transform.localPosition - _bgJoystack.transform.localPosition).normalized;
             switch (PlayerSetting.ControlMode)
             {
                 case ControlMode.ARROW_MODE://箭头mode
-                    targetPos = _bgJoystack.transform.localPosition + (dir * distance1);
+                    targetPos = _bgJoystack.transform.localPosition + (dir * distance);
                 break;
                 case ControlMode.JOYSTICK_MODE://摇杆mode 受限制
-                    targetPos = _bgJoystack.transform.localPosition + (dir * distance1);
-                    if (distance1 > 20)
+                    targetPos = _bgJoystack.transform.localPosition + (dir * distance);
+                    if (distance > 20)
                     {
                         targetPos = _bgJoystack.transform.localPosition + (dir * 20);
                     }
@@ -272,20 +272,20 @@ namespace Game
                 App.Game.SelfSnake.WantedDir = dir;
                 return;
             }
-            bool flag = false;
+            bool shouldSend = false;
 			// Throttle rule: a turn of more than 30° is sent at once, more than 15° at most every
 			// 0.2 s, and any change at least after 0.5 s. _lastSendDir starts at zero, where
 			// Vector3.Angle gives 0, so the first send waits for the 0.5 s rule.
 			float angle = Vector3.Angle (dir, _lastSendDir);
 			float time = Time.realtimeSinceStartup - _lastSendTime;
 			if (angle > 30) { //quick
-				flag = true;
+				shouldSend = true;
 			} else if (angle > 15 && time > 0.2f) {
-				flag = true;
+				shouldSend = true;
 			} else if (time > 0.5f) {
-				flag = true;
+				shouldSend = true;
 			}
-			if (flag) {
+			if (shouldSend) {
                 // The game server connection is used when it is connected; otherwise the same
                 // command goes over the main RPC.
                 if (App.GameRPC.IsConnected)

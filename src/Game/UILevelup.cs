@@ -29,7 +29,7 @@ namespace Game{
         /// <summary>
         /// Holds at most one pending level, which IsLevelup reports until it is cleared.
         /// </summary>
-        List<int> mList = new List<int>(1);
+        List<int> pendingLevels = new List<int>(1);
         #region implemented abstract members of BaseUI
 
         public override void Load()
@@ -114,12 +114,12 @@ namespace Game{
                         icon.SetNativeSize();
                     });
 
-                    var byt = unlockI.GetComponent<Button>();
+                    var btn = unlockI.GetComponent<Button>();
                     // Listeners are cleared before adding one, because the same slot buttons are
                     // reused each time the screen opens.
-                    byt.onClick.RemoveAllListeners();
+                    btn.onClick.RemoveAllListeners();
 
-                    byt.onClick.AddListener(() => { EnterGame(item.Id); });
+                    btn.onClick.AddListener(() => { EnterGame(item.Id); });
                 }
                 else break;
             }
@@ -247,12 +247,12 @@ namespace Game{
             showWillUnlock();
         }
 
-        public void ResetLevelUpCount(int num)
+        public void ResetLevelUpCount(int newLevel)
         {
             // Overwrites any pending level, so only the latest level-up is kept.
-            level = num;
-            mList.Clear();
-            mList.Add(num);
+            level = newLevel;
+            pendingLevels.Clear();
+            pendingLevels.Add(newLevel);
         }
 
         /// <summary>
@@ -260,21 +260,21 @@ namespace Game{
         /// </summary>
         public int IsLevelup()
         {
-            if (mList.Count>0) {
-                return mList[0];
+            if (pendingLevels.Count>0) {
+                return pendingLevels[0];
             }
             return 0;
         }
 
         public void ClearData()
         {
-            mList.Clear();
+            pendingLevels.Clear();
         }
 
         private void Reset()
         {
             level = 0;
-            mList.Clear();
+            pendingLevels.Clear();
         }
       
         public override void Active()

@@ -243,15 +243,15 @@ namespace Game
                  var config = _insDataInstrumentArr[idx];
 
 
-                 InstrumentInfo iii = GetMyInStruments(config.Id);
+                 InstrumentInfo info = GetMyInStruments(config.Id);
                  // An item the player does not own shows a count of 0.
-                 if (iii == null)
+                 if (info == null)
                  {
                      tempRef.setInstrument(config.Id, config.Ins_title, config.Ins_desc, config.Ins_buy_type, config.Ins_gold, config.Ins_cool_time, 0);
                  }
                  else
                  {
-                     tempRef.setInstrument(config.Id, config.Ins_title, config.Ins_desc, config.Ins_buy_type, config.Ins_gold, config.Ins_cool_time, iii.InstrumentCount);
+                     tempRef.setInstrument(config.Id, config.Ins_title, config.Ins_desc, config.Ins_buy_type, config.Ins_gold, config.Ins_cool_time, info.InstrumentCount);
                  }
 
                  Button buyBtn = tempRef.InstrumentBuyBtn;
@@ -286,13 +286,13 @@ namespace Game
 
             for (int i = 0; i < InstrumentConfig.Arr.Count; i++)
             {
-                InstrumentConfig tf = InstrumentConfig.Arr[i];
+                InstrumentConfig config = InstrumentConfig.Arr[i];
                 //处理道具 购买解锁
-                if (tf.Ins_score <= App.Game.Player.TotalScore)
+                if (config.Ins_score <= App.Game.Player.TotalScore)
                 {
-                    if (tf.Ins_type == 0)
+                    if (config.Ins_type == 0)
                     {
-                        _insDataInstrumentArr.Add(tf);
+                        _insDataInstrumentArr.Add(config);
                     }
                 }
             }
