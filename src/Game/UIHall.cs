@@ -561,20 +561,15 @@ namespace Game
 		/// </summary>
 		private void initUnlockItems()
 		{
-			var gameObj = _btnBattleModes[0];
-			lockDic.Add(1, gameObj);
+			lockDic.Add(1, _btnBattleModes[0]);
 
-			gameObj = _btnBattleModes[1];
-			lockDic.Add(4, gameObj);
+			lockDic.Add(4, _btnBattleModes[1]);
 
-			gameObj = _btnBattleModes[2];
-			lockDic.Add(12, gameObj);
+			lockDic.Add(12, _btnBattleModes[2]);
 
-		    gameObj = _btnBattleModes[3];
-		    lockDic.Add(13, gameObj);
+		    lockDic.Add(13, _btnBattleModes[3]);
 
-		    gameObj = _btnBattleModes[4];
-		    lockDic.Add(14, gameObj);
+		    lockDic.Add(14, _btnBattleModes[4]);
 		}
 
 		/// <summary>
