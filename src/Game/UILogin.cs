@@ -595,31 +595,31 @@ namespace Game
                 switch (type)
                 {
                     case cn.sharesdk.unity3d.PlatformType.WeChat:
-                        shareType = 1;
+                        shareType = StatDef.SHARE_WEICHAT;
                         break;
                     case cn.sharesdk.unity3d.PlatformType.WeChatFavorites:
-                        shareType = 2;
+                        shareType = StatDef.SHARE_WEICHAT_FAVORITES;
                         break;
                     case cn.sharesdk.unity3d.PlatformType.WeChatMoments:
-                        shareType = 3;
+                        shareType = StatDef.SHARE_WEICHAT_MOMENTS;
                         break;
                     case cn.sharesdk.unity3d.PlatformType.QQ:
-                        shareType = 4;
+                        shareType = StatDef.SHARE_QQ;
                         break;
                     case cn.sharesdk.unity3d.PlatformType.QZone:
-                        shareType = 5;
+                        shareType = StatDef.SHARE_QZONE;
                         break;
                     case cn.sharesdk.unity3d.PlatformType.SinaWeibo:
-                        shareType = 6;
+                        shareType = StatDef.SHARE_WEIBO;
                         break;
                     case cn.sharesdk.unity3d.PlatformType.Facebook:
-                        shareType = 7;
+                        shareType = StatDef.SHARE_FACEBOOK;
                         break;
                     case cn.sharesdk.unity3d.PlatformType.GooglePlus:
-                        shareType = 8;
+                        shareType = StatDef.SHARE_GOOGLE_PLUS;
                         break;
                     case cn.sharesdk.unity3d.PlatformType.Twitter:
-                        shareType = 9;
+                        shareType = StatDef.SHARE_TWITTER;
                         break;
                 }
                 if (shareType > 0)

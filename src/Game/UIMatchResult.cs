@@ -238,10 +238,10 @@ namespace Game
 			{
 				switch (mrw.ExAwardItemID[idx])
 				{
-				case 10002:
+				case ItemDef.COIN:
 					_awardTeamMoney = mrw.ExAwardItemCnt[idx];
 					break;
-				case 10003:
+				case ItemDef.SCORE:
 					_awardTeamScore = mrw.ExAwardItemCnt[idx];
 					break;
 				}
