@@ -280,9 +280,9 @@ namespace Game
 			float time = Time.realtimeSinceStartup - _lastSendTime;
 			if (angle > 30) { //quick
 				shouldSend = true;
-			} else if (angle > 15 && time > 0.2f) {
+			} else if (angle > 15 && time > Constant.JOYSTACK_INTERVAL_FAST) {
 				shouldSend = true;
-			} else if (time > 0.5f) {
+			} else if (time > Constant.JOYSTACK_INTERVAL_SLOW) {
 				shouldSend = true;
 			}
 			if (shouldSend) {
