@@ -156,13 +156,13 @@ namespace Game
             _btnLvUp.onClick.AddListener(() => {
                 App.Audio.PlaySe("button", "audio/normal.bundle");
                 //请求提高等级
-                App.RPC.Send(11103, new object[] { "LvUp", "" });
+                App.RPC.Send(ServerGSCmdsCodes.GMCMD, new object[] { "LvUp", "" });
             });
 
             _btnLvDown.onClick.AddListener(() => {
                 App.Audio.PlaySe("button", "audio/normal.bundle");
                 //请求降低等级
-                App.RPC.Send(11103, new object[] { "LvDown", "" });
+                App.RPC.Send(ServerGSCmdsCodes.GMCMD, new object[] { "LvDown", "" });
             });
 
 
@@ -179,7 +179,7 @@ namespace Game
 
         private void GetInstrumentCount()
         {
-            App.RPC.Send(11034, new object[0]);
+            App.RPC.Send(ServerGSCmdsCodes.GET_TAKE_INSTRUMENTS, new object[0]);
         }
 
         public void ResetInstrumentCount()
@@ -255,7 +255,7 @@ namespace Game
         {
             Dictionary<int, int> instrumentsList = GetCanUseInTakeInstrument();
 
-            if (App.Game.MapConf.GameType == 5)
+            if (App.Game.MapConf.GameType == (int)GameMode.LOCAL)
             {
                 instrumentList.SetActive(false);
             }
@@ -311,7 +311,7 @@ namespace Game
                 // StartSkillCoolTime when the server confirms.
                 setInstrument.SetUseAction((int ins_id)=>{
                     App.Audio.PlaySe("button", "audio/normal.bundle");
-                    App.RPC.Send(11033, new object[] { ins_id });
+                    App.RPC.Send(ServerGSCmdsCodes.USE_INSTRUMENTS, new object[] { ins_id });
                 });
 
                 curCount++;
@@ -346,7 +346,7 @@ namespace Game
                 _txtBlueKill.text = "-";
                 // GameType 1 with SubType 1 opens on the team standings (index 2); every other
                 // mode opens on the top ten.
-                if (App.Game.MapConf.GameType == 1 && App.Game.MapConf.SubType == 1)
+                if (App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.GROUP_KILL)
                     _showRankIdx = 2;
                 else
                     _showRankIdx = 0;
@@ -375,7 +375,7 @@ namespace Game
             {
                 // GameType 5 never shows delay; the same mode also hides the item bar and the
                 // clock.
-                if (App.Game.MapConf.GameType != 5)
+                if (App.Game.MapConf.GameType != (int)GameMode.LOCAL)
                 {
                     // Delay comes from the game connection when it is up, otherwise from the main
                     // connection, and is converted from seconds to whole milliseconds.
@@ -427,7 +427,7 @@ namespace Game
                     {
                         // Reference comparison skips the local snake, which is drawn by
                         // _transSelfPoint instead.
-                        if ((object)s == (object)App.Game.SelfSnake)
+                        if (s == App.Game.SelfSnake)
                             continue;
                         if (!s.InView)
                             continue;
@@ -487,9 +487,9 @@ namespace Game
                 _instrumentPosCon.ResetPostion();
 
                 _txtBattleMode.text = "[" + App.Game.MapConf.Description + "]";
-                _remainTimeText.gameObject.SetActive(App.Game.MapConf.GameType != 0 && !(App.Game.MapConf.GameType == 5));
-                _imgClock.gameObject.SetActive(App.Game.MapConf.GameType != 0 && !(App.Game.MapConf.GameType == 5));
-                _transRival.gameObject.SetActive(App.Game.MapConf.GameType == 1 && App.Game.MapConf.SubType == 2);
+                _remainTimeText.gameObject.SetActive(App.Game.MapConf.GameType != (int)GameMode.ENDLESS && !(App.Game.MapConf.GameType == (int)GameMode.LOCAL));
+                _imgClock.gameObject.SetActive(App.Game.MapConf.GameType != (int)GameMode.ENDLESS && !(App.Game.MapConf.GameType == (int)GameMode.LOCAL));
+                _transRival.gameObject.SetActive(App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.KILL);
 
                 SetMyInstruments();
 
@@ -498,7 +498,7 @@ namespace Game
                 // only exists when GameType 1 with SubType 1, otherwise the cycle is two long.
                 // Example: with showRankMax 3, _showRankIdx 5 shows the team view; with 2, it
                 // shows the own-rank view.
-                int showRankMax = App.Game.MapConf.GameType == 1 && App.Game.MapConf.SubType == 1 ? 3 : 2;
+                int showRankMax = App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.GROUP_KILL ? 3 : 2;
                 // The whole board stays hidden until at least one ranking entry has arrived.
                 _transRank.gameObject.SetActive(App.Game.TopTen.Count > 0);
                 _transShowTop10.gameObject.SetActive(_showRankIdx % showRankMax == 0);
@@ -690,7 +690,7 @@ namespace Game
 
         void UpdateTime()
         {
-            if (_remainTimeText && App.Game.MapConf.GameType != 0)
+            if (_remainTimeText && App.Game.MapConf.GameType != (int)GameMode.ENDLESS)
             {
                 int sec = (int)App.Game.RemainSeconds;
                 int min = sec / 60;
@@ -727,11 +727,11 @@ namespace Game
                 else
                     if (App.GameRPC.IsConnected)
                     {
-                        App.GameRPC.Send(11102, new object[] { true });
+                        App.GameRPC.Send(ServerGSCmdsCodes.SPEEDUP, new object[] { true });
                     }
                     else
                     {
-                        App.RPC.Send(11102, new object[] { true });
+                        App.RPC.Send(ServerGSCmdsCodes.SPEEDUP, new object[] { true });
                     }
             }
         }
@@ -751,11 +751,11 @@ namespace Game
                 else
                     if (App.GameRPC.IsConnected)
                     {
-                        App.GameRPC.Send(11102, new object[] { false });
+                        App.GameRPC.Send(ServerGSCmdsCodes.SPEEDUP, new object[] { false });
                     }
                     else
                     {
-                        App.RPC.Send(11102, new object[] { false });
+                        App.RPC.Send(ServerGSCmdsCodes.SPEEDUP, new object[] { false });
                     }
             }
         }

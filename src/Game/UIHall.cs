@@ -187,7 +187,7 @@ namespace Game
 				{
 					App.Game.Player.NickName = _inputName.text;
 
-					App.RPC.Send(11112, App.Game.Player.NickName);
+					App.RPC.Send(ServerGSCmdsCodes.SETNICKNAME, App.Game.Player.NickName);
 				}
 			});
 
@@ -344,10 +344,10 @@ namespace Game
 		        // whichever way it ends.
 		        AdsMgr.ShowAds(() =>
 		        {
-		            App.RPC.Send(11044, (short) 1);
+		            App.RPC.Send(ServerGSCmdsCodes.WATCH_AD_END, (short) 1);
 		        }, () =>
 		        {
-		            App.RPC.Send(11044, (short)1);
+		            App.RPC.Send(ServerGSCmdsCodes.WATCH_AD_END, (short)1);
 		        });
 		    });
 
@@ -479,7 +479,7 @@ namespace Game
 	    /// </summary>
 	    private bool NeedHintStore()
 		{
-			bool flag = false;
+			bool needHint = false;
 
 			for (int i = 0; i < SkinConfig.Arr.Count; i++)
 			{
@@ -513,20 +513,20 @@ namespace Game
 					// triggers the hint.
 					if (skin.MoneyType == 1 && App.Game.Player.Money >= skin.Price)
 					{
-						flag = true;
+						needHint = true;
 						break;
 					}
 
 					if (skin.MoneyType == 2 && App.Game.Player.Coin >= skin.Price)
 					{
-						flag = true;
+						needHint = true;
 						break;
 					}
 
 				}
 			}
 
-			return flag;
+			return needHint;
 		}
 
 		///设置是否解锁项目---------------------------------
@@ -536,22 +536,22 @@ namespace Game
 			// mode is made non-interactable and shows its level message.
 			foreach (var kvp in lockDic)
 			{
-				Button obj = kvp.Value;
+				Button btn = kvp.Value;
 				int id = kvp.Key;
 
                 var tip = isBattleUnlock(id);
 				if (tip.Length == 0)
 				{		
-                    obj.interactable = true;
-					obj.transform.FindChild("Image").gameObject.SetActive(true);
-					obj.transform.FindChild("lock").gameObject.SetActive(false);
+                    btn.interactable = true;
+					btn.transform.FindChild("Image").gameObject.SetActive(true);
+					btn.transform.FindChild("lock").gameObject.SetActive(false);
 				}
 				else
 				{
-                    obj.interactable = false;
-					obj.transform.FindChild("Image").gameObject.SetActive(false);
-					obj.transform.FindChild("lock").gameObject.SetActive(true);
-					obj.transform.FindChild("lock/tip").GetComponent<Text>().text =tip;
+                    btn.interactable = false;
+					btn.transform.FindChild("Image").gameObject.SetActive(false);
+					btn.transform.FindChild("lock").gameObject.SetActive(true);
+					btn.transform.FindChild("lock/tip").GetComponent<Text>().text =tip;
 				}
 			}
 		}
@@ -561,20 +561,15 @@ namespace Game
 		/// </summary>
 		private void initUnlockItems()
 		{
-			var gameObj = _btnBattleModes[0];
-			lockDic.Add(1, gameObj);
+			lockDic.Add(1, _btnBattleModes[0]);
 
-			gameObj = _btnBattleModes[1];
-			lockDic.Add(4, gameObj);
+			lockDic.Add(4, _btnBattleModes[1]);
 
-			gameObj = _btnBattleModes[2];
-			lockDic.Add(12, gameObj);
+			lockDic.Add(12, _btnBattleModes[2]);
 
-		    gameObj = _btnBattleModes[3];
-		    lockDic.Add(13, gameObj);
+		    lockDic.Add(13, _btnBattleModes[3]);
 
-		    gameObj = _btnBattleModes[4];
-		    lockDic.Add(14, gameObj);
+		    lockDic.Add(14, _btnBattleModes[4]);
 		}
 
 		/// <summary>

@@ -147,7 +147,7 @@ namespace Game
 						else
 						{
 							//退出房间
-							App.RPC.Send(11108);
+							App.RPC.Send(ServerGSCmdsCodes.BACKHALL);
 							
 							GameTools.TweenScale(Obj, false, (go) => 
 								{
@@ -163,7 +163,7 @@ namespace Game
 			_btnHall.onClick.AddListener(() =>
 				{
 					//退出房间
-					App.RPC.Send(11108);
+					App.RPC.Send(ServerGSCmdsCodes.BACKHALL);
 
 					// base.DeActive is called inside the tween callback. Calling this class's
 					// DeActive here would start a second shrink tween.
@@ -238,10 +238,10 @@ namespace Game
 			{
 				switch (mrw.ExAwardItemID[idx])
 				{
-				case 10002:
+				case ItemDef.COIN:
 					_awardTeamMoney = mrw.ExAwardItemCnt[idx];
 					break;
-				case 10003:
+				case ItemDef.SCORE:
 					_awardTeamScore = mrw.ExAwardItemCnt[idx];
 					break;
 				}
@@ -282,7 +282,7 @@ namespace Game
 			_textMoney.text = _awardMoney.ToString();
 
 			//全体展示 全体模式或者检测当前是否为团队模式
-			bool show = (App.Game.MapConf != null && App.Game.MapConf.GameType==1 && App.Game.MapConf.SubType!=0 );
+			bool show = (App.Game.MapConf != null && App.Game.MapConf.GameType==(int)GameMode.PVP && App.Game.MapConf.SubType!=0 );
 
 			_transTeamAward.gameObject.SetActive(show);
 			_textTeamRank.gameObject.SetActive(show);
@@ -351,11 +351,11 @@ namespace Game
                         // button.
                         AdsMgr.ShowAds(() =>
                             {
-                                App.RPC.Send(11044, (short)2);
+                                App.RPC.Send(ServerGSCmdsCodes.WATCH_AD_END, (short)2);
                                 _btnAds.gameObject.SetActive(false);
                             }, () =>
                             {
-                                App.RPC.Send(11044, (short)2);
+                                App.RPC.Send(ServerGSCmdsCodes.WATCH_AD_END, (short)2);
                             });
                     });
 			}

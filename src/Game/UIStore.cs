@@ -164,7 +164,7 @@ namespace Game
                 tempRef.BtnChoose.onClick.RemoveAllListeners();
                 tempRef.BtnChoose.onClick.AddListener(() =>
                 {
-                    App.RPC.Send(11111, data.SkinID);
+                    App.RPC.Send(ServerGSCmdsCodes.SETSKIN, data.SkinID);
                 });
                 tempRef.BtnBuy.onClick.RemoveAllListeners();
                 tempRef.BtnBuy.onClick.AddListener(() =>
@@ -186,7 +186,7 @@ namespace Game
                     string skinNameTxt = string.Format("<color=#{0:x2}{1:x2}{2:x2}ff>[{3}]</color>", conf.TextColor[0], conf.TextColor[1], conf.TextColor[2], conf.Desc);
                     App.Instance.Dialog.ShowYesNo(string.Format(strFormat, conf.Price, skinNameTxt), () =>
                     {
-                        App.RPC.Send(11109, conf.Id);
+                        App.RPC.Send(ServerGSCmdsCodes.BUYSKIN, conf.Id);
                     });
                 });
                 ResLoader.LoadRes<Sprite>(conf.Head, resBundle, (Sprite sp) =>
@@ -243,15 +243,15 @@ namespace Game
                  var config = _insDataInstrumentArr[idx];
 
 
-                 InstrumentInfo iii = GetMyInStruments(config.Id);
+                 InstrumentInfo info = GetMyInStruments(config.Id);
                  // An item the player does not own shows a count of 0.
-                 if (iii == null)
+                 if (info == null)
                  {
                      tempRef.setInstrument(config.Id, config.Ins_title, config.Ins_desc, config.Ins_buy_type, config.Ins_gold, config.Ins_cool_time, 0);
                  }
                  else
                  {
-                     tempRef.setInstrument(config.Id, config.Ins_title, config.Ins_desc, config.Ins_buy_type, config.Ins_gold, config.Ins_cool_time, iii.InstrumentCount);
+                     tempRef.setInstrument(config.Id, config.Ins_title, config.Ins_desc, config.Ins_buy_type, config.Ins_gold, config.Ins_cool_time, info.InstrumentCount);
                  }
 
                  Button buyBtn = tempRef.InstrumentBuyBtn;
@@ -286,13 +286,13 @@ namespace Game
 
             for (int i = 0; i < InstrumentConfig.Arr.Count; i++)
             {
-                InstrumentConfig tf = InstrumentConfig.Arr[i];
+                InstrumentConfig config = InstrumentConfig.Arr[i];
                 //处理道具 购买解锁
-                if (tf.Ins_score <= App.Game.Player.TotalScore)
+                if (config.Ins_score <= App.Game.Player.TotalScore)
                 {
-                    if (tf.Ins_type == 0)
+                    if (config.Ins_type == 0)
                     {
-                        _insDataInstrumentArr.Add(tf);
+                        _insDataInstrumentArr.Add(config);
                     }
                 }
             }
