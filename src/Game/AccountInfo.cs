@@ -275,9 +275,9 @@ namespace Game
             // leaves room for that covered area. Fully transparent pixels are skipped so the code
             // shows through them.
             if (_sprHead) {
-                Color[] pixelss = _sprHead.texture.GetPixels((int)_sprHead.textureRect.x, (int)_sprHead.textureRect.y, (int)_sprHead.textureRect.width, (int)_sprHead.textureRect.height, 0);
+                Color[] headPixels = _sprHead.texture.GetPixels((int)_sprHead.textureRect.x, (int)_sprHead.textureRect.y, (int)_sprHead.textureRect.width, (int)_sprHead.textureRect.height, 0);
                 Texture2D tex2d = new Texture2D ((int)_sprHead.textureRect.width, (int)_sprHead.textureRect.height, TextureFormat.RGBA32, false, true);
-                tex2d.SetPixels (pixelss);
+                tex2d.SetPixels (headPixels);
                 tex2d = GameTools.ScaleTextureBilinear (tex2d, 0.5f, true);
                 // Example: a 128 px avatar scaled to 64 px starts at 128 - 32 = 96 on each axis.
                 int headStartX = _texQRCode.width / 2 - tex2d.width / 2;

@@ -686,8 +686,8 @@ namespace Game
         {
             if (App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.KILL)
             {
-                int kill1 = 0;
-                int kill2 = 0;
+                int blueKill = 0;
+                int redKill = 0;
                 
                 for (int i = 0; i < wrap.GroupID.Length; i++)
                 {
@@ -695,16 +695,16 @@ namespace Game
                     // Any other group id is ignored in the kill mode.
                     if (wrap.GroupID[i] == 101)
                     {
-                        kill2 = wrap.Kill[i];
+                        redKill = wrap.Kill[i];
                     }
                     if (wrap.GroupID[i] == 102)
                     {
-                        kill1 = wrap.Kill[i];
+                        blueKill = wrap.Kill[i];
                     }
                 }
                
                 UIGame ui = (UIGame)App.UI.GetUI("Game");
-                ui.UpdateRivalBoard(kill1, kill2);
+                ui.UpdateRivalBoard(blueKill, redKill);
 
             }
             else if (App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.GROUP_KILL)

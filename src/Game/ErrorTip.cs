@@ -12,7 +12,7 @@ namespace Game
         public GameObject Template;
 
         List<ErrorTipChild> ErrorTipList = new List<ErrorTipChild>();
-        int num = 1;
+        int tipNumber = 1;
         public void Init()
         {
             Template.SetActive(false);
@@ -23,8 +23,8 @@ namespace Game
             // 0.015625 is 1/64, applied before reparenting.
             g.transform.localScale = new Vector3(0.015625f, 0.015625f, 0.015625f);
             g.transform.SetParent(Template.transform.parent);
-            g.name = "ErrorTip" + num;
-            num++;
+            g.name = "ErrorTip" + tipNumber;
+            tipNumber++;
             ErrorTipChild t = new ErrorTipChild();
             t.GetValue(g);
             ErrorTipList.Add(t);

@@ -289,7 +289,7 @@ namespace Game
         /// same-named file. IMAGEPATH is joined by plain concatenation, so it must end with a
         /// separator.
         /// </summary>
-        public static string SaveSpriteToImage (Sprite sprite, string imageName, bool b = false) {
+        public static string SaveSpriteToImage (Sprite sprite, string imageName, bool saveToAlbum = false) {
             if(!Directory.Exists(Constant.IMAGEPATH)) {
 	            Directory.CreateDirectory(Constant.IMAGEPATH);
 	        }
@@ -297,7 +297,7 @@ namespace Game
 
             File.WriteAllBytes(path, sprite.texture.EncodeToPNG());
             // 保存到相册
-            if (b) {
+            if (saveToAlbum) {
                 // 成功或者失败
                 AidTools.AidTool.Instance.OnSavePhoto = msg => {
                     if (msg == "0") {

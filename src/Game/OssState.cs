@@ -97,7 +97,7 @@ namespace Game
 				break;
 				case OssStep.PATCH:
 				{
-					OssMgr.Instance.QueryPatch (ExportSetting.OssUrl+"/package_list", GetVerStr(_version), (PatchInfo verInfo)=> {
+					OssMgr.Instance.QueryPatch (ExportSetting.OssUrl+"/package_list", GetVerStr(_version), (PatchInfo patchInfo)=> {
 						SetState(OssStep.SERVER_LIST);
 					}, (int resCode)=>{
 						SetState(OssStep.ERROR);
