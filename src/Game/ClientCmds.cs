@@ -184,7 +184,7 @@ namespace Game
             {
                 // Asks the server for the current page of the open social list again, 6 entries
                 // per page, instead of editing the list on the client.
-                App.RPC.Send(11118,
+                App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP,
                              new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 6 });
             }
 
@@ -237,7 +237,7 @@ namespace Game
             if (uiSocial.IsActived)
             {
 
-                App.RPC.Send(11118,
+                App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP,
                            new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 6 });
             }
 
@@ -257,7 +257,7 @@ namespace Game
             if (uiSocial.IsActived)
             {
 
-                App.RPC.Send(11118,
+                App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP,
                            new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 6 });
             }
 
@@ -748,7 +748,7 @@ namespace Game
                         baseUi.Refresh();
                     
                     //服务器更新二维码
-                    App.RPC.Send(11112, new object[] { name });
+                    App.RPC.Send(ServerGSCmdsCodes.SETNICKNAME, new object[] { name });
                     break;
                 case 1:
                     App.Instance.ErrorTip.Show(ClientTextConfig.Dic[(int)EClientTextID.REGISTER_PNAME_SHORT].Value);

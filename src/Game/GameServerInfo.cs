@@ -37,8 +37,8 @@ namespace Game
                 Logger.Log("Connect GameServer Success");
                 // The login with UID and key is sent before the join request, so the server knows
                 // the player first.
-                App.GameRPC.Send(11009, App.Game.Player.UID, key);
-                App.GameRPC.Send(11100, mode, subMode, App.Game.Player.NickName, App.Game.Player.SkinId);
+                App.GameRPC.Send(ServerGSCmdsCodes.CLIENT_LOGIN_GS, App.Game.Player.UID, key);
+                App.GameRPC.Send(ServerGSCmdsCodes.ENTERGAME, mode, subMode, App.Game.Player.NickName, App.Game.Player.SkinId);
 
 
                 App.Instance.Connecting.SetActive(false);
@@ -47,7 +47,7 @@ namespace Game
                 Logger.Log("GameServer Disconnect");
                 // If the game server link fails, the same join request goes through the hall
                 // connection instead.
-                App.RPC.Send(11100, mode, subMode, App.Game.Player.NickName, App.Game.Player.SkinId);
+                App.RPC.Send(ServerGSCmdsCodes.ENTERGAME, mode, subMode, App.Game.Player.NickName, App.Game.Player.SkinId);
                 App.Instance.Connecting.SetActive(false);
             });
         }
@@ -75,15 +75,15 @@ namespace Game
             App.GameRPC.TryConnectCall(addr, port, () =>
             {
                 Logger.Log("Connect GameServer Success");
-                App.GameRPC.Send(11009, App.Game.Player.UID, key);
-                App.GameRPC.Send(11042, roomID);
+                App.GameRPC.Send(ServerGSCmdsCodes.CLIENT_LOGIN_GS, App.Game.Player.UID, key);
+                App.GameRPC.Send(ServerGSCmdsCodes.ENTERGAME_BYID, roomID);
 
                 App.Instance.Connecting.SetActive(false);
             }, () =>
             {
                 Logger.Log("GameServer Disconnect");
                 // On failure the room request goes through the hall connection instead.
-                App.RPC.Send(11042, roomID);
+                App.RPC.Send(ServerGSCmdsCodes.ENTERGAME_BYID, roomID);
                 App.Instance.Connecting.SetActive(false);
             });
         }

@@ -67,7 +67,7 @@ namespace Game
 				}
 
 				App.Game.Player.NickName = name;
-				App.RPC.Send (11112,App.Game.Player.NickName);
+				App.RPC.Send (ServerGSCmdsCodes.SETNICKNAME,App.Game.Player.NickName);
 			}
 			if (App.Game.Player.SkinId <= 0) {
 				App.Game.Player.SkinId = SkinConfig.Arr [UnityEngine.Random.Range (0, SkinConfig.Arr.Count)].Id;
@@ -163,7 +163,7 @@ namespace Game
 			App.Instance.Dialog.ShowYesNo (ClientTextConfig.Dic[8].Value, () => {
 				App.Game.GSInfo.EnterGame(mode,subtype);
 			}, () => {
-				App.RPC.Send(11108);
+				App.RPC.Send(ServerGSCmdsCodes.BACKHALL);
 			}, true);
 			
 			// Cleared so the prompt is shown only once; marking the notice shown keeps it from
@@ -223,7 +223,7 @@ namespace Game
 				}
 
 				App.RPC.TryConnectCall(si.Domain,si.Port,()=>{
-					App.RPC.Call(10002, acc.PID,acc.GUID,"android",App.Instance.PlatformID);
+					App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID,acc.GUID,"android",App.Instance.PlatformID);
 					App.RPC.OnConnectEvent=null;
 					// The counters reset only after a successful reconnect.
 					_tryReconnectCount=0;

@@ -18,7 +18,7 @@ namespace Game
 		/// </summary>
 		public void Resend()
 		{
-			App.RPC.Send(11041, name, mapID, selfRank, killCount, deadCount, liveTime, selfScore);
+			App.RPC.Send(ServerGSCmdsCodes.REPROT_CLIENTGAME, name, mapID, selfRank, killCount, deadCount, liveTime, selfScore);
 		}
 	}
 }

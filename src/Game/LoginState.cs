@@ -75,7 +75,7 @@ namespace Game
 							// account.
 							App.RPC.Disconnect(true);
 							App.RPC.TryConnectCall (si.Domain, si.Port, () => {
-								App.RPC.Call (10002, plat,userId,"android",App.Instance.PlatformID);
+								App.RPC.Call (ServerGWCmdsCodes.LOGIN_PLATFORM, plat,userId,"android",App.Instance.PlatformID);
 							}, null);
 							
 						};
@@ -84,7 +84,7 @@ namespace Game
 					}
 					else{
 						App.RPC.TryConnectCall (si.Domain, si.Port, () => {
-							App.RPC.Call (10002, acc.PID, acc.GUID,"android",App.Instance.PlatformID);
+							App.RPC.Call (ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID, acc.GUID,"android",App.Instance.PlatformID);
 							App.RPC.OnDisconnectEvent=delegate {
 								App.Instance.Dialog.ShowOK (Constant.NET_ERROR_TIP, null, true);
 							};
