@@ -135,17 +135,17 @@ namespace Game
                                 case "playVideoFinished":
                                     // Code 11045 reports ad progress: 101 start, 102 skipped or
                                     // left, 103 finished, 104 error.
-                                    App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)103, adsType);
+                                    App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.FINISH_ADS, adsType);
                                     onFinish();
                                     break;
                                 case "videoADExitPlayWhenLoading":
-                                    App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)102, adsType);
+                                    App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.SKIP_ADS, adsType);
                                     break;
                                 case "requestVideoADError":
                                 case "loadAdFailureWithError":
                                 case "cancelPlayWithError":
                                 case "showVideoADError":
-                                    App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)104, adsType);
+                                    App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.ERROR_ADS, adsType);
                                     onError();
                                     break;
 
@@ -157,32 +157,32 @@ namespace Game
                         // loop moves on to the next network; if no other plays, onError runs below.
                         try
                         {
-                            App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)101, adsType);
+                            App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.REQ_ADS, adsType);
                             AidTool.Instance.ShowVideoAd("YOUR_CHANCE_PLACEMENT_ID", false);
                             pass = true;
                         }
                         catch (Exception e)
                         {
                             Logger.Exception(e.Message, e);
-                            App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)104, adsType);
+                            App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.ERROR_ADS, adsType);
                         }
                         break;
                     case AdsDef.UnityAds:
                         if (UnityAdsHelper.IsReady("rewardedVideo"))
                         {
-                            App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)101, adsType);
+                            App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.REQ_ADS, adsType);
                             UnityAdsHelper.ShowAd("rewardedVideo", () =>
                             {
-                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)103, adsType);
+                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.FINISH_ADS, adsType);
                                 onFinish();
                             }, () =>
                             {
                                 
 
-                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)102, adsType);
+                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.SKIP_ADS, adsType);
                             }, () =>
                             {
-                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)104, adsType);
+                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.ERROR_ADS, adsType);
                                 onError();
                             });
                             pass = true;
@@ -195,16 +195,16 @@ namespace Game
                         {
                             VungleAdsHelper.ShowAds(() =>
                             {
-                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)103, adsType);
+                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.FINISH_ADS, adsType);
                                 onFinish();
                             }, () =>
                             {
                                 
 
-                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)102, adsType);
+                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.SKIP_ADS, adsType);
                             }, () =>
                             {
-                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, (short)104, adsType);
+                                App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.ERROR_ADS, adsType);
                                 onError();
                             });
                             pass = true;
