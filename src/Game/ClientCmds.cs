@@ -45,7 +45,7 @@ namespace Game
             App.Game.AccountInfo = accountInfo;
 
             //provide role info
-            if (ExportSetting.ParternerID == "1000")
+            if (ExportSetting.ParternerID == PlatformIDs.QUICK)
             {
                 var ServerInfo = PlayerSetting.LastServerInfo;
                 var SubmitData = new DranoZa.StatData();

@@ -204,19 +204,19 @@ namespace Game
                 // from facebook
                 // 弹出的分享列表没有FB...
                 case PlatformType.Facebook:
-                    return "Facebook";
+                    return LoginPIDs.FACEBOOK;
                 // form weibo
                 case PlatformType.SinaWeibo:
-                    return "Weibo";
+                    return LoginPIDs.WEIBO;
                 // from google+
                 case PlatformType.GooglePlus:
-                    return "GooglePlus";
+                    return LoginPIDs.GOOGLE_PLUS;
                 // from wechat
                 case PlatformType.WeChat:
-                    return "Weixin";
+                    return LoginPIDs.WEIXIN;
                 // from QQ
                 case PlatformType.QQ:
-                    return "QQ";
+                    return LoginPIDs.QQ;
                 
                 default:
                     return null;

@@ -50,7 +50,7 @@ namespace Game
 				Common.OSS.ServerInfo si=PlayerSetting.LastServerInfo;
 				if(si!=null  && si.State!=Common.OSS.ServerState.MAINTAIN){
 					App.RPC.TryConnectCall(si.Domain,si.Port,()=>{
-						App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID,acc.GUID,"android",App.Instance.PlatformID);
+						App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID,acc.GUID,Constant.DEVICE_ID,App.Instance.PlatformID);
 						_lastReconnectTime=-1f;
 					}, OnDisconnect);
 				}
@@ -82,7 +82,7 @@ namespace Game
 					Common.OSS.ServerInfo si = PlayerSetting.LastServerInfo;
 					if (si != null && si.State != Common.OSS.ServerState.MAINTAIN) {
 						App.RPC.TryConnectCall (si.Domain, si.Port, () => {
-							App.RPC.Call (ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID, acc.GUID, "android",App.Instance.PlatformID);
+							App.RPC.Call (ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID, acc.GUID, Constant.DEVICE_ID,App.Instance.PlatformID);
 						}, OnDisconnect);
 					}
 				}, true);

@@ -223,7 +223,7 @@ namespace Game
 				}
 
 				App.RPC.TryConnectCall(si.Domain,si.Port,()=>{
-					App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID,acc.GUID,"android",App.Instance.PlatformID);
+					App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID,acc.GUID,Constant.DEVICE_ID,App.Instance.PlatformID);
 					App.RPC.OnConnectEvent=null;
 					// The counters reset only after a successful reconnect.
 					_tryReconnectCount=0;

@@ -40,34 +40,34 @@ namespace Game
 				if (si != null  && si.State!=Common.OSS.ServerState.MAINTAIN) {
 					// Partner 1000 logs in through QuickSDK, and the channel's sid becomes the
 					// user id.
-					if (ExportSetting.ParternerID == "1000") {
+					if (ExportSetting.ParternerID == PlatformIDs.QUICK) {
 						DranoZa.Quick.QuickSDK.Instance.OnLoginSuccess = delegate(LoginResult loginResult) {
 							Logger.Log ("QuickSDK OnLoginSuccess:" + loginResult.sid);
 							string userId = loginResult.sid;
-							string plat = "Quick";
+							string plat = LoginPIDs.QUICK;
 							// Maps the channel platform ID to the platform name sent to the
 							// server; unlisted IDs stay "Quick".
 							switch (App.Instance.PlatformID) {
-							case "1023":
-								plat = "Oppo";
+							case QuickPlatIDs.OPPO:
+								plat = LoginPIDs.OPPO;
 								break;
-							case "1017":
-								plat = "Vivio";
+							case QuickPlatIDs.VIVO:
+								plat = LoginPIDs.VIVO;
 								break;
-							case "1009":
-								plat = "UC";
+							case QuickPlatIDs.UC:
+								plat = LoginPIDs.UC;
 								break;
-							case "1024":
-								plat = "Huawei";
+							case QuickPlatIDs.HUAWEI:
+								plat = LoginPIDs.HUAWEI;
 								break;
-							case "1015":
-								plat = "Xiaomi";
+							case QuickPlatIDs.XIAOMI:
+								plat = LoginPIDs.XIAOMI;
 								break;
-							case "1070":
-								plat = "Meizu";
+							case QuickPlatIDs.MEIZU:
+								plat = LoginPIDs.MEIZU;
 								break;
-							case "1032":
-								plat = "YingYongBao";
+							case QuickPlatIDs.YINGYONGBAO:
+								plat = LoginPIDs.YINGYONGBAO;
 								break;
 							}
 							
@@ -75,7 +75,7 @@ namespace Game
 							// account.
 							App.RPC.Disconnect(true);
 							App.RPC.TryConnectCall (si.Domain, si.Port, () => {
-								App.RPC.Call (ServerGWCmdsCodes.LOGIN_PLATFORM, plat,userId,"android",App.Instance.PlatformID);
+								App.RPC.Call (ServerGWCmdsCodes.LOGIN_PLATFORM, plat,userId,Constant.DEVICE_ID,App.Instance.PlatformID);
 							}, null);
 							
 						};
@@ -84,7 +84,7 @@ namespace Game
 					}
 					else{
 						App.RPC.TryConnectCall (si.Domain, si.Port, () => {
-							App.RPC.Call (ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID, acc.GUID,"android",App.Instance.PlatformID);
+							App.RPC.Call (ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID, acc.GUID,Constant.DEVICE_ID,App.Instance.PlatformID);
 							App.RPC.OnDisconnectEvent=delegate {
 								App.Instance.Dialog.ShowOK (Constant.NET_ERROR_TIP, null, true);
 							};

@@ -169,7 +169,7 @@ namespace Game
 
 		private string GetVerStr(VersionCode ver){
 			// Partner 999 uses a separate version key regardless of platform, e.g. "1.0.0_BANSHU".
-			if (ExportSetting.ParternerID == "999") {
+			if (ExportSetting.ParternerID == PlatformIDs.BANSHU) {
 				return ver.ToString () + "_BANSHU";
 			} else {
 				switch (Application.platform) {
