@@ -46,14 +46,14 @@ namespace Game
         #region method
         public float ScreenWidth
         {
-            get { return 1136; }
+            get { return Constant.SCREEN_WIDTH; }
         }
 
         public float ScreenHeight
         {
             // Height in a 1136-wide reference space, e.g. a 1920x1080 screen gives 1080 * 1136 /
             // 1920 = 639.
-            get { return Screen.height * 1136f / Screen.width; }
+            get { return Screen.height * Constant.SCREEN_WIDTH / Screen.width; }
         }
 
         protected abstract void InitCompoments();

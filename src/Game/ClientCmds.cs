@@ -545,7 +545,7 @@ namespace Game
                 // Positions arrive scaled by 100 and are turned back into world units here, e.g. a
                 // wire value of (1250, -300) becomes (12.5, -3.0). Directions are only normalized,
                 // so their scale on the wire does not matter.
-                App.Game.SnakeUpdateDir(uid, CmdUtils.ParseVector2Wrap(headPos) * 0.01f,
+                App.Game.SnakeUpdateDir(uid, CmdUtils.ParseVector2Wrap(headPos) * Constant.PIXELS2UNIT,
                                              CmdUtils.ParseVector2Wrap(headDir).normalized,
                                              CmdUtils.ParseVector2Wrap(wantedDir).normalized);
             }
@@ -556,7 +556,7 @@ namespace Game
             {
                 // Same scale as SnakeUpdateDir: the head position is sent in hundredths of a world
                 // unit.
-                App.Game.SnakeSpeedUp(uid, CmdUtils.ParseVector2Wrap(headPos) * 0.01f, spdUp);
+                App.Game.SnakeSpeedUp(uid, CmdUtils.ParseVector2Wrap(headPos) * Constant.PIXELS2UNIT, spdUp);
             }
         }
         public void SnakeLen(Command cmd, short uid, short len)

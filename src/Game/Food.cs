@@ -207,7 +207,7 @@ namespace Game
         public static Food CreateFood(FoodWrap foodWrap)
         {
             // Server positions are scaled by 0.01 into scene units.
-            Vector3 pos = CmdUtils.ParseVector2Wrap(foodWrap.Pos) * 0.01f;
+            Vector3 pos = CmdUtils.ParseVector2Wrap(foodWrap.Pos) * Constant.PIXELS2UNIT;
             Food f = new Food(foodWrap.Uid, foodWrap.Id, pos, foodWrap.Res);
             return f;
         }

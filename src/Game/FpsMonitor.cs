@@ -20,7 +20,7 @@ namespace Game
         void Start()
         {
             // Screen width scaled to a 640-unit height, used to pin the label near the left edge.
-            float size = Screen.width * 640.0f / Screen.height;
+            float size = Screen.width * Constant.SCREEN_HEIGHT / Screen.height;
             transform.localPosition = new Vector3(-size / 2.0f + 96.0f, 192f, 0);
             text = gameObject.GetComponent<Text>();
             lastInterval = Time.realtimeSinceStartup;

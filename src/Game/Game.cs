@@ -44,7 +44,7 @@ namespace Game
             float scale = 0f;
 
             if (pixels != 0) {
-                scale = pixels / 128f;
+                scale = pixels / Constant.PIXELS2SCALE;
             }
 
             return scale;
@@ -57,7 +57,7 @@ namespace Game
             float pixels = 0f;
             
             if (scale != 0) {
-                pixels = scale * 128f;
+                pixels = scale * Constant.PIXELS2SCALE;
             }
 
             return pixels;
@@ -381,20 +381,20 @@ namespace Game
 			char[] arr = op.ToCharArray();
 			int len = 27;
 
-			Texture2D tex = new Texture2D(op.Length * len, 36);
+			Texture2D tex = new Texture2D(op.Length * len, Constant.IMAGENUM_SIZE);
 			for (int i = 0; i < arr.Length; i++) {
-				Color[] colors = sp.texture.GetPixels(int.Parse(arr[i]+"") * 36 + 4, 0, len, 36);
+				Color[] colors = sp.texture.GetPixels(int.Parse(arr[i]+"") * Constant.IMAGENUM_SIZE + 4, 0, len, Constant.IMAGENUM_SIZE);
 				for(int j = 0; j < colors.Length; j ++) {
 					// Only fully transparent pixels keep their colour; every other pixel takes c.
 					if (colors[j].a != 0) {
 						colors[j] = c;	
 					}
 				}
-				tex.SetPixels(i * len, 0, len, 36, colors);
+				tex.SetPixels(i * len, 0, len, Constant.IMAGENUM_SIZE, colors);
 			}
             // size/36 makes the output height equal size: "42" at 54x36 with size 18 becomes
             // 27x18. The scaler is told to keep tex, so it is destroyed here instead.
-            Texture2D tex2 = GameTools.ScaleTextureBilinear(tex, size/36, false);
+            Texture2D tex2 = GameTools.ScaleTextureBilinear(tex, size/Constant.IMAGENUM_SIZE, false);
 
             if (tex) {
                 UnityEngine.Object.Destroy(tex);

@@ -105,8 +105,8 @@ namespace Game
                 _mapConf = GameMapConfig.Dic[11];
                 // Each grid cell spans 256 map units; for a 4096 wide map that gives 16 columns. A
                 // remainder is dropped, so the width should be a multiple of 256.
-                _gridWidth = _mapConf.Width/256;
-                _gridHeight = _mapConf.Height/256;
+                _gridWidth = _mapConf.Width/Constant.SCENE_GRIDE_SIZE;
+                _gridHeight = _mapConf.Height/Constant.SCENE_GRIDE_SIZE;
                 _gridFoodRefs = new FoodGrid[_gridWidth, _gridHeight];
                 for (int i = 0; i < _gridWidth; i++)
                 {
@@ -127,12 +127,12 @@ namespace Game
             _selfSnakeID = snakeWrap.SnakeID;
             AddSnake(snakeWrap);
 
-            Vector3 mapSize = new Vector3(_mapConf.Width/256, _mapConf.Height/256, 1);
+            Vector3 mapSize = new Vector3(_mapConf.Width/Constant.SCENE_GRIDE_SIZE, _mapConf.Height/Constant.SCENE_GRIDE_SIZE, 1);
             _mapTrans.localScale = mapSize;
             // The border is a quarter of the map size plus 4; for a 4096 map that is a scale of
             // 1028.
             _mapBordTrans.localScale = new Vector3(_mapConf.Width/4 + 4, _mapConf.Height/4 + 4, 1);
-            _camSize = 3.6f;
+            _camSize = Constant.CAME_BASE_SIZE;
             App.UI.Active("Joystack");
             App.UI.Active("Game");
             _isRunning = true;
@@ -145,8 +145,8 @@ namespace Game
         public void Start(int mapID, float remainSeconds, int snakeID)
         {
             _mapConf = GameMapConfig.Dic[mapID];
-            _gridWidth = _mapConf.Width/256;
-            _gridHeight = _mapConf.Height/256;
+            _gridWidth = _mapConf.Width/Constant.SCENE_GRIDE_SIZE;
+            _gridHeight = _mapConf.Height/Constant.SCENE_GRIDE_SIZE;
             _gridFoodRefs = new FoodGrid[_gridWidth, _gridHeight];
             for(int i=0; i<_gridWidth; i++)
             {
@@ -159,10 +159,10 @@ namespace Game
 
             _selfSnakeID = snakeID;
 
-            Vector3 mapSize = new Vector3(_mapConf.Width/256, _mapConf.Height/256, 1);
+            Vector3 mapSize = new Vector3(_mapConf.Width/Constant.SCENE_GRIDE_SIZE, _mapConf.Height/Constant.SCENE_GRIDE_SIZE, 1);
             _mapTrans.localScale = mapSize;
             _mapBordTrans.localScale = new Vector3(_mapConf.Width/4+4, _mapConf.Height/4+4, 1);
-            _camSize = 3.6f;
+            _camSize = Constant.CAME_BASE_SIZE;
             App.UI.Active("Joystack");
             App.UI.Active("Game");
             _isRunning = true;
@@ -244,7 +244,7 @@ namespace Game
 
 
 
-            App.Instance.MainCam.orthographicSize = 3.6f;
+            App.Instance.MainCam.orthographicSize = Constant.CAME_BASE_SIZE;
             _mapBordTrans.transform.localScale = Vector3.zero;
             _mapTrans.transform.localScale = Vector3.zero;
 
@@ -358,7 +358,7 @@ namespace Game
             {
                 // The camera grows with the snake, at least 3.6; a radius twice the config value
                 // 26 gives 7.2. The Lerp of 0.2 per frame eases the change in.
-                _camSize = Mathf.Max(1, snake.Radius / GlobalConfig.Dic[26].Value) * 3.6f;
+                _camSize = Mathf.Max(1, snake.Radius / GlobalConfig.Dic[26].Value) * Constant.CAME_BASE_SIZE;
                 float camSize = Mathf.Lerp(App.Instance.MainCam.orthographicSize, _camSize, 0.2f);
                 App.Instance.MainCam.orthographicSize = camSize;
 
@@ -617,8 +617,8 @@ namespace Game
         /// <returns></returns>
         KeyValuePair<int, int> GetGridIdx(Vector2 pos)
         {
-            int x = (int)(((pos.x / 0.01f) + (MapConf.Width / 2)) / 256);
-            int y = (int)(((pos.y / 0.01f) + (MapConf.Height / 2)) / 256);
+            int x = (int)(((pos.x / Constant.PIXELS2UNIT) + (MapConf.Width / 2)) / Constant.SCENE_GRIDE_SIZE);
+            int y = (int)(((pos.y / Constant.PIXELS2UNIT) + (MapConf.Height / 2)) / Constant.SCENE_GRIDE_SIZE);
             return new KeyValuePair<int, int>(x, y);
         }
     }

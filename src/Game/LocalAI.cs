@@ -123,8 +123,8 @@ namespace Game
 		{
 			// Config ranges are in units of 0.01 world units. For example, AlterRanger 50 and
 			// Radius 20 probe 0.7 world units ahead.
-			Vector3 pos = snake.HeadPos + snake.WantedDir.normalized * (_conf.AlterRanger + snake.Radius) * 0.01f;
-			if (pos.x / 0.01f <= -_scene.MapConf.Width / 2 || pos.x / 0.01f >= _scene.MapConf.Width / 2)
+			Vector3 pos = snake.HeadPos + snake.WantedDir.normalized * (_conf.AlterRanger + snake.Radius) * Constant.PIXELS2UNIT;
+			if (pos.x / Constant.PIXELS2UNIT <= -_scene.MapConf.Width / 2 || pos.x / Constant.PIXELS2UNIT >= _scene.MapConf.Width / 2)
 			{
 				// Crossing a side bound mirrors the x part of the heading. Crossing the top or
 				// bottom mirrors the y part.
@@ -132,7 +132,7 @@ namespace Game
 				return true;
 			}
 
-			if (pos.y / 0.01f <= -_scene.MapConf.Height / 2 || pos.y / 0.01f >= _scene.MapConf.Height / 2)
+			if (pos.y / Constant.PIXELS2UNIT <= -_scene.MapConf.Height / 2 || pos.y / Constant.PIXELS2UNIT >= _scene.MapConf.Height / 2)
 			{
 				dir = new Vector3(snake.WantedDir.x, -snake.WantedDir.y, 0).normalized;
 				return true;
@@ -162,7 +162,7 @@ namespace Game
 						{
 							float otherRadius = p.snake.Radius;
 							float dist = Vector3.Distance(p.pos, snake.HeadPos);
-							if (dist < ((otherRadius + snake.Radius + _conf.AlterRanger) * 0.01f))
+							if (dist < ((otherRadius + snake.Radius + _conf.AlterRanger) * Constant.PIXELS2UNIT))
 							{
 								// Each close point adds a unit vector pointing away from it, so
 								// the sum points away from the crowd.
@@ -186,7 +186,7 @@ namespace Game
 			if (grid == null)
 				return false;
 			//附近能量球优先级高于最近的
-			int range = _conf.ResRanger / 256;
+			int range = _conf.ResRanger / Constant.SCENE_GRIDE_SIZE;
 			for (int i = Math.Max(0, grid.I - range); i <= Math.Min(_scene.Grids.Length - 1, grid.I + range); i++)
 			{
 				for (int j = Math.Max(0, grid.J - range); j <= Math.Min(_scene.Grids[i].Length - 1, grid.J + range); j++)

@@ -144,8 +144,8 @@ namespace Game
             _mapConf = GameMapConfig.Dic[mapID];
 
             // 初始化场景格子
-            int gridCountI = _mapConf.Width / 256;
-            int gridCountJ = _mapConf.Height / 256;
+            int gridCountI = _mapConf.Width / Constant.SCENE_GRIDE_SIZE;
+            int gridCountJ = _mapConf.Height / Constant.SCENE_GRIDE_SIZE;
             _grids = new SceneGrid[gridCountI][];
             for (int i = 0; i < gridCountI; ++i)
             {
@@ -154,8 +154,8 @@ namespace Game
                 {
                     // Cell origin in world units: map units scale by 0.01, so cell i starts at
                     // (-Width/2 + 256*i)/100, e.g. Width 2560, i 1 gives -10.24.
-                    float x = (-_mapConf.Width / 2 + i * 256) * 0.01f;
-                    float y = (-_mapConf.Height / 2 + j * 256) * 0.01f;
+                    float x = (-_mapConf.Width / 2 + i * Constant.SCENE_GRIDE_SIZE) * Constant.PIXELS2UNIT;
+                    float y = (-_mapConf.Height / 2 + j * Constant.SCENE_GRIDE_SIZE) * Constant.PIXELS2UNIT;
                     _grids[i][j] = new SceneGrid(i, j, x, y);
                 }
             }
@@ -198,7 +198,7 @@ namespace Game
         {
             // Spawn position is drawn in map units and scaled by 0.01 into world units; the wrap
             // fields below divide by 0.01 again to store shorts in map units.
-            Vector3 pos = LocalTools.GetRandPos(this.MapConf) * 0.01f;
+            Vector3 pos = LocalTools.GetRandPos(this.MapConf) * Constant.PIXELS2UNIT;
             Vector3 dir = LocalTools.GetRandDir();
 
             // 1级蛇的节点数
@@ -214,22 +214,22 @@ namespace Game
             newSnake.Protect = true;
             newSnake.Len = (int)GlobalConfig.Dic[7].Value;
             newSnake.Pos = new Vector2Wrap();
-            newSnake.Pos.X = (short)(pos.x / 0.01f);
-            newSnake.Pos.Y = (short)(pos.y / 0.01f);
+            newSnake.Pos.X = (short)(pos.x / Constant.PIXELS2UNIT);
+            newSnake.Pos.Y = (short)(pos.y / Constant.PIXELS2UNIT);
             newSnake.Dir = new Vector2Wrap();
-            newSnake.Dir.X = (short)(dir.x / 0.01f);
-            newSnake.Dir.Y = (short)(dir.y / 0.01f);
+            newSnake.Dir.X = (short)(dir.x / Constant.PIXELS2UNIT);
+            newSnake.Dir.Y = (short)(dir.y / Constant.PIXELS2UNIT);
             newSnake.WantedDir = new Vector2Wrap();
-            newSnake.WantedDir.X = (short)(dir.x / 0.01f);
-            newSnake.WantedDir.Y = (short)(dir.y / 0.01f);
+            newSnake.WantedDir.X = (short)(dir.x / Constant.PIXELS2UNIT);
+            newSnake.WantedDir.Y = (short)(dir.y / Constant.PIXELS2UNIT);
             newSnake.NodesPos = new Vector2Wrap[nodeCount];
             for (int i = 0; i < nodeCount; ++i)
             {
                 // Body nodes trail behind the head along -dir, one level-1 radius apart.
                 Vector3 p = pos - i * dir * radisDis;
                 newSnake.NodesPos[i] = new Vector2Wrap();
-                newSnake.NodesPos[i].X = (short)(p.x / 0.01f);
-                newSnake.NodesPos[i].Y = (short)(p.y / 0.01f);
+                newSnake.NodesPos[i].X = (short)(p.x / Constant.PIXELS2UNIT);
+                newSnake.NodesPos[i].Y = (short)(p.y / Constant.PIXELS2UNIT);
             }
             newSnake.BuffIDs = new short[0];
             newSnake.BuffTimes = new float[0];
@@ -249,8 +249,8 @@ namespace Game
             food.Uid = _foodUID++;
             food.Res = (short)res;
             food.Pos = new Vector2Wrap();
-            food.Pos.X = (short)(pos.x / 0.01f);
-            food.Pos.Y = (short)(pos.y / 0.01f);
+            food.Pos.X = (short)(pos.x / Constant.PIXELS2UNIT);
+            food.Pos.Y = (short)(pos.y / Constant.PIXELS2UNIT);
             return food;
         }
 
@@ -378,7 +378,7 @@ namespace Game
                 }
                 // Both radii are in map units, so the sum is scaled by 0.01 to compare with world
                 // distance.
-                if (Vector3.Distance(food.Pos, snake.SnakePoints[0].pos) < (food.Conf.C_radius + snakeRadius) * 0.01f)
+                if (Vector3.Distance(food.Pos, snake.SnakePoints[0].pos) < (food.Conf.C_radius + snakeRadius) * Constant.PIXELS2UNIT)
                 {
                     _rmFoodList.Add(foodUID);
                 }
@@ -524,7 +524,7 @@ namespace Game
                     }
                     float otherRadius = sp.snake.Radius;
                     // 在圆内，则看头部接触到了谁
-                    if (Vector3.Distance(sp.pos, snake.SnakePoints[0].pos) < (otherRadius + snakeRadius) * 0.01f)
+                    if (Vector3.Distance(sp.pos, snake.SnakePoints[0].pos) < (otherRadius + snakeRadius) * Constant.PIXELS2UNIT)
                     {
                         // 对方的头部撞到了自己不算碰撞
                         if (sp == sp.snake.SnakePoints[0] && snakeRadius > otherRadius)
@@ -752,18 +752,18 @@ namespace Game
         /// </summary>
         public SceneGrid GetGrid(Vector3 pos)
         {
-            if ((pos.x / 0.01f + MapConf.Width / 2) < 0)
+            if ((pos.x / Constant.PIXELS2UNIT + MapConf.Width / 2) < 0)
             {
                 return null;
             }
 
-            if ((pos.y / 0.01f + MapConf.Height / 2) < 0)
+            if ((pos.y / Constant.PIXELS2UNIT + MapConf.Height / 2) < 0)
             {
                 return null;
             }
 
-            int i = (int)(pos.x / 0.01f + MapConf.Width / 2) / 256;
-            int j = (int)(pos.y / 0.01f + MapConf.Height / 2) / 256;
+            int i = (int)(pos.x / Constant.PIXELS2UNIT + MapConf.Width / 2) / Constant.SCENE_GRIDE_SIZE;
+            int j = (int)(pos.y / Constant.PIXELS2UNIT + MapConf.Height / 2) / Constant.SCENE_GRIDE_SIZE;
 
             if (i < 0 || i >= _grids.Length)
             {

@@ -10,8 +10,8 @@ namespace Game
         /// </summary>
         public static Vector3 GetRandPos(GameMapConfig mapConf)
         {
-            return new Vector3(Random.Range(-mapConf.Width / 2 + 256, mapConf.Width / 2 - 256),
-                Random.Range(-mapConf.Height / 2 + 256, mapConf.Height / 2 - 256));
+            return new Vector3(Random.Range(-mapConf.Width / 2 + Constant.SCENE_GRIDE_SIZE, mapConf.Width / 2 - Constant.SCENE_GRIDE_SIZE),
+                Random.Range(-mapConf.Height / 2 + Constant.SCENE_GRIDE_SIZE, mapConf.Height / 2 - Constant.SCENE_GRIDE_SIZE));
         }
 
         public static Vector3 GetRandDir()
@@ -24,7 +24,7 @@ namespace Game
         /// </summary>
         public static float GetRadisDis(LevelConfig lvConf)
         {
-            return lvConf.Radius * 1f * 0.01f;
+            return lvConf.Radius * 1f * Constant.PIXELS2UNIT;
         }
     }
 }

@@ -533,7 +533,7 @@ namespace Game
             // buff add of 50 and SpdEx 0 give (300+50+0)*0.01 = 3.5, which is then multiplied by
             // the percent buff. Haste speed ignores the additive buff and the level bonus, but it
             // still takes the percent buff.
-            return (SpdUp ? mapConf.HasteSpeed : (mapConf.NormalSpeed + _buffSpdAdd + LvConf.SpdEx)) * 0.01f * _buffSpdPct;
+            return (SpdUp ? mapConf.HasteSpeed : (mapConf.NormalSpeed + _buffSpdAdd + LvConf.SpdEx)) * Constant.PIXELS2UNIT * _buffSpdPct;
         }
 
         /// <summary>
@@ -629,7 +629,7 @@ namespace Game
                     var spd = GetSpd();
                     // Target gap between points is the radius scaled to world units. A radius of
                     // 20 gives 0.2.
-                    var secPerNode = (Radius * 1.0f * 0.01f);
+                    var secPerNode = (Radius * 1.0f * Constant.PIXELS2UNIT);
 
                     HeadPos += HeadDir * Time.smoothDeltaTime * spd;
 
@@ -757,8 +757,8 @@ namespace Game
                 }
 
                 var scale = GetNodeScale();
-                var secPerNode = (Radius * 0.8f * 0.01f);
-                var secPerNodeFix = (Radius * 1.0f * 0.01f);
+                var secPerNode = (Radius * 0.8f * Constant.PIXELS2UNIT);
+                var secPerNodeFix = (Radius * 1.0f * Constant.PIXELS2UNIT);
                 node.Value.Scale = scale;
 
                 if (this == App.Game.SelfSnake)
@@ -864,7 +864,7 @@ namespace Game
             {
                 // Server coordinates are scaled by 0.01 into world units, the same factor that
                 // GetSpd applies.
-                nodes.Add(CmdUtils.ParseVector2Wrap(snakeWrap.NodesPos[i]) * 0.01f);
+                nodes.Add(CmdUtils.ParseVector2Wrap(snakeWrap.NodesPos[i]) * Constant.PIXELS2UNIT);
             }
             List<KeyValuePair<int, float>> buffs = new List<KeyValuePair<int, float>>();
             for (int i = 0; i < snakeWrap.BuffIDs.Length; ++i)
@@ -875,7 +875,7 @@ namespace Game
                 buffs.Add(tmp);
             }
             Snake snake = new Snake(snakeWrap.SnakeID, snakeWrap.Name, 0, snakeWrap.AchieveID, snakeWrap.GroupID, snakeWrap.SkinID, snakeWrap.Len, snakeWrap.Protect, snakeWrap.SpdUp,
-                CmdUtils.ParseVector2Wrap(snakeWrap.Pos) * 0.01f, CmdUtils.ParseVector2Wrap(snakeWrap.Dir).normalized, CmdUtils.ParseVector2Wrap(snakeWrap.WantedDir).normalized, nodes, buffs);
+                CmdUtils.ParseVector2Wrap(snakeWrap.Pos) * Constant.PIXELS2UNIT, CmdUtils.ParseVector2Wrap(snakeWrap.Dir).normalized, CmdUtils.ParseVector2Wrap(snakeWrap.WantedDir).normalized, nodes, buffs);
             return snake;
         }
 
@@ -906,7 +906,7 @@ namespace Game
                 if (!_destroyed)
                 {
                     var dis = Vector3.Distance(food.Pos, HeadPos);
-                    if (dis <= _radius * 0.01f || !food.InView)
+                    if (dis <= _radius * Constant.PIXELS2UNIT || !food.InView)
                     {
                         food.Destroy();
                         _foods.Remove(pair);
