@@ -234,7 +234,7 @@ namespace Game
             form.AddField("url", longUrl);
 
             Common.Res.ResLoader.LoadTxt(
-                       "http://dwz.cn/create.php",
+                       Constant.BAIDU_CREATE_URL,
                         (text) =>
                         {
                             object json = Common.MiniJSON.Json.Deserialize(text);

@@ -158,7 +158,7 @@ namespace Game
                         try
                         {
                             App.RPC.Send(ServerGSCmdsCodes.UPLOAD_AD_DATA, StatDef.REQ_ADS, adsType);
-                            AidTool.Instance.ShowVideoAd("YOUR_CHANCE_PLACEMENT_ID", false);
+                            AidTool.Instance.ShowVideoAd(Constant.CHANCE_PLACEMENT_ID, false);
                             pass = true;
                         }
                         catch (Exception e)

@@ -464,7 +464,7 @@ namespace Game
 
             if(_selfSnakeID == uid)
             {
-                App.Audio.PlaySe("die", "audio/normal.bundle");
+                App.Audio.PlaySe("die", Constant.AUDIO_BUNDLE_NORMAL);
             }
         }
 

@@ -28,7 +28,7 @@ namespace Game
 			App.Game.MapTrans.localScale = new Vector3(Screen.width*2/128, Screen.height*2/128, 0);
 			App.Game.MapTrans.gameObject.GetComponent<Renderer>().material.SetFloat ("_ScrollXSpeed", 1.5f);
 
-			App.Audio.PlayBgm("BGM","audio/normal.bundle", true);
+			App.Audio.PlayBgm("BGM",Constant.AUDIO_BUNDLE_NORMAL, true);
 
 			ActiveLoginUI ();
 

@@ -11,7 +11,7 @@ namespace Game
 		private bool _isLoadingConfig;
 		private bool _isLoadingBundles;
 		private bool _isLoadingShareIcons;
-		private string[] _preLoadBundles={"audio/normal.bundle", "audio/killtip.bundle", "anims.bundle", "sprites/food.bundle", "sprites/ui/common.bundle"};
+		private string[] _preLoadBundles={Constant.AUDIO_BUNDLE_NORMAL, Constant.AUDIO_BUNDLE_KILL, "anims.bundle", "sprites/food.bundle", "sprites/ui/common.bundle"};
 		private int _preloadedCount;
 
 		public PreloadState()

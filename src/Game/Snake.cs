@@ -438,7 +438,7 @@ namespace Game
 
             if (this == App.Game.SelfSnake && !string.IsNullOrEmpty(buff.Conf.Sound))
             {
-                App.Audio.PlaySe(buff.Conf.Sound, "audio/normal.bundle");
+                App.Audio.PlaySe(buff.Conf.Sound, Constant.AUDIO_BUNDLE_NORMAL);
             }
 
             CalcBuffState();
