@@ -40,15 +40,15 @@ namespace Game
             }
             if (MinRadius < 0)
             {
-                MinRadius = GlobalConfig.Dic[31].Value;
+                MinRadius = GlobalConfig.Dic[GlobalConfIDs.MIN_FOOD_RADIUS].Value;
             }
             if (MaxRadius < 0)
             {
-                MaxRadius = GlobalConfig.Dic[32].Value;
+                MaxRadius = GlobalConfig.Dic[GlobalConfIDs.MAX_FOOD_RADIUS].Value;
             }
             if (MaxRes < 0)
             {
-                MaxRes = GlobalConfig.Dic[33].Value;
+                MaxRes = GlobalConfig.Dic[GlobalConfIDs.MAX_FOOD_RES].Value;
             }
             
             _foodID = uid;

@@ -358,7 +358,7 @@ namespace Game
             {
                 // The camera grows with the snake, at least 3.6; a radius twice the config value
                 // 26 gives 7.2. The Lerp of 0.2 per frame eases the change in.
-                _camSize = Mathf.Max(1, snake.Radius / GlobalConfig.Dic[26].Value) * Constant.CAME_BASE_SIZE;
+                _camSize = Mathf.Max(1, snake.Radius / GlobalConfig.Dic[GlobalConfIDs.CAME_SIZE].Value) * Constant.CAME_BASE_SIZE;
                 float camSize = Mathf.Lerp(App.Instance.MainCam.orthographicSize, _camSize, 0.2f);
                 App.Instance.MainCam.orthographicSize = camSize;
 
