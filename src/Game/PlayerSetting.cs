@@ -32,7 +32,7 @@ namespace Game
             set 
             {
                 _musicClosed = value;
-                PlayerPrefs.SetInt("MUSIC_CLOSED", value ? 1 : 0);
+                PlayerPrefs.SetInt(PrefDefs.MUSIC_CLOSED, value ? 1 : 0);
             }
         }
 
@@ -42,7 +42,7 @@ namespace Game
             set
             {
                 _soundClosed = value;
-                PlayerPrefs.SetInt("SOUND_CLOSED", value ? 1 : 0);
+                PlayerPrefs.SetInt(PrefDefs.SOUND_CLOSED, value ? 1 : 0);
             }
         }
 
@@ -52,7 +52,7 @@ namespace Game
             set
             {
                 _showNameClosed = value;
-                PlayerPrefs.SetInt("SHOW_NAME_CLOSED", value ? 1 : 0);
+                PlayerPrefs.SetInt(PrefDefs.SHOW_NAME_CLOSED, value ? 1 : 0);
             }
         }
 
@@ -62,7 +62,7 @@ namespace Game
             set
             {
                 _showAchieveClosed = value;
-                PlayerPrefs.SetInt("SHOW_ACHIEVE_CLOSED", value ? 1 : 0);
+                PlayerPrefs.SetInt(PrefDefs.SHOW_ACHIEVE_CLOSED, value ? 1 : 0);
             }
         }
 
@@ -70,7 +70,7 @@ namespace Game
         {
             get { return _attentionClosed; }
             set { _attentionClosed = value;
-                PlayerPrefs.SetInt("ATTENTION_CLOSED", value ? 1 : 0);
+                PlayerPrefs.SetInt(PrefDefs.ATTENTION_CLOSED, value ? 1 : 0);
             }
         }
 
@@ -80,7 +80,7 @@ namespace Game
             set
             {
                 _attentionChatClosed = value; 
-                PlayerPrefs.SetInt("ATTENTION_CHAT_CLOSED", value ? 1 : 0);
+                PlayerPrefs.SetInt(PrefDefs.ATTENTION_CHAT_CLOSED, value ? 1 : 0);
             }
         }
 
@@ -90,7 +90,7 @@ namespace Game
             set
             {
                 _voiceClosed = value; 
-                PlayerPrefs.SetInt("VOICE_CLOSED", value ? 1 : 0);
+                PlayerPrefs.SetInt(PrefDefs.VOICE_CLOSED, value ? 1 : 0);
             }
         }
 
@@ -100,7 +100,7 @@ namespace Game
             set
             {
                 _attentionInfoClosed = value; 
-                PlayerPrefs.SetInt("ATTENTION_INFO_CLOSED", value ? 1 : 0);
+                PlayerPrefs.SetInt(PrefDefs.ATTENTION_INFO_CLOSED, value ? 1 : 0);
             }
         }
 
@@ -114,7 +114,7 @@ namespace Game
             set
             {
                 _controlMode = value;
-                PlayerPrefs.SetInt("CONTROL_MODE", (int)_controlMode);
+                PlayerPrefs.SetInt(PrefDefs.CONTROL_MODE, (int)_controlMode);
             }
         }
 
@@ -122,7 +122,7 @@ namespace Game
         {
             get { return _useLeftSpdUp; }
             set { _useLeftSpdUp = value;
-            PlayerPrefs.SetInt("LEFT_SPDUP", value ? 1 : 0);
+            PlayerPrefs.SetInt(PrefDefs.LEFT_SPDUP, value ? 1 : 0);
             }
         }
         #region 用户账号
@@ -165,23 +165,23 @@ namespace Game
         public static void LoadSetting()
         {
             #region 玩家操作设置
-            _controlMode = (ControlMode)PlayerPrefs.GetInt("CONTROL_MODE");
-            _useLeftSpdUp = PlayerPrefs.GetInt("LEFT_SPDUP") == 0 ? false : true;
+            _controlMode = (ControlMode)PlayerPrefs.GetInt(PrefDefs.CONTROL_MODE);
+            _useLeftSpdUp = PlayerPrefs.GetInt(PrefDefs.LEFT_SPDUP) == 0 ? false : true;
             #endregion
             #region 消息设置
-            _musicClosed = PlayerPrefs.GetInt("MUSIC_CLOSED") == 0 ? false : true;
-            _soundClosed = PlayerPrefs.GetInt("SOUND_CLOSED") == 0 ? false : true;
-            _showNameClosed = PlayerPrefs.GetInt("SHOW_NAME_CLOSED") == 0 ? false : true;
-            _showAchieveClosed = PlayerPrefs.GetInt("SHOW_ACHIEVE_CLOSED") == 0 ? false : true;
-            _attentionClosed = PlayerPrefs.GetInt("ATTENTION_CLOSED") == 0 ? false : true;
-            _attentionInfoClosed = PlayerPrefs.GetInt("ATTENTION_INFO_CLOSED") == 0 ? false : true;
-            _attentionChatClosed = PlayerPrefs.GetInt("ATTENTION_CHAT_CLOSED") == 0 ? false : true;
-            _voiceClosed = PlayerPrefs.GetInt("VOICE_CLOSED") == 0 ? false : true;
+            _musicClosed = PlayerPrefs.GetInt(PrefDefs.MUSIC_CLOSED) == 0 ? false : true;
+            _soundClosed = PlayerPrefs.GetInt(PrefDefs.SOUND_CLOSED) == 0 ? false : true;
+            _showNameClosed = PlayerPrefs.GetInt(PrefDefs.SHOW_NAME_CLOSED) == 0 ? false : true;
+            _showAchieveClosed = PlayerPrefs.GetInt(PrefDefs.SHOW_ACHIEVE_CLOSED) == 0 ? false : true;
+            _attentionClosed = PlayerPrefs.GetInt(PrefDefs.ATTENTION_CLOSED) == 0 ? false : true;
+            _attentionInfoClosed = PlayerPrefs.GetInt(PrefDefs.ATTENTION_INFO_CLOSED) == 0 ? false : true;
+            _attentionChatClosed = PlayerPrefs.GetInt(PrefDefs.ATTENTION_CHAT_CLOSED) == 0 ? false : true;
+            _voiceClosed = PlayerPrefs.GetInt(PrefDefs.VOICE_CLOSED) == 0 ? false : true;
             #endregion
             #region 账号服务器设置
             _accountInfos.Clear();
             _lastAccountInfo = null;
-            string s = PlayerPrefs.GetString("ACCOUNT_UIDS");
+            string s = PlayerPrefs.GetString(PrefDefs.ACCOUNT_UIDS);
             if (!string.IsNullOrEmpty(s))
             {
                 string[] uids = s.Split(',');
@@ -242,7 +242,7 @@ namespace Game
                     sb.Append(',');
                 }
             }
-            PlayerPrefs.SetString("ACCOUNT_UIDS", sb.ToString());
+            PlayerPrefs.SetString(PrefDefs.ACCOUNT_UIDS, sb.ToString());
             //Last
             _lastAccountInfo = info;
         }
