@@ -49,11 +49,11 @@ namespace Game
             _AchievementScore = acw.AchScore;
             // State 1 means finished but not yet claimed, and 2 means claimed. Any other value
             // counts as still in progress.
-            if (acw.AchState == (int)1)
+            if (acw.AchState == (int)AchievementStatuEnum.FINISHED)
             {
                 _State = AchievementStatuEnum.FINISHED;
             }
-            else if (acw.AchState == (int)2)
+            else if (acw.AchState == (int)AchievementStatuEnum.GOTTEN)
 			{
                 _State = AchievementStatuEnum.GOTTEN;
 			}
@@ -63,7 +63,7 @@ namespace Game
 			}
 
             // Task type 0 means an achievement; every other value is treated as a daily task.
-            if (acw.TaskType == 0)
+            if (acw.TaskType == (int)AchievementTaskTypeEnum.ACHIEVEMENT)
 			{
                 _AchievementTasktype = AchievementTaskTypeEnum.ACHIEVEMENT;
 			}

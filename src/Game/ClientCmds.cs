@@ -333,7 +333,7 @@ namespace Game
                 App.Game.Player.AddTakeInstrument(instrument_id, gameType);
 
                 //server change successful
-                if (gameType == 1)
+                if (gameType == (int)GameMode.PVP)
                 {
                     UIPvpMode modeUI = (UIPvpMode)App.UI.GetUI("PvpMode");
                     if (modeUI != null)
@@ -341,7 +341,7 @@ namespace Game
                         modeUI.ResetTakeInstrument();
                     }
                 }
-                else if (gameType == 3)
+                else if (gameType == (int)GameMode.CRAZY)
                 {
                     UICrazyMode modeUI = (UICrazyMode)App.UI.GetUI("CrazyMode");
                     if (modeUI != null)
@@ -349,7 +349,7 @@ namespace Game
                         modeUI.ResetTakeInstrument();
                     }
                 }
-                else if (gameType == 0)
+                else if (gameType == (int)GameMode.ENDLESS)
                 {
                     UIEndlessMode modeUI = (UIEndlessMode)App.UI.GetUI("EndlessMode");
                     if (modeUI != null)
@@ -376,7 +376,7 @@ namespace Game
             if (resultCode == 0)
             {
                 App.Game.Player.DelTakeInstrument(instrument_id, gameType);
-                if (gameType == 1)
+                if (gameType == (int)GameMode.PVP)
                 {
                     UIPvpMode modeUI = (UIPvpMode)App.UI.GetUI("PvpMode");
                     if (modeUI != null)
@@ -384,7 +384,7 @@ namespace Game
                         modeUI.ResetTakeInstrument();
                     }
                 }
-                else if (gameType == 3)
+                else if (gameType == (int)GameMode.CRAZY)
                 {
                     UICrazyMode modeUI = (UICrazyMode)App.UI.GetUI("CrazyMode");
                     if (modeUI != null)
@@ -392,7 +392,7 @@ namespace Game
                         modeUI.ResetTakeInstrument();
                     }
                 }
-                else if (gameType == 0)
+                else if (gameType == (int)GameMode.ENDLESS)
                 {
                     UIEndlessMode modeUI = (UIEndlessMode)App.UI.GetUI("EndlessMode");
                     if (modeUI != null)

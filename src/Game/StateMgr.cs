@@ -17,7 +17,7 @@ namespace Game
 		public void Init ()
 		{
 			// Array size must match the EState count; each state instance lives for the whole app.
-			_states=new IState[8];
+			_states=new IState[(int)EState.COUNT];
 			_states[(int)EState.UNKNOWN]=new UnknownState();
 			_states[(int)EState.BOOT]=new BootState();
 			_states[(int)EState.OSS]=new OssState();
