@@ -174,7 +174,7 @@ namespace Game
         /// </summary>
         public void AddSnake(SnakeWrap snakeWrap)
         {
-            if (!_gameSnakeDic.ContainsKey((int)snakeWrap.SnakeID))
+            if (!_gameSnakeDic.ContainsKey(snakeWrap.SnakeID))
             {
                 Snake snake = Snake.CreateSnake(snakeWrap);
                 _gameSnakeDic.Add(snake.SnakeID, snake);
@@ -185,11 +185,11 @@ namespace Game
             else
             {
                 Logger.Error("duiplicate add snake, uid=" + snakeWrap.SnakeID);
-                _gameSnakeDic[(int)snakeWrap.SnakeID].Destroy();
+                _gameSnakeDic[snakeWrap.SnakeID].Destroy();
 
-                _gameSnakeDic[(int)snakeWrap.SnakeID] = Snake.CreateSnake(snakeWrap);
+                _gameSnakeDic[snakeWrap.SnakeID] = Snake.CreateSnake(snakeWrap);
                 if (LocalScene != null)
-                    LocalScene.AddSnake(_gameSnakeDic[(int)snakeWrap.SnakeID]);
+                    LocalScene.AddSnake(_gameSnakeDic[snakeWrap.SnakeID]);
             }
         }
 

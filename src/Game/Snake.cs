@@ -396,8 +396,7 @@ namespace Game
 
                 if (this == App.Game.SelfSnake)
                 {
-                    var tmpui = App.UI.GetUI("Game");
-                    var gameUI = tmpui as UIGame;
+                    var gameUI = App.UI.GetUI("Game") as UIGame;
                     gameUI.UpdateSelfLength(_length);
                 }
             }
@@ -763,8 +762,7 @@ namespace Game
 
                 if (this == App.Game.SelfSnake)
                 {
-                    var tmpui = App.UI.GetUI("Joystack");
-                    var joystack = tmpui as UIJoystack;
+                    var joystack = App.UI.GetUI("Joystack") as UIJoystack;
                     if (joystack.Direction != Vector3.zero)
                     {
                         // The local player's head sprite leans 20% toward the joystick so that
@@ -871,7 +869,7 @@ namespace Game
             {
                 // BuffIDs and BuffTimes are parallel arrays, and BuffTimes must be at least as
                 // long as BuffIDs.
-                var tmp = new KeyValuePair<int, float>((int)snakeWrap.BuffIDs[i], snakeWrap.BuffTimes[i]);
+                var tmp = new KeyValuePair<int, float>(snakeWrap.BuffIDs[i], snakeWrap.BuffTimes[i]);
                 buffs.Add(tmp);
             }
             Snake snake = new Snake(snakeWrap.SnakeID, snakeWrap.Name, 0, snakeWrap.AchieveID, snakeWrap.GroupID, snakeWrap.SkinID, snakeWrap.Len, snakeWrap.Protect, snakeWrap.SpdUp,
