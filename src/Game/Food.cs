@@ -175,12 +175,12 @@ namespace Game
             if (Obj)
             {
                 Obj.name = "food:" + FoodID;
-				SpriteRenderer sr1 = Obj.transform.GetChild(0).GetComponent<SpriteRenderer>();
+				SpriteRenderer bgSR = Obj.transform.GetChild(0).GetComponent<SpriteRenderer>();
                 // The tinted background shows only for plain food, with alpha 228.
-                sr1.enabled = Conf.RandBuffCount == 0;
-                if (sr1.enabled)
+                bgSR.enabled = Conf.RandBuffCount == 0;
+                if (bgSR.enabled)
                 {
-                    sr1.color = new Color32((byte)Conf.Res_color[0],
+                    bgSR.color = new Color32((byte)Conf.Res_color[0],
                         (byte)Conf.Res_color[1],
                         (byte)Conf.Res_color[2],
                         228);

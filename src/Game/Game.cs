@@ -394,12 +394,12 @@ namespace Game
 			}
             // size/36 makes the output height equal size: "42" at 54x36 with size 18 becomes
             // 27x18. The scaler is told to keep tex, so it is destroyed here instead.
-            Texture2D tex2 = GameTools.ScaleTextureBilinear(tex, size/Constant.IMAGENUM_SIZE, false);
+            Texture2D scaledTex = GameTools.ScaleTextureBilinear(tex, size/Constant.IMAGENUM_SIZE, false);
 
             if (tex) {
                 UnityEngine.Object.Destroy(tex);
             }
-			return tex2;
+			return scaledTex;
 		}
 
         /// <summary>
