@@ -45,7 +45,7 @@ namespace Game
             App.Game.AccountInfo = accountInfo;
 
             //provide role info
-            if (ExportSetting.ParternerID == "1000")
+            if (ExportSetting.ParternerID == PlatformIDs.QUICK)
             {
                 var ServerInfo = PlayerSetting.LastServerInfo;
                 var SubmitData = new DranoZa.StatData();
@@ -184,7 +184,7 @@ namespace Game
             {
                 // Asks the server for the current page of the open social list again, 6 entries
                 // per page, instead of editing the list on the client.
-                App.RPC.Send(11118,
+                App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP,
                              new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 6 });
             }
 
@@ -237,7 +237,7 @@ namespace Game
             if (uiSocial.IsActived)
             {
 
-                App.RPC.Send(11118,
+                App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP,
                            new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 6 });
             }
 
@@ -257,7 +257,7 @@ namespace Game
             if (uiSocial.IsActived)
             {
 
-                App.RPC.Send(11118,
+                App.RPC.Send(ServerGSCmdsCodes.GETUSERRELATIONSHIP,
                            new object[] { (int)uiSocial.SocialType, (short)uiSocial.SortIdx, uiSocial.CurrentPage, 6 });
             }
 
@@ -333,7 +333,7 @@ namespace Game
                 App.Game.Player.AddTakeInstrument(instrument_id, gameType);
 
                 //server change successful
-                if (gameType == 1)
+                if (gameType == (int)GameMode.PVP)
                 {
                     UIPvpMode modeUI = (UIPvpMode)App.UI.GetUI("PvpMode");
                     if (modeUI != null)
@@ -341,7 +341,7 @@ namespace Game
                         modeUI.ResetTakeInstrument();
                     }
                 }
-                else if (gameType == 3)
+                else if (gameType == (int)GameMode.CRAZY)
                 {
                     UICrazyMode modeUI = (UICrazyMode)App.UI.GetUI("CrazyMode");
                     if (modeUI != null)
@@ -349,7 +349,7 @@ namespace Game
                         modeUI.ResetTakeInstrument();
                     }
                 }
-                else if (gameType == 0)
+                else if (gameType == (int)GameMode.ENDLESS)
                 {
                     UIEndlessMode modeUI = (UIEndlessMode)App.UI.GetUI("EndlessMode");
                     if (modeUI != null)
@@ -376,7 +376,7 @@ namespace Game
             if (resultCode == 0)
             {
                 App.Game.Player.DelTakeInstrument(instrument_id, gameType);
-                if (gameType == 1)
+                if (gameType == (int)GameMode.PVP)
                 {
                     UIPvpMode modeUI = (UIPvpMode)App.UI.GetUI("PvpMode");
                     if (modeUI != null)
@@ -384,7 +384,7 @@ namespace Game
                         modeUI.ResetTakeInstrument();
                     }
                 }
-                else if (gameType == 3)
+                else if (gameType == (int)GameMode.CRAZY)
                 {
                     UICrazyMode modeUI = (UICrazyMode)App.UI.GetUI("CrazyMode");
                     if (modeUI != null)
@@ -392,7 +392,7 @@ namespace Game
                         modeUI.ResetTakeInstrument();
                     }
                 }
-                else if (gameType == 0)
+                else if (gameType == (int)GameMode.ENDLESS)
                 {
                     UIEndlessMode modeUI = (UIEndlessMode)App.UI.GetUI("EndlessMode");
                     if (modeUI != null)
@@ -545,7 +545,7 @@ namespace Game
                 // Positions arrive scaled by 100 and are turned back into world units here, e.g. a
                 // wire value of (1250, -300) becomes (12.5, -3.0). Directions are only normalized,
                 // so their scale on the wire does not matter.
-                App.Game.SnakeUpdateDir(uid, CmdUtils.ParseVector2Wrap(headPos) * 0.01f,
+                App.Game.SnakeUpdateDir(uid, CmdUtils.ParseVector2Wrap(headPos) * Constant.PIXELS2UNIT,
                                              CmdUtils.ParseVector2Wrap(headDir).normalized,
                                              CmdUtils.ParseVector2Wrap(wantedDir).normalized);
             }
@@ -556,7 +556,7 @@ namespace Game
             {
                 // Same scale as SnakeUpdateDir: the head position is sent in hundredths of a world
                 // unit.
-                App.Game.SnakeSpeedUp(uid, CmdUtils.ParseVector2Wrap(headPos) * 0.01f, spdUp);
+                App.Game.SnakeSpeedUp(uid, CmdUtils.ParseVector2Wrap(headPos) * Constant.PIXELS2UNIT, spdUp);
             }
         }
         public void SnakeLen(Command cmd, short uid, short len)
@@ -686,8 +686,8 @@ namespace Game
         {
             if (App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.KILL)
             {
-                int kill1 = 0;
-                int kill2 = 0;
+                int blueKill = 0;
+                int redKill = 0;
                 
                 for (int i = 0; i < wrap.GroupID.Length; i++)
                 {
@@ -695,16 +695,16 @@ namespace Game
                     // Any other group id is ignored in the kill mode.
                     if (wrap.GroupID[i] == 101)
                     {
-                        kill2 = wrap.Kill[i];
+                        redKill = wrap.Kill[i];
                     }
                     if (wrap.GroupID[i] == 102)
                     {
-                        kill1 = wrap.Kill[i];
+                        blueKill = wrap.Kill[i];
                     }
                 }
                
                 UIGame ui = (UIGame)App.UI.GetUI("Game");
-                ui.UpdateRivalBoard(kill1, kill2);
+                ui.UpdateRivalBoard(blueKill, redKill);
 
             }
             else if (App.Game.MapConf.GameType == (int)GameMode.PVP && App.Game.MapConf.SubType == (int)EMatchSubType.GROUP_KILL)
@@ -748,7 +748,7 @@ namespace Game
                         baseUi.Refresh();
                     
                     //服务器更新二维码
-                    App.RPC.Send(11112, new object[] { name });
+                    App.RPC.Send(ServerGSCmdsCodes.SETNICKNAME, new object[] { name });
                     break;
                 case 1:
                     App.Instance.ErrorTip.Show(ClientTextConfig.Dic[(int)EClientTextID.REGISTER_PNAME_SHORT].Value);

@@ -40,15 +40,15 @@ namespace Game
             }
             if (MinRadius < 0)
             {
-                MinRadius = GlobalConfig.Dic[31].Value;
+                MinRadius = GlobalConfig.Dic[GlobalConfIDs.MIN_FOOD_RADIUS].Value;
             }
             if (MaxRadius < 0)
             {
-                MaxRadius = GlobalConfig.Dic[32].Value;
+                MaxRadius = GlobalConfig.Dic[GlobalConfIDs.MAX_FOOD_RADIUS].Value;
             }
             if (MaxRes < 0)
             {
-                MaxRes = GlobalConfig.Dic[33].Value;
+                MaxRes = GlobalConfig.Dic[GlobalConfIDs.MAX_FOOD_RES].Value;
             }
             
             _foodID = uid;
@@ -175,12 +175,12 @@ namespace Game
             if (Obj)
             {
                 Obj.name = "food:" + FoodID;
-				SpriteRenderer sr1 = Obj.transform.GetChild(0).GetComponent<SpriteRenderer>();
+				SpriteRenderer bgSR = Obj.transform.GetChild(0).GetComponent<SpriteRenderer>();
                 // The tinted background shows only for plain food, with alpha 228.
-                sr1.enabled = Conf.RandBuffCount == 0;
-                if (sr1.enabled)
+                bgSR.enabled = Conf.RandBuffCount == 0;
+                if (bgSR.enabled)
                 {
-                    sr1.color = new Color32((byte)Conf.Res_color[0],
+                    bgSR.color = new Color32((byte)Conf.Res_color[0],
                         (byte)Conf.Res_color[1],
                         (byte)Conf.Res_color[2],
                         228);
@@ -207,7 +207,7 @@ namespace Game
         public static Food CreateFood(FoodWrap foodWrap)
         {
             // Server positions are scaled by 0.01 into scene units.
-            Vector3 pos = CmdUtils.ParseVector2Wrap(foodWrap.Pos) * 0.01f;
+            Vector3 pos = CmdUtils.ParseVector2Wrap(foodWrap.Pos) * Constant.PIXELS2UNIT;
             Food f = new Food(foodWrap.Uid, foodWrap.Id, pos, foodWrap.Res);
             return f;
         }

@@ -44,7 +44,7 @@ namespace Game
             float scale = 0f;
 
             if (pixels != 0) {
-                scale = pixels / 128f;
+                scale = pixels / Constant.PIXELS2SCALE;
             }
 
             return scale;
@@ -57,7 +57,7 @@ namespace Game
             float pixels = 0f;
             
             if (scale != 0) {
-                pixels = scale * 128f;
+                pixels = scale * Constant.PIXELS2SCALE;
             }
 
             return pixels;
@@ -204,19 +204,19 @@ namespace Game
                 // from facebook
                 // 弹出的分享列表没有FB...
                 case PlatformType.Facebook:
-                    return "Facebook";
+                    return LoginPIDs.FACEBOOK;
                 // form weibo
                 case PlatformType.SinaWeibo:
-                    return "Weibo";
+                    return LoginPIDs.WEIBO;
                 // from google+
                 case PlatformType.GooglePlus:
-                    return "GooglePlus";
+                    return LoginPIDs.GOOGLE_PLUS;
                 // from wechat
                 case PlatformType.WeChat:
-                    return "Weixin";
+                    return LoginPIDs.WEIXIN;
                 // from QQ
                 case PlatformType.QQ:
-                    return "QQ";
+                    return LoginPIDs.QQ;
                 
                 default:
                     return null;
@@ -289,7 +289,7 @@ namespace Game
         /// same-named file. IMAGEPATH is joined by plain concatenation, so it must end with a
         /// separator.
         /// </summary>
-        public static string SaveSpriteToImage (Sprite sprite, string imageName, bool b = false) {
+        public static string SaveSpriteToImage (Sprite sprite, string imageName, bool saveToAlbum = false) {
             if(!Directory.Exists(Constant.IMAGEPATH)) {
 	            Directory.CreateDirectory(Constant.IMAGEPATH);
 	        }
@@ -297,7 +297,7 @@ namespace Game
 
             File.WriteAllBytes(path, sprite.texture.EncodeToPNG());
             // 保存到相册
-            if (b) {
+            if (saveToAlbum) {
                 // 成功或者失败
                 AidTools.AidTool.Instance.OnSavePhoto = msg => {
                     if (msg == "0") {
@@ -381,25 +381,25 @@ namespace Game
 			char[] arr = op.ToCharArray();
 			int len = 27;
 
-			Texture2D tex = new Texture2D(op.Length * len, 36);
+			Texture2D tex = new Texture2D(op.Length * len, Constant.IMAGENUM_SIZE);
 			for (int i = 0; i < arr.Length; i++) {
-				Color[] colors = sp.texture.GetPixels(int.Parse(arr[i]+"") * 36 + 4, 0, len, 36);
+				Color[] colors = sp.texture.GetPixels(int.Parse(arr[i]+"") * Constant.IMAGENUM_SIZE + 4, 0, len, Constant.IMAGENUM_SIZE);
 				for(int j = 0; j < colors.Length; j ++) {
 					// Only fully transparent pixels keep their colour; every other pixel takes c.
 					if (colors[j].a != 0) {
 						colors[j] = c;	
 					}
 				}
-				tex.SetPixels(i * len, 0, len, 36, colors);
+				tex.SetPixels(i * len, 0, len, Constant.IMAGENUM_SIZE, colors);
 			}
             // size/36 makes the output height equal size: "42" at 54x36 with size 18 becomes
             // 27x18. The scaler is told to keep tex, so it is destroyed here instead.
-            Texture2D tex2 = GameTools.ScaleTextureBilinear(tex, size/36, false);
+            Texture2D scaledTex = GameTools.ScaleTextureBilinear(tex, size/Constant.IMAGENUM_SIZE, false);
 
             if (tex) {
                 UnityEngine.Object.Destroy(tex);
             }
-			return tex2;
+			return scaledTex;
 		}
 
         /// <summary>

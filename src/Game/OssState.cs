@@ -97,7 +97,7 @@ namespace Game
 				break;
 				case OssStep.PATCH:
 				{
-					OssMgr.Instance.QueryPatch (ExportSetting.OssUrl+"/package_list", GetVerStr(_version), (PatchInfo verInfo)=> {
+					OssMgr.Instance.QueryPatch (ExportSetting.OssUrl+"/package_list", GetVerStr(_version), (PatchInfo patchInfo)=> {
 						SetState(OssStep.SERVER_LIST);
 					}, (int resCode)=>{
 						SetState(OssStep.ERROR);
@@ -169,7 +169,7 @@ namespace Game
 
 		private string GetVerStr(VersionCode ver){
 			// Partner 999 uses a separate version key regardless of platform, e.g. "1.0.0_BANSHU".
-			if (ExportSetting.ParternerID == "999") {
+			if (ExportSetting.ParternerID == PlatformIDs.BANSHU) {
 				return ver.ToString () + "_BANSHU";
 			} else {
 				switch (Application.platform) {
