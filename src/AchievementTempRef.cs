@@ -94,7 +94,7 @@ public class AchievementTempRef : MonoBehaviour {
     }
     public void SetCountAndScore(int score, int count)
     {
-        progress.value = (float)score / (float)count;
+        progress.value = (float)score / count;
 
         Text progressTxt = progress.transform.FindChild("Num").gameObject.GetComponent<Text>();
         progressTxt.text = score + "/" + count;

@@ -49,7 +49,7 @@ public class GameTip : MonoBehaviour {
     /// </summary>
     public void Show(string desc, GameTipType type = GameTipType.NO)
     {
-        GameObject g = (GameObject)Instantiate(Template);
+        GameObject g = Instantiate(Template);
         g.transform.localScale = new Vector3(0.015625f, 0.015625f, 0.015625f);
         g.transform.SetParent(Template.transform.parent);
 

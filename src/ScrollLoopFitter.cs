@@ -134,7 +134,7 @@ public class ScrollLoopFitter : MonoBehaviour {
 			if(i >= _elems.Count){
 				// Copies keep the template's parent and scale so they sit in the same content
 				// space as the template.
-				GameObject temp = GameObject.Instantiate(_tempObj) as GameObject;
+				GameObject temp = GameObject.Instantiate(_tempObj);
 				temp.transform.SetParent(_tempObj.transform.parent);
 				temp.transform.localScale = _tempObj.transform.localScale;
 				_elems.AddLast(new ElemData(temp));
