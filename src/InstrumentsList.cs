@@ -77,7 +77,7 @@ public class InstrumentsList : MonoBehaviour
                     // 11031; which is equip and which is remove follows from this check.
                     if (item.GetCheck())
                     {
-                        App.RPC.Send(11032, data.Id, gameType);
+                        App.RPC.Send(ServerGSCmdsCodes.CANCEL_INSTRUMENTS, data.Id, gameType);
                     }
                     else
                     {
@@ -94,7 +94,7 @@ public class InstrumentsList : MonoBehaviour
 
                             return;
                         }
-                        App.RPC.Send(11031, data.Id, gameType);
+                        App.RPC.Send(ServerGSCmdsCodes.TAKE_INSTRUMENTS, data.Id, gameType);
                     }
                 });
             }
@@ -242,7 +242,7 @@ public class InstrumentsList : MonoBehaviour
                     {
                         if (item.GetCheck())
                         {
-                            App.RPC.Send(11032, data.Id, gameType);
+                            App.RPC.Send(ServerGSCmdsCodes.CANCEL_INSTRUMENTS, data.Id, gameType);
                         }
                         else
                         {
@@ -257,7 +257,7 @@ public class InstrumentsList : MonoBehaviour
 
                                 return;
                             }
-                            App.RPC.Send(11031, data.Id, gameType);
+                            App.RPC.Send(ServerGSCmdsCodes.TAKE_INSTRUMENTS, data.Id, gameType);
                         }
                     });
                 }
