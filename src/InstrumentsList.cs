@@ -164,8 +164,7 @@ public class InstrumentsList : MonoBehaviour
         }
         if(Game.InstrumentMaxTakeCountConfig.Arr.Count > 0)
         {
-            int index = Game.InstrumentMaxTakeCountConfig.Arr.Count;
-            return Game.InstrumentMaxTakeCountConfig.Arr[index - 1];
+            return Game.InstrumentMaxTakeCountConfig.Arr[Game.InstrumentMaxTakeCountConfig.Arr.Count - 1];
         }
         return null;
     }
