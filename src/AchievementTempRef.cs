@@ -117,10 +117,10 @@ public class AchievementTempRef : MonoBehaviour {
 			int index = 0;
 			for (int i = 0;i<AchievementConfig.Arr.Count;i++)
 			{
-                AchievementConfig config2 = AchievementConfig.Arr[i];
-				if (config2.Ach_type==config.Ach_type)
+                AchievementConfig other = AchievementConfig.Arr[i];
+				if (other.Ach_type==config.Ach_type)
 				{
-					achList.Add(config2);
+					achList.Add(other);
 				}
 			}
 

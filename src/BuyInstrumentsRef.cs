@@ -51,42 +51,42 @@ public class BuyInstrumentsRef : MonoBehaviour
         nameTxt = instrumentObj.transform.FindChild("Item/Name").GetComponent<Text>();
         headImg = instrumentObj.transform.FindChild("Item/Head").GetComponent<Image>();
         IconImg = instrumentObj.transform.FindChild("Item/Icon").GetComponent<Image>();
-        UnityAction unityAction = null;
+        UnityAction closeAction = null;
         Button btnClose = instrumentObj.transform.FindChild("BtnClose").GetComponent<Button>();
-        if (unityAction == null)
-            unityAction = new UnityAction(() => { App.UI.DeActive("BuyInstruments", false); });
+        if (closeAction == null)
+            closeAction = new UnityAction(() => { App.UI.DeActive("BuyInstruments", false); });
 
-        btnClose.onClick.AddListener(unityAction);
-        UnityAction unityAction1 = null;
+        btnClose.onClick.AddListener(closeAction);
+        UnityAction addAction = null;
         Button btnAdd = instrumentObj.transform.FindChild("AddBtn").GetComponent<Button>();
         
-        if (unityAction1 == null)
-            unityAction1 = new UnityAction(delegate { if (heldBtn != ButtonState.ADD_BTN_DOWN) AddCount(1); heldBtn = ButtonState.BTN_UP; UpdateCount(); });
+        if (addAction == null)
+            addAction = new UnityAction(delegate { if (heldBtn != ButtonState.ADD_BTN_DOWN) AddCount(1); heldBtn = ButtonState.BTN_UP; UpdateCount(); });
 
-        btnAdd.onClick.AddListener(unityAction1);
+        btnAdd.onClick.AddListener(addAction);
         
         // Add and subtract buttons share the same pointer handlers, which tell them apart by the
         // GameObject name "AddBtn".
         GUI_EventTriggrListener.GetEventTriggerListener(btnAdd.gameObject).OnPointDownDelegate = OnPointerDown;
         GUI_EventTriggrListener.GetEventTriggerListener(btnAdd.gameObject).OnPointUpDelegate = OnPointerUp;
-        UnityAction unityAction2 = null;
+        UnityAction desAction = null;
         Button btnDes = instrumentObj.transform.FindChild("DesBtn").GetComponent<Button>();
-        if (unityAction2 == null)
-            unityAction2 = new UnityAction(delegate { if (heldBtn != ButtonState.DES_BTN_DOWN) DesCount(1); heldBtn = ButtonState.BTN_UP; UpdateCount(); });
+        if (desAction == null)
+            desAction = new UnityAction(delegate { if (heldBtn != ButtonState.DES_BTN_DOWN) DesCount(1); heldBtn = ButtonState.BTN_UP; UpdateCount(); });
 
-        btnDes.onClick.AddListener(unityAction2);
+        btnDes.onClick.AddListener(desAction);
 
         GUI_EventTriggrListener.GetEventTriggerListener(btnDes.gameObject).OnPointDownDelegate = OnPointerDown;
         GUI_EventTriggrListener.GetEventTriggerListener(btnDes.gameObject).OnPointUpDelegate = OnPointerUp;
         
-        UnityAction action = null;
+        UnityAction yesAction = null;
         Button btnYes = instrumentObj.transform.FindChild("BtnYes").GetComponent<Button>();
         
-        if (action == null)
+        if (yesAction == null)
         {
             // Builds the confirmation text from the current count and config; buy type 0 and 1
             // pick different price wordings, and any other type gets no price line.
-            action = delegate
+            yesAction = delegate
             {
                 if (_call != null)
                 {
@@ -111,7 +111,7 @@ public class BuyInstrumentsRef : MonoBehaviour
                 }
             };
         }
-        btnYes.onClick.AddListener(action);
+        btnYes.onClick.AddListener(yesAction);
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ public class GameSetInstrument : MonoBehaviour
     private Image head;
     private Button btn;
     private int id;
-    private Action<int> insTarget;
+    private Action<int> useAction;
     private Image mask;
     private int CurCount;
 
@@ -55,9 +55,9 @@ public class GameSetInstrument : MonoBehaviour
         btn.onClick.RemoveAllListeners();
         btn.onClick.AddListener(delegate
         {
-            if(insTarget != null && CanUseSkill)
+            if(useAction != null && CanUseSkill)
             {
-                insTarget(id);
+                useAction(id);
             }
         });
         // A configured cool time of 0 falls back to 5 seconds.
@@ -98,12 +98,12 @@ public class GameSetInstrument : MonoBehaviour
 
     public void SetUseAction(Action<int> use)
     {
-        this.insTarget = use;
+        this.useAction = use;
     }
 
     public void ClearUseAction()
     {
-        this.insTarget = null;
+        this.useAction = null;
     }
 
     private void EnableSkill()
