@@ -10,7 +10,7 @@ namespace AidTools
     /// </summary>
     public class AidCallBack : MonoBehaviour
     {
-        private CallBackHandler callbackHandlers;
+        private CallBackHandler callbackHandler;
 
         private AidCallBack()
         {
@@ -33,7 +33,7 @@ namespace AidTools
 
         public void SetCallbackHandler (CallBackHandler callback)
         {
-            callbackHandlers = callback;
+            callbackHandler = callback;
         }
 
         public void OnResult(string jsonData)
@@ -49,17 +49,17 @@ namespace AidTools
 
             // There is only one handler, set by AidTool.Instance. Results are dropped until it
             // exists.
-            if (callbackHandlers != null) {
+            if (callbackHandler != null) {
 
-                callbackHandlers.OnResult(resultdata.resultCode,resultdata.expansion);
+                callbackHandler.OnResult(resultdata.resultCode,resultdata.expansion);
             }
         }
 
         private ResultData parseResult(string str)
         {
-            var obj1 = Json.Deserialize (str);
-            if (obj1 != null) {
-                var resultItem = obj1 as Dictionary<string, object>;
+            var parsed = Json.Deserialize (str);
+            if (parsed != null) {
+                var resultItem = parsed as Dictionary<string, object>;
                 ResultData resultdata=new ResultData ();
                 if(resultItem.ContainsKey("resultCode"))
                 {
