@@ -10,7 +10,7 @@ namespace DranoZa
     public  class AndroidCaller
     {
         private static AndroidCaller _instance;
-        private AndroidJavaObject javaObj;
+        private AndroidJavaObject activity;
 
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace DranoZa
         {
             using (AndroidJavaClass uPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                javaObj = uPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+                activity = uPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             }
         }
         private static AndroidCaller Instance
@@ -46,7 +46,7 @@ namespace DranoZa
         {
             try
             {
-                return Instance.javaObj.Call<T>(method, param);
+                return Instance.activity.Call<T>(method, param);
             }
             catch (System.Exception e)
             {
@@ -60,7 +60,7 @@ namespace DranoZa
         public static void SDKCall(string method, params object[] param) {
             try
             {
-                Instance.javaObj.Call(method, param);
+                Instance.activity.Call(method, param);
             }
             catch (System.Exception e)
             {
