@@ -94,7 +94,7 @@ public class AchievementTempRef : MonoBehaviour {
     }
     public void SetCountAndScore(int score, int count)
     {
-        progress.value = (float)score / (float)count;
+        progress.value = (float)score / count;
 
         Text progressTxt = progress.transform.FindChild("Num").gameObject.GetComponent<Text>();
         progressTxt.text = score + "/" + count;
@@ -117,10 +117,10 @@ public class AchievementTempRef : MonoBehaviour {
 			int index = 0;
 			for (int i = 0;i<AchievementConfig.Arr.Count;i++)
 			{
-                AchievementConfig config2 = AchievementConfig.Arr[i];
-				if (config2.Ach_type==config.Ach_type)
+                AchievementConfig other = AchievementConfig.Arr[i];
+				if (other.Ach_type==config.Ach_type)
 				{
-					achList.Add(config2);
+					achList.Add(other);
 				}
 			}
 
