@@ -32,7 +32,7 @@ namespace Game
             _txtClassic = _viewRect.transform.FindChild("Viewport/Content/TxtClassic").gameObject.GetComponent<Text>();
             _txtPhoto = _viewRect.transform.FindChild("Viewport/Content/TxtPhoto").gameObject.GetComponent<Text>();
             // Hides the photo section for partner id "999".
-            _txtPhoto.gameObject.SetActive(ExportSetting.ParternerID != "999");
+            _txtPhoto.gameObject.SetActive(ExportSetting.ParternerID != PlatformIDs.BANSHU);
 
             _gameIcons = new Button[6];
             for(int i= 0;i< _gameIcons.Length; ++i)

@@ -154,13 +154,13 @@ namespace Game
             _btnLvUp = _obj.transform.FindChild("LvUp").GetComponent<Button>();
             _btnLvDown = _obj.transform.FindChild("LvDown").GetComponent<Button>();
             _btnLvUp.onClick.AddListener(() => {
-                App.Audio.PlaySe("button", "audio/normal.bundle");
+                App.Audio.PlaySe("button", Constant.AUDIO_BUNDLE_NORMAL);
                 //请求提高等级
                 App.RPC.Send(ServerGSCmdsCodes.GMCMD, new object[] { "LvUp", "" });
             });
 
             _btnLvDown.onClick.AddListener(() => {
-                App.Audio.PlaySe("button", "audio/normal.bundle");
+                App.Audio.PlaySe("button", Constant.AUDIO_BUNDLE_NORMAL);
                 //请求降低等级
                 App.RPC.Send(ServerGSCmdsCodes.GMCMD, new object[] { "LvDown", "" });
             });
@@ -310,7 +310,7 @@ namespace Game
                 // Using an item only sends the request; the count drop and cooldown happen in
                 // StartSkillCoolTime when the server confirms.
                 setInstrument.SetUseAction((int ins_id)=>{
-                    App.Audio.PlaySe("button", "audio/normal.bundle");
+                    App.Audio.PlaySe("button", Constant.AUDIO_BUNDLE_NORMAL);
                     App.RPC.Send(ServerGSCmdsCodes.USE_INSTRUMENTS, new object[] { ins_id });
                 });
 
@@ -674,7 +674,7 @@ namespace Game
                     _killTipTemp.CrossFadeAlpha(0f, 4f, false);
                 });
 
-                App.Audio.PlaySe(config.Sound, "audio/killtip.bundle");
+                App.Audio.PlaySe(config.Sound, Constant.AUDIO_BUNDLE_KILL);
             }
         }
 

@@ -142,7 +142,7 @@ namespace Game
             _textQQ = _btnQQ.gameObject.GetComponent<Text>();
             _textQQ.text = ClientTextConfig.Dic[141].Value;
 		    // The group row shows only in Local builds whose ParternerID is not "999".
-		    _btnQQ.transform.parent.gameObject.SetActive(ExportSetting.Location == LocationEnum.China && ExportSetting.ParternerID != "999");
+		    _btnQQ.transform.parent.gameObject.SetActive(ExportSetting.Location == LocationEnum.China && ExportSetting.ParternerID != PlatformIDs.BANSHU);
 		    _btnQQ.onClick.AddListener(() =>
 		    {
                 // The result callback is set before the copy starts, so the success or failure tip
@@ -263,7 +263,7 @@ namespace Game
 			});
 		    
 
-            _btnAward.gameObject.SetActive(ExportSetting.ParternerID != "999");
+            _btnAward.gameObject.SetActive(ExportSetting.ParternerID != PlatformIDs.BANSHU);
 		    _btnAward.onClick.AddListener(() =>
 		    {
                 App.Audio.PlaySe("button");
@@ -301,7 +301,7 @@ namespace Game
                 }
 			});
 
-            _btnSocial.gameObject.SetActive(ExportSetting.ParternerID != "999");
+            _btnSocial.gameObject.SetActive(ExportSetting.ParternerID != PlatformIDs.BANSHU);
 		    _btnSocial.onClick.AddListener(() =>
 		    {
                 var tip = isUnlock(9);
@@ -389,7 +389,7 @@ namespace Game
                 _hintAchieve.gameObject.SetActive(App.Game.Player.HaveTaskCompeleteToGet());
 
 			    //只有设备账户和默认名字的账户才会提示去改名
-			    _hintSetting.gameObject.SetActive(App.Game.AccountInfo.PID == "Device" ||("#" + App.Game.Player.UID == App.Game.Player.UserName));
+			    _hintSetting.gameObject.SetActive(App.Game.AccountInfo.PID == LoginPIDs.DEVICE ||("#" + App.Game.Player.UID == App.Game.Player.UserName));
 
                 //解锁项目相关
 			    setUnlockItems();

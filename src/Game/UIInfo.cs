@@ -118,7 +118,7 @@ namespace Game
             _obj.transform.FindChild("Titles/TogPhoto").GetComponent<Toggle>()};
             // The photo tab toggle is hidden when the partner ID is "999". Its index, 3, must
             // match the order of _togTitles and the case 3 branch in Refresh.
-            _togTitles[3].gameObject.SetActive(ExportSetting.ParternerID != "999");	//影印版屏蔽相册功能
+            _togTitles[3].gameObject.SetActive(ExportSetting.ParternerID != PlatformIDs.BANSHU);	//影印版屏蔽相册功能
             // Each listener is added through InitToggleEvent so that it captures its own idx. A
             // lambda here would capture the shared loop variable.
             for (int i = 0; i < _togTitles.Length; i++)
@@ -395,11 +395,11 @@ namespace Game
                 // code.
                 GameTools.MergeTexture(App.ShareBG.texture, GameTools.ScaleTextureBilinear(sp.texture, 0.65625f), 20, 25);
 
-                var path = GameTools.SaveSpriteToImage(App.ShareBG, "ShareBG.png");
+                var path = GameTools.SaveSpriteToImage(App.ShareBG, Constant.SHARE_BG_NAME);
                 // Random.Range with int bounds excludes the upper bound, so the index always falls
                 // within the list. An empty list would give index 0 and fail on access.
                 var index = UnityEngine.Random.Range(0, App.ShareIcons.Count);
-                var icon = GameTools.SaveSpriteToImage(App.ShareIcons[index], "ShareIcon.png");
+                var icon = GameTools.SaveSpriteToImage(App.ShareIcons[index], Constant.SHARE_ICON_NAME);
                 int idx = UnityEngine.Random.Range(0, ShareConfig.Arr.Count);
                 ShareConfig info = ShareConfig.Arr[idx];
                 var content = GameTools.GetContent(info, icon, path);
@@ -446,7 +446,7 @@ namespace Game
             _textReportFans.text = _player.FansCount.ToString();
             // The share button is shown only on the local player's own report, and not when the
             // partner ID is "999".
-            _btnReportShare.gameObject.SetActive(_player.UID == App.Game.Player.UID && ExportSetting.ParternerID != "999");	//影印版屏蔽战报
+            _btnReportShare.gameObject.SetActive(_player.UID == App.Game.Player.UID && ExportSetting.ParternerID != PlatformIDs.BANSHU);	//影印版屏蔽战报
 
             _transReports[(int)ReportEnum.ONLINE].FindChild("Value").GetComponent<Text>().text = GameTools.GetShortTimeStr(_player.OnlineTime);
             _transReports[(int)ReportEnum.TOTAL_SCORE].FindChild("Value").GetComponent<Text>().text = _player.TotalScore.ToString();

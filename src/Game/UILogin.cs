@@ -179,7 +179,7 @@ namespace Game
                 App.RPC.Disconnect();
                 App.RPC.TryConnectCall(info.Domain, info.Port, delegate() 
                 {
-                    App.RPC.Call(ServerGWCmdsCodes.LOGIN_GUEST, SystemInfo.deviceUniqueIdentifier, "android", App.Instance.PlatformID);
+                    App.RPC.Call(ServerGWCmdsCodes.LOGIN_GUEST, SystemInfo.deviceUniqueIdentifier, Constant.DEVICE_ID, App.Instance.PlatformID);
                 });
             });
 
@@ -192,35 +192,35 @@ namespace Game
                     App.Instance.Dialog.ShowOK(ClientTextConfig.Dic[31].Value, null);
                     return;
                 }
-                if (ExportSetting.ParternerID == "1000")
+                if (ExportSetting.ParternerID == PlatformIDs.QUICK)
                 {
                     QuickSDK.Instance.OnLoginSuccess = delegate (LoginResult loginResult)
                     {
                         Logger.Log("QuickSDK OnLoginSuccess:" + loginResult.sid);
                         string userId = loginResult.sid;
-                        string platform = "Quick";
+                        string platform = LoginPIDs.QUICK;
                         switch (App.Instance.PlatformID)
                         {
-                            case "1023":
-                                platform = "Oppo";
+                            case QuickPlatIDs.OPPO:
+                                platform = LoginPIDs.OPPO;
                                 break;
-                            case "1017":
-                                platform = "Vivio";
+                            case QuickPlatIDs.VIVO:
+                                platform = LoginPIDs.VIVO;
                                 break;
-                            case "1009":
-                                platform = "UC";
+                            case QuickPlatIDs.UC:
+                                platform = LoginPIDs.UC;
                                 break;
-                            case "1024":
-                                platform = "Huawei";
+                            case QuickPlatIDs.HUAWEI:
+                                platform = LoginPIDs.HUAWEI;
                                 break;
-                            case "1015":
-                                platform = "Xiaomi";
+                            case QuickPlatIDs.XIAOMI:
+                                platform = LoginPIDs.XIAOMI;
                                 break;
-                            case "1032":
-                                platform = "YingYongBao";
+                            case QuickPlatIDs.YINGYONGBAO:
+                                platform = LoginPIDs.YINGYONGBAO;
                                 break;
-                            case "1070":
-                                platform = "Meizu";
+                            case QuickPlatIDs.MEIZU:
+                                platform = LoginPIDs.MEIZU;
                                 break;
                         }
                         if (Binding)
@@ -231,7 +231,7 @@ namespace Game
                         App.RPC.Disconnect();
                         App.RPC.TryConnectCall(si.Domain, si.Port, delegate
                         {
-                            App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userId, "android", App.Instance.PlatformID);
+                            App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userId, Constant.DEVICE_ID, App.Instance.PlatformID);
                         });
                     };
                     QuickSDK.Instance.Login();
@@ -280,7 +280,7 @@ namespace Game
                 {
                     if (Binding)
                     {
-                        App.RPC.Call(ServerGWCmdsCodes.BIND_ACCOUNT, App.Game.Player.UID, "Alrelix", username);
+                        App.RPC.Call(ServerGWCmdsCodes.BIND_ACCOUNT, App.Game.Player.UID, LoginPIDs.ALRELIX, username);
                         return;
                     }
                     ServerInfo info = PlayerSetting.LastServerInfo;
@@ -289,7 +289,7 @@ namespace Game
                         App.RPC.Disconnect();
                         App.RPC.TryConnectCall(info.Domain, info.Port, delegate ()
                         {
-                            App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, "Alrelix", username, "android", App.Instance.PlatformID);
+                            App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, LoginPIDs.ALRELIX, username, Constant.DEVICE_ID, App.Instance.PlatformID);
                         });
                     }
                 },delegate(int resCode)
@@ -535,7 +535,7 @@ namespace Game
                     App.RPC.Disconnect();
                     App.RPC.TryConnectCall(info.Domain, info.Port, delegate()
                     {
-                        App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userId, "android", App.Instance.PlatformID);
+                        App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userId, Constant.DEVICE_ID, App.Instance.PlatformID);
                     });
                 }
             }
@@ -567,7 +567,7 @@ namespace Game
                     App.RPC.Disconnect();
                     App.RPC.TryConnectCall(info.Domain, info.Port, delegate ()
                     {
-                        App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userId, "android", App.Instance.PlatformID);
+                        App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userId, Constant.DEVICE_ID, App.Instance.PlatformID);
                     });
                 }
             }

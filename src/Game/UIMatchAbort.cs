@@ -113,19 +113,19 @@ namespace Game
             });
             
             // The share button is hidden for partner ID "999".
-            _btnShare.gameObject.SetActive(ExportSetting.ParternerID != "999");
+            _btnShare.gameObject.SetActive(ExportSetting.ParternerID != PlatformIDs.BANSHU);
             _btnShare.onClick.AddListener(()=>
             {
                 Sprite spSQR = PlayerSetting.LastAccountInfo.SqrCode;
                 // The scaled QR code is merged into App.ShareBG's texture at offset 20,25 before
                 // the image is saved, so the saved background includes it.
                 GameTools.MergeTexture(App.ShareBG.texture, GameTools.ScaleTextureBilinear(spSQR.texture, 0.65625f), 20, 25);
-                string bgPath = GameTools.SaveSpriteToImage(App.ShareBG, "ShareBG.png");
+                string bgPath = GameTools.SaveSpriteToImage(App.ShareBG, Constant.SHARE_BG_NAME);
 
                 // The icon and the share text are each picked at random. Both lists must be
                 // non-empty, or the indexing throws.
                 int iconIdx = UnityEngine.Random.Range(0, App.ShareIcons.Count);
-                string iconPath = GameTools.SaveSpriteToImage(App.ShareIcons[iconIdx], "ShareIcon.png");
+                string iconPath = GameTools.SaveSpriteToImage(App.ShareIcons[iconIdx], Constant.SHARE_ICON_NAME);
 
                 int cntIdx = UnityEngine.Random.Range(0, ShareConfig.Arr.Count);
                 ShareConfig cfg = ShareConfig.Arr[cntIdx];

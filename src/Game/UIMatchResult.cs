@@ -181,7 +181,7 @@ namespace Game
 				});
 
 			// The share button is hidden for partner ID "999".
-			_btnShare.gameObject.SetActive (ExportSetting.ParternerID != "999");
+			_btnShare.gameObject.SetActive (ExportSetting.ParternerID != PlatformIDs.BANSHU);
 
 			_btnShare.onClick.AddListener(() =>
 			{
@@ -193,12 +193,12 @@ namespace Game
 				GameTools.MergeTexture(App.ShareBG.texture,GameTools.ScaleTextureBilinear(qrCode.texture,0.656250f) ,20,25);
 				
 				//背景图保存到本地
-				string pathUrl=GameTools.SaveSpriteToImage(App.ShareBG,"ShareBG.png");
+				string pathUrl=GameTools.SaveSpriteToImage(App.ShareBG,Constant.SHARE_BG_NAME);
 				
 				//随机生成头像图片
 				
 				int rdIconIndex = UnityEngine.Random.Range(0,App.ShareIcons.Count);
-				string pathIconUrl=GameTools.SaveSpriteToImage(App.ShareIcons [rdIconIndex],"ShareIcon.png");
+				string pathIconUrl=GameTools.SaveSpriteToImage(App.ShareIcons [rdIconIndex],Constant.SHARE_ICON_NAME);
 				
 				//随机生成分享内容
 				

@@ -212,10 +212,10 @@ namespace Game
                     // background at 20, 25 before that background is saved for sharing.
                     GameTools.MergeTexture(App.ShareBG.texture, sqrCode.texture.ScaleTextureBilinear(0.65625f), 20, 25);
 
-                    var bgPath = GameTools.SaveSpriteToImage(App.ShareBG, "ShareBG.png");
+                    var bgPath = GameTools.SaveSpriteToImage(App.ShareBG, Constant.SHARE_BG_NAME);
                     // One icon and one share text are picked at random for each share.
                     var iconIdx = Random.Range(0, App.ShareIcons.Count);
-                    var iconPath = GameTools.SaveSpriteToImage(App.ShareIcons[iconIdx], "ShareIcon.png");
+                    var iconPath = GameTools.SaveSpriteToImage(App.ShareIcons[iconIdx], Constant.SHARE_ICON_NAME);
 
                     var shareConfigIdx = Random.Range(0, ShareConfig.Arr.Count);
                     var shareConfig = ShareConfig.Arr[shareConfigIdx];

@@ -261,7 +261,7 @@ namespace Game
 
             _btnBind.onClick.AddListener(() =>
             {
-                if (ExportSetting.ParternerID == "1000")
+                if (ExportSetting.ParternerID == PlatformIDs.QUICK)
                 {
                     // OnLoginSuccess is assigned, not added, so whichever button was pressed last
                     // decides the handler. Bind and new-account therefore overwrite each other.
@@ -269,31 +269,31 @@ namespace Game
                     {
                         Common.Log.Logger.Log("QuickSDK OnLoginSuccess:" + loginResult.sid);
                         string userID = loginResult.sid;
-                        string platform = "Quick";
+                        string platform = LoginPIDs.QUICK;
                         // Maps the platform ID to the name sent with the bind call. Unlisted IDs
                         // keep "Quick".
                         switch (App.Instance.PlatformID)
                         {
-                            case "1023":
-                                platform = "Oppo";
+                            case QuickPlatIDs.OPPO:
+                                platform = LoginPIDs.OPPO;
                                 break;
-                            case "1017":
-                                platform = "Vivio";
+                            case QuickPlatIDs.VIVO:
+                                platform = LoginPIDs.VIVO;
                                 break;
-                            case "1009":
-                                platform = "UC";
+                            case QuickPlatIDs.UC:
+                                platform = LoginPIDs.UC;
                                 break;
-                            case "1024":
-                                platform = "Huawei";
+                            case QuickPlatIDs.HUAWEI:
+                                platform = LoginPIDs.HUAWEI;
                                 break;
-                            case "1015":
-                                platform = "Xiaomi";
+                            case QuickPlatIDs.XIAOMI:
+                                platform = LoginPIDs.XIAOMI;
                                 break;
-                            case "1070":
-                                platform = "Meizu";
+                            case QuickPlatIDs.MEIZU:
+                                platform = LoginPIDs.MEIZU;
                                 break;
-                            case "1032":
-                                platform = "YingYongBao";
+                            case QuickPlatIDs.YINGYONGBAO:
+                                platform = LoginPIDs.YINGYONGBAO;
                                 break;
                         }
                         App.RPC.Call(ServerGWCmdsCodes.BIND_ACCOUNT, App.Game.Player.UID, platform, userID);
@@ -314,7 +314,7 @@ namespace Game
 
             _btnNewAcc.onClick.AddListener(() =>
             {
-                if (ExportSetting.ParternerID == "1000")
+                if (ExportSetting.ParternerID == PlatformIDs.QUICK)
                 {
                     var si = PlayerSetting.LastServerInfo;
 
@@ -330,23 +330,23 @@ namespace Game
                     {
                         Common.Log.Logger.Log("QuickSDK OnLoginSuccess:" + loginResult.sid);
                         string userID = loginResult.sid;
-                        string platform = "Quick";
+                        string platform = LoginPIDs.QUICK;
                         switch (App.Instance.PlatformID)
                         {
-                            case "1023": platform = "Oppo"; break;
-                            case "1017": platform = "Vivio"; break;
-                            case "1009": platform = "UC"; break;
-                            case "1024": platform = "Huawei"; break;
-                            case "1015": platform = "Xiaomi"; break;
-                            case "1070": platform = "Meizu"; break;
-                            case "1032": platform = "YingYongBao"; break;
+                            case QuickPlatIDs.OPPO: platform = LoginPIDs.OPPO; break;
+                            case QuickPlatIDs.VIVO: platform = LoginPIDs.VIVO; break;
+                            case QuickPlatIDs.UC: platform = LoginPIDs.UC; break;
+                            case QuickPlatIDs.HUAWEI: platform = LoginPIDs.HUAWEI; break;
+                            case QuickPlatIDs.XIAOMI: platform = LoginPIDs.XIAOMI; break;
+                            case QuickPlatIDs.MEIZU: platform = LoginPIDs.MEIZU; break;
+                            case QuickPlatIDs.YINGYONGBAO: platform = LoginPIDs.YINGYONGBAO; break;
                         }
                         // The old connection is dropped first, so the login for the new account
                         // goes out on a fresh connection to the same last server.
                         App.RPC.Disconnect(true);
                         App.RPC.TryConnectCall(si.Domain, si.Port,
                             () =>
-                                App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userID, "android", App.Instance.PlatformID));
+                                App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, platform, userID, Constant.DEVICE_ID, App.Instance.PlatformID));
                     };
                     QuickSDK.Instance.Login();
                 }
@@ -394,7 +394,7 @@ namespace Game
                     {
                         App.RPC.Disconnect(true);
                         App.RPC.TryConnectCall(si.Domain, si.Port, () =>
-                        App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID, acc.GUID, "android", App.Instance.PlatformID));
+                        App.RPC.Call(ServerGWCmdsCodes.LOGIN_PLATFORM, acc.PID, acc.GUID, Constant.DEVICE_ID, App.Instance.PlatformID));
                     }
                 }
             });
@@ -441,19 +441,19 @@ namespace Game
             _dropAcc.Hide();
 
             //刷新账号信息
-            _transBind.gameObject.SetActive(App.Game.AccountInfo.PID == "Device");
-            _transAccInfo.gameObject.SetActive(App.Game.AccountInfo.PID != "Device");
+            _transBind.gameObject.SetActive(App.Game.AccountInfo.PID == LoginPIDs.DEVICE);
+            _transAccInfo.gameObject.SetActive(App.Game.AccountInfo.PID != LoginPIDs.DEVICE);
 
-            if (App.Game.AccountInfo.PID != "Device")
+            if (App.Game.AccountInfo.PID != LoginPIDs.DEVICE)
             {
                 // The password row shows only for Alrelix accounts and the platform row only for
                 // the others, so only one of the two texts is ever filled.
-                _btnChangePwd.transform.parent.gameObject.SetActive(App.Game.AccountInfo.PID == "Alrelix");
-                _textPlatform.transform.parent.gameObject.SetActive(App.Game.AccountInfo.PID != "Alrelix");
+                _btnChangePwd.transform.parent.gameObject.SetActive(App.Game.AccountInfo.PID == LoginPIDs.ALRELIX);
+                _textPlatform.transform.parent.gameObject.SetActive(App.Game.AccountInfo.PID != LoginPIDs.ALRELIX);
                 _textAccName.text = App.Game.Player.UserName;
                 // The red point shows while the user name still equals "#" followed by the UID.
                 _imgChangeNamePoint.enabled = ("#" + App.Game.Player.UID == App.Game.Player.UserName);
-                if (App.Game.AccountInfo.PID == "Alrelix")
+                if (App.Game.AccountInfo.PID == LoginPIDs.ALRELIX)
                     _textAccPwd.text = "******";
                 else
                     _textPlatform.text = s_platformDesc[App.Game.AccountInfo.PID];

@@ -128,11 +128,11 @@ namespace Game
                 // Draws the player's QR code, scaled by 0.703125, into App.ShareBG's texture at
                 // offset (20, 25). That texture is changed in place on every tap.
                 GameTools.MergeTexture(App.ShareBG.texture, GameTools.ScaleTextureBilinear(qrcode.texture, 0.703125f, false), 20, 25);
-                string imagePath = GameTools.SaveSpriteToImage(App.ShareBG, "ShareBG.png", false);
+                string imagePath = GameTools.SaveSpriteToImage(App.ShareBG, Constant.SHARE_BG_NAME, false);
                 // Random.Range with ints excludes the upper bound, so the index stays within the
                 // list. An empty ShareIcons or ShareConfig.Arr would make the index lookup throw.
                 int iconIdx = UnityEngine.Random.Range(0, App.ShareIcons.Count);
-                string iconPath = GameTools.SaveSpriteToImage(App.ShareIcons[iconIdx], "ShareIcon.png", false);
+                string iconPath = GameTools.SaveSpriteToImage(App.ShareIcons[iconIdx], Constant.SHARE_ICON_NAME, false);
                 int configIdx = UnityEngine.Random.Range(0, ShareConfig.Arr.Count);
                 ShareConfig config = ShareConfig.Arr[configIdx];
                 ShareContent content = GameTools.GetContent(config, iconPath, imagePath);
