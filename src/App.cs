@@ -200,7 +200,7 @@ public class App : MonoBehaviour {
     public string PlatformID {
         get {
             var id = ExportSetting.ParternerID;
-            if (id == "1000") {
+            if (id == PlatformIDs.QUICK) {
                 id = (int.Parse(id) + DranoZa.Quick.QuickSDK.Instance.ChannelType()).ToString();
             }
             Logger.Log("PlatformID:" + id);
